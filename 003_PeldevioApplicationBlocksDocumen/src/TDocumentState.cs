@@ -1,0 +1,12 @@
+namespace Peldevio.ApplicationBlocks.DocumentView
+{
+  /// <summary>
+  /// Flags used with bitwise masks; there is no zero member, so a fresh state has no named value.
+  /// </summary>
+  public enum TDocumentState
+  {
+    Loaded = 2,
+    Modified = 4,
+    ReadOnly = 8
+  }
+}
