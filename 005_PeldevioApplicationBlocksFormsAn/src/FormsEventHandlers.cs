@@ -11,6 +11,5 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 		IMT_CLEAR,
 	};
 
-	public delegate void SerialNumberChangedHandler(object sender, string serialNumber);
 	public delegate void IPAddressChangedHandler(object sender, IPAddress newIPAddress);
 }
