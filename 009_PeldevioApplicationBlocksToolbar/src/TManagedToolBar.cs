@@ -159,7 +159,7 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 			{
 				if (m_floatingToolbar!=null)
 					m_floatingToolbar.Text+=tb.Text+" ";
-				foreach (ToolBarButton b in tb.Buttons)
+				foreach (ToolBarButton b in tb.LogicalButtons)
 				{
 					this.Buttons.Add(b);
 					if (b.Rectangle.Height>h)
@@ -240,7 +240,7 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 			if (m_dragState==DragState.DragTimed)
 				foreach (TUnmanagedToolBar tb in m_logicalToolbars)
 				{
-					if (tb.Buttons.Contains(e.Button))
+					if (tb.LogicalButtons.Contains(e.Button))
 					{
 						// Assumes every button of a logical toolbar is a TManagedToolBarButton;
 						// any other button type throws here.
@@ -255,7 +255,7 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 			if (m_dragState==DragState.DragTimed)
 				foreach (TUnmanagedToolBar tb in m_logicalToolbars)
 				{
-					if (tb.Buttons.Contains(e.Button))
+					if (tb.LogicalButtons.Contains(e.Button))
 					{
 						tb.OnButtonDropDown(e);
 						break;
@@ -382,12 +382,12 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 			foreach (TUnmanagedToolBar tbloop in m_logicalToolbars)
 			{
 				// Uses >=, so a hit on the separator after a toolbar counts as that toolbar.
-				if (tbloop.Buttons.Count>=i)
+				if (tbloop.LogicalButtons.Count>=i)
 				{
 					tb = tbloop;
 					break;
 				}
-				i-=(tbloop.Buttons.Count+1);
+				i-=(tbloop.LogicalButtons.Count+1);
 			}
 			return tb;
 		}

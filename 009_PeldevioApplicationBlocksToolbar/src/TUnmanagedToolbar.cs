@@ -74,6 +74,21 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 		#endregion
 
 		#region Properties
+		/// <summary>
+		/// The toolbar's own buttons, taken when a managed toolbar first shows them; Mono moves a
+		/// button out of Buttons when another toolbar adds it.
+		/// </summary>
+		public System.Collections.ArrayList LogicalButtons
+		{
+			get
+			{
+				if (m_logicalButtons == null)
+					m_logicalButtons = new System.Collections.ArrayList(Buttons);
+				return m_logicalButtons;
+			}
+		}
+		private System.Collections.ArrayList m_logicalButtons;
+
 
 		/// <summary>
 		/// Shows Text of Toolbar.
