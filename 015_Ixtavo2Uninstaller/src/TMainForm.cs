@@ -4,13 +4,15 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
+using Peldevio.ApplicationBlocks.DataStore;
 
 namespace Ixtavo2Uninstaller
 {
 	// Form to uninstall Ixtavo2
 	public class TMainForm : System.Windows.Forms.Form
 	{
-		private const string IXTAVO2DATA_PATHNAME = @"C:\Ixtavo2\";
+		// C:\Ixtavo2\ unless the data store's setting points elsewhere.
+		private static readonly string IXTAVO2DATA_PATHNAME = TDataStore.Instance.FullPath;
 
 		private System.Windows.Forms.Label m_StatusLabel;
 		private System.Windows.Forms.ProgressBar m_ProgressBar;
