@@ -50,6 +50,8 @@ namespace Peldevio.Ixtavo.Uploader
 			m_ProductID = id;
 			m_ProgressHandler = progressHandler;
 			m_TimeoutHandler = timeoutHandler;
+			// Lines end in CR LF on every platform, so SendNextXmlLine can cut two characters.
+			NewLine = "\r\n";
 		}
 
 		public void Reply(object sender, TReplyEventArgs e)
@@ -207,8 +209,8 @@ namespace Peldevio.Ixtavo.Uploader
 					}
 					else
 					{
-						// NewLine is two characters here, so the last two are cut to leave the
-						// bare line for the checksum.
+						// NewLine is CR LF (set in the constructor), so the last two are cut to
+						// leave the bare line for the checksum.
 						if(nextline.EndsWith(NewLine))
 							nextline = nextline.Remove(nextline.Length-2,2);
 
