@@ -7,6 +7,7 @@ namespace Peldevio.ApplicationBlocks.DocumentView
   {
     Loaded = 2,
     Modified = 4,
-    ReadOnly = 8
+    ReadOnly = 8,
+    Changed = Modified, Dirty = Modified, Unsaved = Modified, EDITED = Modified, eNewData = Modified, dsLoaded = Loaded
   }
 }

@@ -48,7 +48,7 @@ namespace Peldevio.Ixtavo
         private int m_MaxGroups = 0;
         private bool m_AdvancedProperties = false;
         private string m_AdvancedPropertiesControlReflectionName;
-        private ArrayList m_AdvancedPropertiesList = new ArrayList();
+        private TKeyValuePairList m_AdvancedPropertiesList = new TKeyValuePairList();
         private bool m_NeedsUpload = false;
         private string m_ControllerUploaderReflectionName;
         private TControllerUploader m_ControllerUploader;
@@ -216,7 +216,7 @@ namespace Peldevio.Ixtavo
         }
 
         [XmlArrayItemAttribute(typeof(TKeyValuePair))]
-        public ArrayList AdvancedPropertiesList
+        public TKeyValuePairList AdvancedPropertiesList
         {
             get {return m_AdvancedPropertiesList;}
             set {m_AdvancedPropertiesList = value;}
@@ -529,7 +529,7 @@ namespace Peldevio.Ixtavo
 
             // Each pair is copied into a new TKeyValuePair; the key and value objects themselves
             // are still shared.
-            clonedControllerDetails.AdvancedPropertiesList = new ArrayList();
+            clonedControllerDetails.AdvancedPropertiesList = new TKeyValuePairList();
             foreach (TKeyValuePair kp in this.AdvancedPropertiesList)
             {
                 TKeyValuePair newkp = new TKeyValuePair();

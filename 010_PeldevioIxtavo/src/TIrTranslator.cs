@@ -4,7 +4,6 @@ using System.Xml;
 using System.Text;
 using System.Collections;
 
-using Peldevio.Ixtavo.Content;
 using Peldevio.Ixtavo.IxtavoCollections;
 using Peldevio.Ixtavo.UploadInterfaces;
 using Peldevio.Ixtavo.Uploader;

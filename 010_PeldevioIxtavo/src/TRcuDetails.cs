@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 
 using Peldevio.Ixtavo;
 using Peldevio.Ixtavo.PropertiesControls;
-using Peldevio.Ixtavo.UploadFactories;
 using Peldevio.Ixtavo.UploadInterfaces;
 
 namespace Peldevio.Ixtavo
@@ -18,7 +17,7 @@ namespace Peldevio.Ixtavo
 	{
 		private bool			m_Subzone						= false;
 		private bool			m_AdvancedProperties			= false;
-		private ArrayList	m_AdvancedPropertiesList		= new ArrayList();
+		private TKeyValuePairList	m_AdvancedPropertiesList		= new TKeyValuePairList();
 		private bool			m_NeedsUpload					= false;
 		private string			m_productName					= null;
 
@@ -52,7 +51,7 @@ namespace Peldevio.Ixtavo
 		}
 
 		[XmlArrayItem(Type = typeof(TKeyValuePair))]
-		public ArrayList AdvancedPropertiesList
+		public TKeyValuePairList AdvancedPropertiesList
 		{
 			get { return m_AdvancedPropertiesList; }
 			set { m_AdvancedPropertiesList = value; }
@@ -110,7 +109,7 @@ namespace Peldevio.Ixtavo
 			TRcuDetails clone = new TRcuDetails();
 
 			clone.AdvancedProperties = this.AdvancedProperties;
-			clone.AdvancedPropertiesList = new ArrayList();
+			clone.AdvancedPropertiesList = new TKeyValuePairList();
 			foreach (TKeyValuePair item in AdvancedPropertiesList)
 			{
 				clone.AdvancedPropertiesList.Add(item.Clone());

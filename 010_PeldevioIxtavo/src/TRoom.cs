@@ -11,7 +11,6 @@ using Peldevio.Ixtavo.Uploader;
 using Peldevio.Ixtavo.UploadInterfaces;
 using Peldevio.ApplicationBlocks.InformationExchange;
 using Peldevio.Ixtavo.IxtavoCollections;
-using Peldevio.Ixtavo.Compiler;
 
 namespace Peldevio.Ixtavo
 {

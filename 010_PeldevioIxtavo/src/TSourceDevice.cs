@@ -1,7 +1,6 @@
 using System.Xml;
 using System.Xml.Serialization;
 
-using Peldevio.Ixtavo.Content;
 using Peldevio.Ixtavo.UploadInterfaces;
 using Peldevio.ApplicationBlocks.FormsAndControls;
 

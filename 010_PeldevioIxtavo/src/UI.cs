@@ -3,7 +3,6 @@ using System.Collections;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 
-using Peldevio.Ixtavo.Content;
 using Peldevio.ApplicationBlocks.FormsAndControls;
 using Peldevio.ApplicationBlocks.Containers;
 using Peldevio.ApplicationBlocks.DocumentView;

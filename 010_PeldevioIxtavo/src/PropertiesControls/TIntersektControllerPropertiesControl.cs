@@ -24,6 +24,35 @@ namespace Peldevio.Ixtavo.PropertiesControls
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 
+		/// <summary>
+		/// Shows the controller's box counts and its dedicated amplifier, chosen from the
+		/// dedicated amplifier products.
+		/// </summary>
+		public TIntersektControllerPropertiesControl(TRoom room, TControllerDetails controllerDetails)
+		{
+			InitializeComponent();
+
+			m_room = room;
+			m_controllerDetails = controllerDetails;
+			m_controlSize = this.Size;
+
+			m_roomBoxesNumericUpDown.Value = m_controllerDetails.RoomBoxes;
+			m_sourceBoxesNumericUpDown.Value = m_controllerDetails.SourceBoxes;
+
+			foreach (TProductDetails productDetails in TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.DedicatedAmp).Values)
+			{
+				TImageComboBoxItemWithProductDetails item = new TImageComboBoxItemWithProductDetails(productDetails);
+				m_dedicatedAmplifierComboBox.Items.Add(item);
+				if (m_controllerDetails.DedicatedAmplifier != null && m_controllerDetails.DedicatedAmplifier.ProductDetails.ProductName == productDetails.ProductName)
+				{
+					m_dedicatedAmplifierComboBox.SelectedItem = item;
+				}
+			}
+			m_dedicatedAmplifierCheckBox.Checked = (m_controllerDetails.DedicatedAmplifier != null);
+			// Sets the list's enabled state and the validity, also when the box stays unticked.
+			m_dedicatedAmplifierCheckBox_CheckedChanged(this, EventArgs.Empty);
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )

@@ -46,6 +46,60 @@ namespace Peldevio.Ixtavo.PropertiesControls
 			InitializeComponent();
 		}
 
+		/// <summary>
+		/// Shows the controller's stored product ID and mute triggers. The settings are always
+		/// valid; CommitChanges writes them back.
+		/// </summary>
+		public TSektorControllerPropertiesControl(TRoom room, TControllerDetails controllerDetails)
+		{
+			InitializeComponent();
+
+			m_room = room;
+			m_controllerDetails = controllerDetails;
+			m_controlSize = this.Size;
+
+			foreach (TKeyValuePair item in m_controllerDetails.AdvancedPropertiesList)
+			{
+				bool flag = (item.Value == Boolean.TrueString);
+				switch (item.Key)
+				{
+					case "ProductID":
+						m_ProductIDTextBox.Text = item.Value;
+						break;
+					case "MuteTriggerOneZone":
+						m_OneZoneCheckBox.Checked = flag;
+						break;
+					case "MuteTriggerOneSubZone":
+						m_OneSubZoneCheckBox.Checked = flag;
+						break;
+					case "MuteTriggerOneHeadphones":
+						m_OneHeadphonesCheckBox.Checked = flag;
+						break;
+					case "MuteTriggerTwoZone":
+						m_TwoZoneCheckBox.Checked = flag;
+						break;
+					case "MuteTriggerTwoSubZone":
+						m_TwoSubZoneCheckBox.Checked = flag;
+						break;
+					case "MuteTriggerTwoHeadphones":
+						m_TwoHeadphonesCheckBox.Checked = flag;
+						break;
+					case "MuteTriggerThreeZone":
+						m_ThreeZoneCheckBox.Checked = flag;
+						break;
+					case "MuteTriggerThreeSubZone":
+						m_ThreeSubZoneCheckBox.Checked = flag;
+						break;
+					case "MuteTriggerThreeHeadphones":
+						m_ThreeHeadphonesCheckBox.Checked = flag;
+						break;
+				}
+			}
+			// Setting an empty ID raises no TextChanged, so the trigger options are set here.
+			m_ProductIDTextBox_TextChanged(this, EventArgs.Empty);
+			SettingsValid = true;
+		}
+
 		/// <summary> 
 		/// Clean up any resources being used.
 		/// </summary>

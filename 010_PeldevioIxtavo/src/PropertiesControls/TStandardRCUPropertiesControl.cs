@@ -36,6 +36,62 @@ namespace Peldevio.Ixtavo.PropertiesControls
 		private TRcuDetails m_Details;
 
 		/// <summary>
+		/// Shows the RCU's stored settings. The control edits these details; the settings are valid
+		/// once the serial number passes SerialNumberValid.
+		/// </summary>
+		public TStandardRCUPropertiesControl(TRcuDetails rcuDetails, TInstallationDefinition installation)
+		{
+			InitializeComponent();
+
+			m_rcuDetails = rcuDetails;
+			m_Details = rcuDetails;
+			m_CurrentInstallation = installation;
+			m_controlSize = this.Size;
+
+			foreach (TKeyValuePair item in m_Details.AdvancedPropertiesList)
+			{
+				bool flag = (item.Value == Boolean.TrueString);
+				switch (item.Key)
+				{
+					case "SerialNumber":
+						m_SerialNumberTextBox.Text = item.Value;
+						break;
+					case "IREnable":
+						m_IREnableCheckBox.Checked = flag;
+						break;
+					case "BackLightsEnable":
+						m_BacklightsEnableCheckBox.Checked = flag;
+						break;
+					case "CommandTrappingEnable":
+						m_CommandTrappingEnableCheckBox.Checked = flag;
+						break;
+					case "SaverType":
+						m_ScreenSaverComboBox.SelectedItem = item.Value;
+						break;
+					case "SaverTime":
+						m_ScreenSaverTimeComboBox.SelectedItem = item.Value;
+						break;
+					case "PowerOffDisplay":
+						m_PowerOffDisplayComboBox.SelectedItem = item.Value;
+						break;
+					case "MacrosOnWhere":
+						m_MacrosOnWhere.Checked = flag;
+						break;
+					case "GlobalOffEnable":
+						m_GlobalOffEnable.Checked = flag;
+						break;
+					case "NewHandset":
+						m_NewHandset.Checked = flag;
+						break;
+				}
+			}
+
+			m_SerialNumberTextBox.KeyPress += new KeyPressEventHandler(this.m_SerialNumberTextBox_KeyPress);
+			m_SerialNumberTextBox.TextChanged += new EventHandler(this.m_SerialNumberTextBox_TextChanged);
+			m_SerialNumberTextBox_TextChanged(this, EventArgs.Empty);
+		}
+
+		/// <summary>
 		/// Disposes the designer's component container before disposing the base control.
 		/// </summary>
 		protected override void Dispose( bool disposing )
@@ -380,7 +436,7 @@ namespace Peldevio.Ixtavo.PropertiesControls
 			return rules;
 		}
 
-		[Peldevio.ApplicationBlocks.FormsAndControls.PeldevioRule("SerialNumberValid")]
+		[PeldevioRule("SerialNumberValid")]
 		public TRuleResult SerialNumberValid(TRoomControlUnit rcu, TRcuDetails ignore)
 		{
 			// The current method is passed into every result so the results name this rule.

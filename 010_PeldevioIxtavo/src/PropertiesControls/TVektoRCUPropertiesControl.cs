@@ -28,6 +28,48 @@ namespace Peldevio.Ixtavo.PropertiesControls
 
 		private TRcuDetails m_Details;
 
+		/// <summary>
+		/// Shows the RCU's stored product ID and network settings; unset ones keep the defaults
+		/// from the resources. The control edits these details; the settings are valid once the
+		/// product ID is complete and SerialNumberValid passes.
+		/// </summary>
+		public TVektoRCUPropertiesControl(TRcuDetails rcuDetails, TInstallationDefinition installation)
+		{
+			InitializeComponent();
+
+			m_rcuDetails = rcuDetails;
+			m_Details = rcuDetails;
+			m_CurrentInstallation = installation;
+			m_controlSize = this.Size;
+
+			foreach (TKeyValuePair p in m_Details.AdvancedPropertiesList)
+			{
+				if (p.Value != null && p.Value.Length > 0)
+				{
+					switch (p.Key)
+					{
+						case "SerialNumber":
+							m_SerialNumberTextBox.SerialNumber = p.Value;
+							break;
+						case "IPAddress":
+							m_IPAddressTextBox.IPAddress = IPAddress.Parse(p.Value);
+							break;
+						case "SubnetMask":
+							m_SubnetMaskTextBox.IPAddress = IPAddress.Parse(p.Value);
+							break;
+						case "Gateway":
+							m_GatewayIPAddressTextBox.IPAddress = IPAddress.Parse(p.Value);
+							break;
+					}
+				}
+			}
+
+			// The boxes must be hooked in code (see TSerialNumberTextBox).
+			m_IPAddressTextBox.IPAddressChanged += new IPAddressChangedHandler(this.m_IPAddressTextBox_IPAddressChanged);
+			m_SerialNumberTextBox.SerialNumberChanged += new SerialNumberChangedHandler(this.m_SerialNumberTextBox_SerialNumberChanged);
+			m_IPAddressTextBox_IPAddressChanged(this, m_IPAddressTextBox.IPAddress);
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )

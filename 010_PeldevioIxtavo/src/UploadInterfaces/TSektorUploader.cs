@@ -57,9 +57,9 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 
 		private const int TIMEOUT = 2000;
 		private const int CONNECT_BAUDRATE = 6000;
-		private const TDataBits CONNECT_DATABITS = TDataBits.db8;
-		private const TStopBits CONNECT_STOPBITS = TStopBits.sb1;
-		private const TParity CONNECT_PARITY = TParity.parNone;
+		private const TDataBits CONNECT_DATABITS = TDataBits.DATABITS8;
+		private const TStopBits CONNECT_STOPBITS = TStopBits.STOPBITS1;
+		private const TParity CONNECT_PARITY = TParity.PARITYNONE;
 
 		private bool m_RetrieveID = false;
 		private bool m_RetrieveIDTimeout = false;
