@@ -155,7 +155,8 @@ namespace Peldevio.ApplicationBlocks.DocumentView
     public static object DeserializeFromClipboard(Type[] requestedTypes)
     {
       IDataObject ido = Clipboard.GetDataObject();
-      string sstXmlString = (string)ido.GetData(TSerializeToClipboardFormat.GetFormat().Name);
+      // Mono gives no data object for an empty clipboard.
+      string sstXmlString = ido == null ? null : (string)ido.GetData(TSerializeToClipboardFormat.GetFormat().Name);
       if (sstXmlString == null)
         return null;
       // read it into the stream
@@ -193,7 +194,7 @@ namespace Peldevio.ApplicationBlocks.DocumentView
     public static bool ClipboardHasData()
     {
       IDataObject ido = Clipboard.GetDataObject();
-      return ido.GetDataPresent(TSerializeToClipboardFormat.GetFormat().Name);
+      return ido != null && ido.GetDataPresent(TSerializeToClipboardFormat.GetFormat().Name);
     }
 
     /// <summary>
@@ -203,7 +204,8 @@ namespace Peldevio.ApplicationBlocks.DocumentView
     public static bool ClipboardHasData(Type[] requestedTypes)
     {
       IDataObject ido = Clipboard.GetDataObject();
-      string sstXmlString = (string)ido.GetData(TSerializeToClipboardFormat.GetFormat().Name);
+      // Mono gives no data object for an empty clipboard.
+      string sstXmlString = ido == null ? null : (string)ido.GetData(TSerializeToClipboardFormat.GetFormat().Name);
       if(sstXmlString == null)
         return false;
       // read it into the stream

@@ -61,7 +61,7 @@ namespace Peldevio.Ixtavo
 		private TController								m_roomController = null;
 		private TSourceList								m_mainRoomSourceList = null;
 		private TSourceList								m_unselectedMainRoomSourceList = null;
-		private TSourceList								m_unpluggedSourceList = null;
+		private TSourceList								m_unpluggedSourceList = new TSourceList();
 
 		private TRcuList								m_rcuList = null;
 		

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Peldevio.Ixtavo.Components;
 
 namespace Peldevio.Ixtavo.Extensions {
     public class TLearnCodeForm:Form {

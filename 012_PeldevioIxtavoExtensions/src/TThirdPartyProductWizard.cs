@@ -270,8 +270,8 @@ namespace Peldevio.Ixtavo.Extensions
 
 		protected override void PlacePage(IPeldevioWizardPage page)
 		{
-			page.Dock = DockStyle.Fill;
-			page.Visible = false;
+			((Control)page).Dock = DockStyle.Fill;
+			((Control)page).Visible = false;
 		}
 
 		protected override string GetWizardName()

@@ -47,7 +47,7 @@ namespace Peldevio.Ixtavo.Editor
 			ArrayList checkedModels = new ArrayList();
 
 			// First create a detailed list of controllers
-			foreach (TProductDetails.ItemTypes type in TProducts.Instance.TypesInFactory(TProductDetails.ItemTypes.Controller))
+			foreach (TProductDetails.ItemTypes type in TProducts.Instance.TypesInFactory(TProductDetails.ItemTypes.Driver))
 			{
 				foreach (TProductDetails detail in TProducts.Instance.GetProductsOfType(type).Values)
 				{

@@ -42,7 +42,7 @@ namespace Peldevio.Ixtavo.Editor
 		/// <param name="allowedInMain">True if <see cref="TSourceDevice"/> is allowed to be used in main room.</param>
 		/// <param name="allowedInLocal">True is <see cref="TSourceDevice"/> is allowed to be used in local room.</param>
 		public TControllerPortSourceForm(TControllerPort port, bool allowedInMain, bool allowedInLocal) :
-			base(TDynamicControlsForm.LayoutType.DoubleColumn)
+			base(TDynamicControlsForm.LayoutType.MultiColumn)
 		{
 			InitializeComponent();
 

@@ -407,7 +407,7 @@ namespace Peldevio.Ixtavo.Editor
 				{		
 					switch(product.ItemType)
 					{
-						case TProductDetails.ItemTypes.eRcu:
+						case TProductDetails.ItemTypes.RCU:
 							TRcuDetails rcu = TRcuFactory.Instance.CreateRcuDetails(m_productDetails);
 							// Each entry is removed under its old name before the name changes and
 							// is then added back under the new one, so the catalogue never holds
@@ -416,21 +416,21 @@ namespace Peldevio.Ixtavo.Editor
 							product.ProductName = m_productDetails.ProductName;
 							TProducts.Instance.Add(product, rcu);
 							break;
-						case TProductDetails.ItemTypes.eRoom:
+						case TProductDetails.ItemTypes.Room:
 							TRoom room = TRoomLibrary.Instance.GetRoom(m_productDetails);
 							TProducts.Instance.Remove(product.ProductName, product.ItemType);
 							product.ProductName = m_productDetails.ProductName;
 							TProducts.Instance.Add(product, room);
 							break;
-						case TProductDetails.ItemTypes.eSource:
+						case TProductDetails.ItemTypes.Source:
 							TSourceDetails source = TSourceFactory.Instance.GetSourceDetails(m_productDetails);
 							TProducts.Instance.Remove(product.ProductName, product.ItemType);
 							product.ProductName = m_productDetails.ProductName;
 							TProducts.Instance.Add(product, source);
 							break;
-						case TProductDetails.ItemTypes.ePreamp:
-						case TProductDetails.ItemTypes.eMainAmplifier:
-						case TProductDetails.ItemTypes.ePower:
+						case TProductDetails.ItemTypes.Driver:
+						case TProductDetails.ItemTypes.DedicatedAmp:
+						case TProductDetails.ItemTypes.Receiver:
 							TControllerDetails controller = TControllerFactory.Instance.CreateControllerDetails(m_productDetails);
 							TProducts.Instance.Remove(product.ProductName, product.ItemType);
 							product.ProductName = m_productDetails.ProductName;

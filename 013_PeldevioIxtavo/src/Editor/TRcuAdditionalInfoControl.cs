@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Peldevio.ApplicationBlocks.Controls;
 using Peldevio.Ixtavo;
 using Peldevio.Ixtavo.GUI;
 

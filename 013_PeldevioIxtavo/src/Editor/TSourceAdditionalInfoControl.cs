@@ -127,10 +127,10 @@ namespace Peldevio.Ixtavo.Editor
 
 		private void SetupCountries()
 		{
-			m_countryComboBox.Items.Add( TSourceDetails.Countries.UK );
+			m_countryComboBox.Items.Add( TSourceDetails.Countries.Auto );
 			m_countryComboBox.Items.Add( TSourceDetails.Countries.Europe );
 			m_countryComboBox.Items.Add( TSourceDetails.Countries.USA );
-			m_countryComboBox.Items.Add( TSourceDetails.Countries.Other );
+			m_countryComboBox.Items.Add( TSourceDetails.Countries.Japan );
 
 			// select country
 

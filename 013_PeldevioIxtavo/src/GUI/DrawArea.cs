@@ -10,25 +10,6 @@ using Peldevio.Ixtavo.Uploader;
 
 namespace Peldevio.Ixtavo.GUI
 {
-	#region public delegate void OnSelectedRoomChangedEvent(object sender, TDrawAreaRoomEventArgs e);
-	public delegate void OnSelectedRoomChangedEvent(object sender, TDrawAreaRoomEventArgs e);  
-	#endregion
-
-	#region public delegate void OnSelectedRcuChangedEvent(object sender, TDrawAreaRcuEventArgs e);
-	public delegate void OnSelectedRcuChangedEvent(object sender, TDrawAreaRcuEventArgs e); 
-	#endregion
-
-	#region public delegate void  OnSelectedSourceChangedEvent(object sender, TDrawAreaSourceEventArgs e);
-	public delegate void  OnSelectedSourceChangedEvent(object sender, TDrawAreaSourceEventArgs e); 
-	#endregion
-
-	#region public delegate void  OnRightBtnRoomClickEvent(object sender, TDrawAreaRightBtnRoomEventArgs e);
-	public delegate void  OnRightBtnRoomClickEvent(object sender, TDrawAreaRightBtnRoomEventArgs e); 
-	#endregion
-
-	#region public delegate void MouseOverRoomEvent(object sender, TDrawAreaMouseOverRoomEventArgs e)
-	public delegate void MouseOverRoomEvent(object sender, TDrawAreaMouseOverRoomEventArgs e); 
-	#endregion
 	public class TDrawArea : Peldevio.ApplicationBlocks.DocumentView.TDefaultView
 	{
 		/// <summary> 
@@ -86,10 +67,10 @@ namespace Peldevio.Ixtavo.GUI
 
 		private TRoom m_modifiedRoom;
 
-		private string m_Standard = TProductDetails.ProductNameEnum.STANDARD.GetProductName();
-		private string m_Basik3IR = TProductDetails.ProductNameEnum.BASIK3_IR.GetProductName();
-		private string m_Basik3 = TProductDetails.ProductNameEnum.BASIK3.GetProductName();
-		private string m_Vekto = TProductDetails.ProductNameEnum.VEKTO.GetProductName();
+		private string m_Standard = "RCU";
+		private string m_Basik3IR = "BASIK 3 IR";
+		private string m_Basik3 = "BASIK 3";
+		private string m_Vekto = "VEKTO";
 
 		public event OnSelectedRoomChangedEvent SelRoomChangedEvent;
 		public event OnSelectedRcuChangedEvent SelRcuChangedEvent;
@@ -129,6 +110,22 @@ namespace Peldevio.Ixtavo.GUI
 		public delegate void MenuItemEnabledChangeDelegate(object sender, string menuName, bool enabled);
 
 		public event MenuItemEnabledChangeDelegate MenuItemEnableChanged;
+
+		#region public TDrawArea()
+		/// <summary>
+		/// Sets up the drop target and the context menu. The installation to draw is given
+		/// through Document; OnViewChanged picks it up.
+		/// </summary>
+		public TDrawArea()
+		{
+			InitializeComponent();
+			InitializeContextMenu();
+			// The spacer panels placed by DrawRooms only widen the scroll area when AutoScroll
+			// is on.
+			this.AutoScroll = true;
+		}
+		#endregion
+
 		#region  Dispose( bool disposing )
 
 		/// <summary>
@@ -394,6 +391,8 @@ namespace Peldevio.Ixtavo.GUI
 		/// </summary>
 		protected override void OnViewChanged(TDocumentChangedEventArgs e)
 		{
+			// Document is set through TDefaultView, which always calls this method afterwards.
+			this.m_InstallationDefinition = (TInstallationDefinition)Document;
 			base.OnViewChanged(e);
 			if(Parent != null)
 			{
@@ -935,7 +934,7 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			bool isOldController = false;
 			string tempString = room.RoomController.ProductDetails.ProductName; 
-			Hashtable tempHash = TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.MainRoomController);
+			Hashtable tempHash = TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.Driver);
 			room.CurrentInstallation = this.m_InstallationDefinition;
 			foreach(TProductDetails productDetail in tempHash.Values)
 			{
@@ -1016,7 +1015,7 @@ namespace Peldevio.Ixtavo.GUI
 					TController controller = TControllerFactory.Instance.CreateController(details, productDetails);
 					room.SetRoomController(this.m_InstallationDefinition, controller,true);
 					room.RoomController.ProductDetails.ProductName = controller.ProductDetails.ProductName;
-					tempHash = TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.SecondaryMainRoomController);
+					tempHash = TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.DedicatedAmp);
 					foreach(TProductDetails productDetail in tempHash.Values)
 					{
 						if(productDetail.ProductName == newDesc2)
@@ -1513,7 +1512,7 @@ namespace Peldevio.Ixtavo.GUI
 					TProductImage productImage = (TProductImage)sender;
 					switch(productImage.ProductDetails.ItemType)
 					{
-						case TProductDetails.ItemTypes.Rcu:
+						case TProductDetails.ItemTypes.RCU:
 							productImage.Selected = true;
 
 							SelectedRcu = productImage.RCU;
@@ -1866,7 +1865,7 @@ namespace Peldevio.Ixtavo.GUI
 				TProductImage productImage = (TProductImage)sender;
 				switch(productImage.ProductDetails.ItemType)
 				{
-					case TProductDetails.ItemTypes.Rcu:
+					case TProductDetails.ItemTypes.RCU:
 						SelectedRcu = productImage.RCU;
 						if(SelectedRcu == null) break;
 						m_InternalDrag = true;
@@ -1953,7 +1952,7 @@ namespace Peldevio.Ixtavo.GUI
 					{
 						SetDragCursor();
 					}
-					if(productDef.ItemType == TProductDetails.ItemTypes.Rcu)
+					if(productDef.ItemType == TProductDetails.ItemTypes.RCU)
 					{
 						TRoom dropRoom = ((TRoomImage)sender).Room;
 						TRcuDetails rcuDetails = TRcuFactory.Instance.CreateRcuDetails(productDef);
@@ -2163,7 +2162,7 @@ namespace Peldevio.Ixtavo.GUI
 			{
 				// && binds tighter than ||, so an RCU product is always treated as Copy, whatever
 				// the value of m_ExternalDrag.
-				if(m_ExternalDrag && productDef.ItemType == TProductDetails.ItemTypes.Source || productDef.ItemType == TProductDetails.ItemTypes.Rcu)
+				if(m_ExternalDrag && productDef.ItemType == TProductDetails.ItemTypes.Source || productDef.ItemType == TProductDetails.ItemTypes.RCU)
 				{
 					e.Effect = DragDropEffects.Copy;
 					m_ExternalDrag = true;
@@ -2249,7 +2248,7 @@ namespace Peldevio.Ixtavo.GUI
 						default:
 							MessageBox.Show("Invalid Operation Attempted","Error");
 							break;
-						case TProductDetails.ItemTypes.Rcu:
+						case TProductDetails.ItemTypes.RCU:
 							TControllerDetails controllerDetails = dropRoom.RoomController.ControllerDetails;
 							TController controller = controllerDetails.DedicatedAmplifier;
 

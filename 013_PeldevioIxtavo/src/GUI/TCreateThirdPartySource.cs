@@ -89,7 +89,7 @@ namespace Peldevio.Ixtavo.GUI
 		
 		// Constructor
 		//
-		public TCreateThirdPartySource(Type thirdPartyWizardType) : base( TDynamicControlsForm.LayoutType.SmallButtonsOnRight ) 
+		public TCreateThirdPartySource(Type thirdPartyWizardType) : base( TDynamicControlsForm.LayoutType.MultiColumn ) 
 		{
 			//
 			// Required for Windows Form Designer support
@@ -102,7 +102,7 @@ namespace Peldevio.Ixtavo.GUI
 
 		// Constructor to edit existing source
 		//
-		public TCreateThirdPartySource( Type thirdPartyWizardType, TSourceDetails sourceDetails) : base( TDynamicControlsForm.LayoutType.SmallButtonsOnRight ) 
+		public TCreateThirdPartySource( Type thirdPartyWizardType, TSourceDetails sourceDetails) : base( TDynamicControlsForm.LayoutType.MultiColumn ) 
 		{
 			// Edit mode depends on existing source details; its definition becomes m_3ppDef.
 			if( sourceDetails == null )
@@ -155,7 +155,7 @@ namespace Peldevio.Ixtavo.GUI
 				try
 				{
 					m_3ppDef = (TThirdPartyProductDefinition)TDocumentBaseXmlManager.Load( openFileDialog.FileName, 
-						typeof( Peldevio.Ixtavo.GUI.TThirdPartyProductDefinition ) );
+						typeof( TThirdPartyProductDefinition ) );
 				}
 				catch( Exception ex )
 				{
@@ -1363,7 +1363,7 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			if( TProducts.Instance.ProductExists(model) == true )
 			{
-				TProducts.Instance.Remove( model, TProductDetails.ItemTypes.ThirdParty );
+				TProducts.Instance.Remove( model, TProductDetails.ItemTypes.Source );
 			}
 		}
 		
@@ -1372,7 +1372,7 @@ namespace Peldevio.Ixtavo.GUI
 		private void RegisterProduct()
 		{
 			m_productDetails = new TProductDetails( m_3ppDef.SourceModel, 
-													TProductDetails.ItemTypes.ThirdParty,
+													TProductDetails.ItemTypes.Source,
 													TDataStore.Instance.FullPath + "Images\\NonPeldevioSource.bmp");
 
 			try

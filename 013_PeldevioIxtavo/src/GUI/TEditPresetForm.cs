@@ -77,15 +77,15 @@ namespace Peldevio.Ixtavo.GUI {
             // The CheckedChanged handlers run during these assignments and call EnableOKButton, so
             // m_preset and m_presetTable must already be set. Checking aerial or cable afterwards
             // clears the DAB box.
-            m_dabGroupBox.Enabled = m_dabCheckBox.Checked = (preset.ValidType == TPreset.PresetType.TYPE_DAB);
-            m_aerialCheckBox.Checked = (preset.ValidType == TPreset.PresetType.TYPE_AERIAL || preset.ValidType == TPreset.PresetType.TYPE_BOTH);
-            m_cableCheckBox.Checked = (preset.ValidType == TPreset.PresetType.TYPE_CABLE || preset.ValidType == TPreset.PresetType.TYPE_BOTH);
+            m_dabGroupBox.Enabled = m_dabCheckBox.Checked = (preset.ValidType == TPreset.PresetType.Dab);
+            m_aerialCheckBox.Checked = (preset.ValidType == TPreset.PresetType.Aerial || preset.ValidType == TPreset.PresetType.CableAerial);
+            m_cableCheckBox.Checked = (preset.ValidType == TPreset.PresetType.Cable || preset.ValidType == TPreset.PresetType.CableAerial);
             m_aerialGroupBox.Enabled = m_aerialCheckBox.Checked;                
             m_cableGroupBox.Enabled = m_cableCheckBox.Checked;    
-            // With TYPE_BOTH both assignments run, but the two radio buttons share a group box, so
+            // With CableAerial both assignments run, but the two radio buttons share a group box, so
             // checking cable unchecks aerial and cable ends up selected.
-            m_aerialRadioButton.Checked = (preset.SelectedType == TPreset.PresetType.TYPE_AERIAL || preset.SelectedType == TPreset.PresetType.TYPE_BOTH);
-            m_cableRadioButton.Checked = (preset.SelectedType == TPreset.PresetType.TYPE_CABLE || preset.SelectedType == TPreset.PresetType.TYPE_BOTH);
+            m_aerialRadioButton.Checked = (preset.SelectedType == TPreset.PresetType.Aerial || preset.SelectedType == TPreset.PresetType.CableAerial);
+            m_cableRadioButton.Checked = (preset.SelectedType == TPreset.PresetType.Cable || preset.SelectedType == TPreset.PresetType.CableAerial);
             m_cableRadioButton.Enabled = m_cableCheckBox.Checked;
             m_aerialRadioButton.Enabled = m_aerialCheckBox.Checked;
 
@@ -124,11 +124,11 @@ namespace Peldevio.Ixtavo.GUI {
             }
 
             // Check whether allowed to edit preset type
-            if (m_presetType != TPreset.PresetType.TYPE_AERIAL && m_presetType != TPreset.PresetType.TYPE_BOTH) {
+            if (m_presetType != TPreset.PresetType.Aerial && m_presetType != TPreset.PresetType.CableAerial) {
                 m_aerialCheckBox.Checked = false;
                 m_aerialCheckBox.Enabled = false;
             }
-            if (m_presetType != TPreset.PresetType.TYPE_CABLE && m_presetType != TPreset.PresetType.TYPE_BOTH) {
+            if (m_presetType != TPreset.PresetType.Cable && m_presetType != TPreset.PresetType.CableAerial) {
                 m_cableCheckBox.Checked = false;
                 m_cableCheckBox.Enabled = false;
             }
@@ -656,10 +656,10 @@ namespace Peldevio.Ixtavo.GUI {
         private void CheckSelectionButton() {
  
             if (m_showSelectedPresetType) {
-                if (m_presetType == TPreset.PresetType.TYPE_AERIAL && m_aerialCheckBox.Checked ) {
+                if (m_presetType == TPreset.PresetType.Aerial && m_aerialCheckBox.Checked ) {
                     m_aerialRadioButton.Checked = true;
                 }
-                if (m_presetType == TPreset.PresetType.TYPE_CABLE && m_cableCheckBox.Checked) {
+                if (m_presetType == TPreset.PresetType.Cable && m_cableCheckBox.Checked) {
                     m_cableRadioButton.Checked = true;
                 }
             }
@@ -670,8 +670,8 @@ namespace Peldevio.Ixtavo.GUI {
             m_preset.Name = m_nameTextBox.Text;
             // Saving as DAB leaves the stored aerial and cable frequencies and bands untouched.
             if (m_dabCheckBox.Checked) {
-                m_preset.ValidType = TPreset.PresetType.TYPE_DAB;
-                m_preset.SelectedType = TPreset.PresetType.TYPE_DAB;        // special case
+                m_preset.ValidType = TPreset.PresetType.Dab;
+                m_preset.SelectedType = TPreset.PresetType.Dab;        // special case
                 m_preset.DabStationID = m_dabStationIDTextBox.Text;
             }
             else {
@@ -679,29 +679,29 @@ namespace Peldevio.Ixtavo.GUI {
                 // checked. The texts are parsed again without a try; OK is only enabled when each
                 // enabled field was Valid.
                 if (m_aerialCheckBox.Checked) {
-                    m_preset.ValidType = TPreset.PresetType.TYPE_AERIAL;
+                    m_preset.ValidType = TPreset.PresetType.Aerial;
                     m_preset.AerialFrequency = (int)(Convert.ToDouble(m_aerialFrequencyTextBox.Text) * TPreset.FrequencyMultiplier[m_aerialBandComboBox.SelectedIndex]);
                     m_preset.AerialBand = (TPreset.PresetBand)(m_aerialBandComboBox.SelectedIndex);
                 }
                 if (m_cableCheckBox.Checked) {
-                    m_preset.ValidType = TPreset.PresetType.TYPE_CABLE;
+                    m_preset.ValidType = TPreset.PresetType.Cable;
                     m_preset.CableFrequency = (int)(Convert.ToDouble(m_cableFrequencyTextBox.Text) * TPreset.FrequencyMultiplier[m_cableBandComboBox.SelectedIndex]);
                     m_preset.CableBand = (TPreset.PresetBand)(m_cableBandComboBox.SelectedIndex);
                 }
                 if (m_aerialCheckBox.Checked && m_cableCheckBox.Checked) {
-                    m_preset.ValidType = TPreset.PresetType.TYPE_BOTH;
+                    m_preset.ValidType = TPreset.PresetType.CableAerial;
                 }
 
                 // Aerial takes precedence if both radio buttons are checked. With neither checked,
-                // the selection is TYPE_NONE.
+                // the selection is None.
                 if (m_aerialRadioButton.Checked) {
-                    m_preset.SelectedType = TPreset.PresetType.TYPE_AERIAL;
+                    m_preset.SelectedType = TPreset.PresetType.Aerial;
                 }
                 else if (m_cableRadioButton.Checked) {
-                    m_preset.SelectedType = TPreset.PresetType.TYPE_CABLE;
+                    m_preset.SelectedType = TPreset.PresetType.Cable;
                 }
                 else {
-                    m_preset.SelectedType = TPreset.PresetType.TYPE_NONE;
+                    m_preset.SelectedType = TPreset.PresetType.None;
                 }
             }
             TPresetLibrary.Instance.EndUpdate(false);

@@ -62,6 +62,39 @@ namespace Peldevio.Ixtavo.GUI
 		private System.Windows.Forms.ToolTip m_toolTip;
 		private bool m_Ixtavo1Mode;
 
+		/// <summary>
+		/// Sets the layout of the tab buttons and product images. Rows are m_nImageSpace apart,
+		/// which leaves room for the tallest image plus its name strip. The timer interval lies
+		/// between the 100 ms that Item_MouseMove needs for a drag and the 200 ms below which
+		/// Item_MouseUp counts a click. The tabs themselves are built once a document is shown
+		/// (OnViewChanged).
+		/// </summary>
+		public TItemsArea()
+		{
+			this.components = new System.ComponentModel.Container();
+			InitializeComponent();
+			InitializeContextMenu();
+
+			m_nBtnHeight = 24;
+			m_nHeader = 10;
+			m_nButtonGap = 2;
+			m_nImageHeight = 80;
+			m_nMinImageWidth = 120;
+			m_nRcuImageHeight = 60;
+			m_nNameHeight = 20;
+			m_nImageSpace = 120;
+			m_nLeftMargin = 10;
+			m_nImagePanelWidth = this.Width - 20;
+
+			m_Font = new System.Drawing.Font("Arial", 9F);
+			m_Source = "Source";
+			m_alProducts = new ArrayList();
+			m_MousePos = new System.Drawing.Point(0, 0);
+
+			m_Timer = new System.Windows.Forms.Timer(this.components);
+			m_Timer.Interval = 150;
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if (disposing )
@@ -501,7 +534,7 @@ namespace Peldevio.Ixtavo.GUI
 			// named by m_Source are kept when their source type matches the tab and they are not
 			// embedded.
 			if ((GetItemType(type) != TProductDetails.ItemTypes.RCU) && (GetItemType(type) != TProductDetails.ItemTypes.Driver) &&
-				(GetItemType(type) != TProductDetails.ItemTypes.Receiver) && (GetItemType(type) != TProductDetails.ItemTypes.Preamp) && 
+				(GetItemType(type) != TProductDetails.ItemTypes.Receiver) && (GetItemType(type) != TProductDetails.ItemTypes.DedicatedAmp) && 
 				(GetItemType(type) != TProductDetails.ItemTypes.Room))
 			{
 				// embedded sources are filtered out here, Peldevio sources are counted

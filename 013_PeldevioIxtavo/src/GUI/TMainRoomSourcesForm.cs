@@ -4,6 +4,7 @@ namespace Peldevio.Ixtavo.GUI {
     using System.ComponentModel;
     using System.Windows.Forms;
     using System.Collections;
+    using Peldevio.ApplicationBlocks.DocumentView;
 
     /// <summary>
     /// Lets the installer choose which main-room sources this room shares and edit their

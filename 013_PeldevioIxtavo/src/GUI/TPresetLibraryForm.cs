@@ -219,7 +219,7 @@ namespace Peldevio.Ixtavo.GUI
 		
 		private void EditPreset(TPreset preset, TPresetTable parent)
 		{
-			TEditPresetForm editPresetForm = new TEditPresetForm(preset, parent, TPreset.PresetType.AerialAndCable);
+			TEditPresetForm editPresetForm = new TEditPresetForm(preset, parent, TPreset.PresetType.CableAerial);
 			editPresetForm.ShowSelectedPresetType = false;
 			editPresetForm.ShowDialog(this);
 		}
@@ -456,7 +456,7 @@ namespace Peldevio.Ixtavo.GUI
 				TPresetTableTreeNode tableNode = (TPresetTableTreeNode)node;
 				// The preset is added to the table and the tree only if the dialog returns OK.
 				TPreset newPreset = new TPreset("");
-				TEditPresetForm presetForm = new TEditPresetForm(newPreset, tableNode.PresetTable, TPreset.PresetType.AerialAndCable);
+				TEditPresetForm presetForm = new TEditPresetForm(newPreset, tableNode.PresetTable, TPreset.PresetType.CableAerial);
 				presetForm.ShowSelectedPresetType = false;
 
 				if (presetForm.ShowDialog(this) == DialogResult.OK)
@@ -575,7 +575,7 @@ namespace Peldevio.Ixtavo.GUI
 							TPreset preset = ((TPresetTreeNode)node).Preset;
 							toolTipText = preset.Name + " (";
 
-							if (preset.ValidType == TPreset.PresetType.Aerial || preset.ValidType == TPreset.PresetType.AerialAndCable)
+							if (preset.ValidType == TPreset.PresetType.Aerial || preset.ValidType == TPreset.PresetType.CableAerial)
 							{
 								// The shown value is the stored integer divided by the band's
 								// multiplier. For example, 9150 with a multiplier of 100 shows as
@@ -583,12 +583,12 @@ namespace Peldevio.Ixtavo.GUI
 								toolTipText += "Aerial " + ((double)preset.AerialFrequency / (double)TPreset.FrequencyMultiplier[(int)preset.AerialBand]).ToString() + TPreset.FrequencyRange[(int)preset.AerialBand] + " (" + TPreset.FrequencyBand[(int)preset.AerialBand] + ")";
 							}
 
-							if (preset.ValidType == TPreset.PresetType.AerialAndCable) 
+							if (preset.ValidType == TPreset.PresetType.CableAerial) 
 							{
 								toolTipText += ", ";
 							}
 
-							if (preset.ValidType == TPreset.PresetType.Cable || preset.ValidType == TPreset.PresetType.AerialAndCable)
+							if (preset.ValidType == TPreset.PresetType.Cable || preset.ValidType == TPreset.PresetType.CableAerial)
 							{
 								toolTipText += "Cable " + ((double)preset.CableFrequency / (double)TPreset.FrequencyMultiplier[(int)preset.CableBand]).ToString() + TPreset.FrequencyRange[(int)preset.CableBand] + " (" + TPreset.FrequencyBand[(int)preset.CableBand] + ")";
 							}

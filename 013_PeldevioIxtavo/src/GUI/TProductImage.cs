@@ -86,7 +86,7 @@ namespace Peldevio.Ixtavo.GUI
 				base.Size = new Size((int)(m_size.Width * m_zoom), (int)(m_size.Height * m_zoom));
 				// ProductDetails must be set by InitialiseProductImage before Size or Zoom is
 				// assigned.
-				if (ProductDetails.ItemType == TProductDetails.EItemType.eRCU)
+				if (ProductDetails.ItemType == TProductDetails.ItemTypes.RCU)
 				{
 					TRcuFactory.Instance.CreateRcuDetails(ProductDetails);
 					m_pictureBox.Size = new Size(base.Size.Width, base.Size.Height - (int)(25 * m_zoom));
@@ -106,7 +106,7 @@ namespace Peldevio.Ixtavo.GUI
 				m_zoom = value;
 				Font = new Font("Arial", (float)(m_fontSize * m_zoom));
 				base.Size = new Size((int)(m_size.Width * m_zoom), (int)(m_size.Height * m_zoom));
-				if (ProductDetails.ItemType == TProductDetails.EItemType.eRCU)
+				if (ProductDetails.ItemType == TProductDetails.ItemTypes.RCU)
 				{
 					TRcuFactory.Instance.CreateRcuDetails(ProductDetails);
 					m_pictureBox.Size = new Size(base.Size.Width, base.Size.Height - (int)(25 * m_zoom));
@@ -139,11 +139,41 @@ namespace Peldevio.Ixtavo.GUI
 			}
 		}
 
+		/// <summary>
+		/// Image of a room's controller, receiver or dedicated amplifier.
+		/// </summary>
+		public TProductImage(TController controller, TRoom room, bool ghostImage, int hintIndex)
+		{
+			m_controller = controller;
+			InitialiseProductImage(controller.ProductDetails.ProductName, room, controller.ProductDetails, ghostImage, hintIndex);
+		}
+
+		/// <summary>
+		/// Image of a source in the room; a ghost image shows a source that is to be unplugged.
+		/// </summary>
+		public TProductImage(TSourceDevice source, TRoom room, bool ghostImage, int hintIndex)
+		{
+			m_source = source;
+			InitialiseProductImage(source.ProductDetails.ProductName, room, source.ProductDetails, ghostImage, hintIndex);
+		}
+
+		/// <summary>
+		/// Image of a room control unit (remote handset) in the room.
+		/// </summary>
+		public TProductImage(TRoomControlUnit rcu, TRoom room, bool ghostImage, int hintIndex)
+		{
+			m_rcu = rcu;
+			InitialiseProductImage(rcu.ProductDetails.ProductName, room, rcu.ProductDetails, ghostImage, hintIndex);
+		}
+
 		private void InitialiseProductImage(string productName, TRoom room, TProductDetails details, bool ghostImage, int hintIndex)
 		{
 			m_room = room;
 			m_details = details;
 			m_hintIndex = hintIndex;
+			// Caption size at zoom 1. The Zoom and FontSize setters each build the font from the
+			// other value, so one of them must be non-zero before either is used.
+			m_fontSize = 8;
 
 			m_pictureBox = new PictureBox();
 			Name = productName;

@@ -57,7 +57,7 @@ namespace Peldevio.Ixtavo.GUI
             TRcuDetails rcuDetails,
             TProductDetails productDetails,
             TInstallationDefinition installation // Installation
-			) : base (TDynamicControlsForm.LayoutType.BLL)
+			) : base (TDynamicControlsForm.LayoutType.SingleColumn)
 		{
 			InitializeComponent();
 
@@ -164,7 +164,7 @@ namespace Peldevio.Ixtavo.GUI
             TRoomControlUnit rcu,
             bool fromLibrary,
             TInstallationDefinition installation // Installation
-            ) : base (TDynamicControlsForm.LayoutType.BLL)
+            ) : base (TDynamicControlsForm.LayoutType.SingleColumn)
         {
             InitializeComponent();
 

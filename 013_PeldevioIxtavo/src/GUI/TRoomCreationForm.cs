@@ -412,7 +412,7 @@ namespace Peldevio.Ixtavo.GUI
 				this.m_roomNumberComboBox.Visible = false;
 				this.m_roomNumberLabel.Visible = false;
 				
-				driversTable = TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.Controller);
+				driversTable = TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.Driver);
 
 				m_useRoomNumber = false;
 
@@ -421,7 +421,7 @@ namespace Peldevio.Ixtavo.GUI
 			else
 			{
 				m_driverLabel.Text = "Receiver:";
-				driversTable = TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.RoomDriver);
+				driversTable = TProducts.Instance.GetProductsOfType(TProductDetails.ItemTypes.Receiver);
 				m_useRoomNumber = true;
 				this.Text = this.Text + "secondary room";
 			}
@@ -1225,12 +1225,12 @@ namespace Peldevio.Ixtavo.GUI
                     // translator and flasher ids; any other type throws InvalidCastException.
                     if (mainRoomSourceDetails.PeldevioSource == true)
                     {
-                        MainRoomSource = TSourceFactory.Instance.CreateSource(mainRoomSourceDetails, new TProductDetails(mainRoomSourceDetails.SourceName, TProductDetails.ItemTypes.MainRoomSource, mainRoomSourceDetails.SourceName + ".bmp"));
+                        MainRoomSource = TSourceFactory.Instance.CreateSource(mainRoomSourceDetails, new TProductDetails(mainRoomSourceDetails.SourceName, TProductDetails.ItemTypes.Source, mainRoomSourceDetails.SourceName + ".bmp"));
 
                     }
                     else
                     {
-                        MainRoomSource = new TThirdPartySourceDevice(mainRoomSourceDetails, new TProductDetails(mainRoomSourceDetails.SourceName, TProductDetails.ItemTypes.MainRoomSource, mainRoomSourceDetails.SourceName + ".bmp"));
+                        MainRoomSource = new TThirdPartySourceDevice(mainRoomSourceDetails, new TProductDetails(mainRoomSourceDetails.SourceName, TProductDetails.ItemTypes.Source, mainRoomSourceDetails.SourceName + ".bmp"));
                         ((TThirdPartySourceDevice)MainRoomSource).IrTranslatorId = ((TThirdPartySourceDevice)sourceDevice).IrTranslatorId;
                         ((TThirdPartySourceDevice)MainRoomSource).FlasherIds = ((TThirdPartySourceDevice)sourceDevice).FlasherIds;
                     }                    
@@ -1395,12 +1395,12 @@ namespace Peldevio.Ixtavo.GUI
 				{
 					TRoomDefFileParser.PresetDef x = (TRoomDefFileParser.PresetDef)TRoomDefFileParser.Instance.Presets[i];
 					TPreset preset = new TPreset(x.Name);
-					preset.AerialBand = TPreset.PresetBand.FM;
+					preset.AerialBand = TPreset.PresetBand.BandFM;
 					// The cast applies to Frequency before the multiply; a Frequency of 98 stores
 					// 9800.
 					preset.AerialFrequency = (int)x.Frequency * 100;
-					preset.SelectedType = TPreset.PresetType.FMTuner;
-					preset.ValidType = TPreset.PresetType.FMTuner;
+					preset.SelectedType = TPreset.PresetType.Aerial;
+					preset.ValidType = TPreset.PresetType.Aerial;
 					m_room.Presets.Presets.Add(preset);
 				}
 
@@ -1426,7 +1426,7 @@ namespace Peldevio.Ixtavo.GUI
 
 		private void CreateDedicatedAmplifier(TProductDetails product, int sourceBoxes)
 		{
-			TProductDetails amplifierProduct = new TProductDetails("AV 5103", TProductDetails.ItemTypes.DedicatedAmplifier, "Images\\AV System Controller.bmp");
+			TProductDetails amplifierProduct = new TProductDetails("AV 5103", TProductDetails.ItemTypes.DedicatedAmp, "Images\\AV System Controller.bmp");
 			TController amplifier = TControllerFactory.Instance.CreateController(TControllerFactory.Instance.CreateControllerDetails(amplifierProduct), amplifierProduct);
 
 			// Runs ConfigureDriver again with the amplifier's source box count, replacing the
@@ -1537,7 +1537,7 @@ namespace Peldevio.Ixtavo.GUI
             foreach (TRoomDefFileParser.SourceDef current in TRoomDefFileParser.Instance.MainRoomSourceView)
             {
                 // The product name is the user name in upper case; the details keep it as given.
-                TProductDetails sourceProduct = new TProductDetails((current.UserName).ToUpper(), TProductDetails.ItemTypes.MainRoomSource, "Images\\" + current.ModelName + ".bmp");
+                TProductDetails sourceProduct = new TProductDetails((current.UserName).ToUpper(), TProductDetails.ItemTypes.Source, "Images\\" + current.ModelName + ".bmp");
                 TSourceDetails deviceDetails = new TSourceDetails();
                 // CREATE SOURCE DEVICE  
                 deviceDetails.SourceName = current.UserName;

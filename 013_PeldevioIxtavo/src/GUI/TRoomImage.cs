@@ -50,6 +50,130 @@ namespace Peldevio.Ixtavo.GUI
 		public event MouseEventHandler ProductMouseMove;
 		public event EventHandler ProductDoubleClick;
 
+		/// <summary>
+		/// Builds the title bar with the room name and the image panel with a picture for the
+		/// room's controller (and dedicated amplifier), its remote handsets (none under RS232
+		/// control) and its sources. Sources that are to be unplugged are shown as ghost images.
+		/// Positions are worked out once the caller sets Size and Zoom.
+		/// </summary>
+		/// <param name="room">Room to draw.</param>
+		/// <param name="supportRoomBox">True when the main room controller has room boxes, so the
+		/// name shows the box number as well.</param>
+		/// <param name="hintIndex">Position of the room in the draw area.</param>
+		public TRoomImage(TRoom room, bool supportRoomBox, int hintIndex)
+		{
+			m_room = room;
+			m_hintIndex = hintIndex;
+			m_zoom = 1;
+
+			this.BackColor = SystemColors.Window;
+			this.BorderStyle = BorderStyle.FixedSingle;
+			this.AllowDrop = true;
+
+			m_roomImagePanel = new Panel();
+			m_roomImagePanel.Dock = DockStyle.Fill;
+			m_roomImagePanel.AutoScroll = true;
+			m_roomImagePanel.BackColor = SystemColors.Window;
+			AttachChild(m_roomImagePanel);
+
+			m_roomLabel = new Label();
+			m_roomLabel.Location = new Point(0, 0);
+			m_roomLabel.Size = new Size(ImageWidth, TitleBarHeight);
+			m_roomLabel.TextAlign = ContentAlignment.MiddleCenter;
+			m_roomLabel.Text = room.RoomName + GetRoomNameAppendix(room, supportRoomBox);
+			m_roomLabel.ForeColor = SystemColors.WindowText;
+			m_roomLabel.BackColor = SystemColors.Window;
+			m_roomLabel.MouseUp += new MouseEventHandler(Child_MouseUp);
+			m_roomLabel.DoubleClick += new EventHandler(Child_DoubleClick);
+
+			m_titleBar = new Panel();
+			m_titleBar.Dock = DockStyle.Top;
+			m_titleBar.Height = TitleBarHeight;
+			m_titleBar.BackColor = SystemColors.Window;
+			m_titleBar.Controls.Add(m_roomLabel);
+			AttachChild(m_titleBar);
+
+			// The panel docked to fill is added first, so the title bar is docked before it.
+			Controls.Add(m_roomImagePanel);
+			Controls.Add(m_titleBar);
+			m_roomImagePanel.MouseUp += new MouseEventHandler(Child_MouseUp);
+			m_roomImagePanel.DoubleClick += new EventHandler(Child_DoubleClick);
+
+			// Controller, then the dedicated amplifier beside it. Controllers and sources are 60
+			// high, which keeps controllers above the handset row and leaves a gap between the
+			// source rows.
+			TProductImage productImage = new TProductImage(room.RoomController, room, false, m_totalControllers);
+			productImage.Size = new Size(ImageWidth, 60);
+			AttachChild(productImage);
+			AddController(productImage);
+			m_totalControllers++;
+
+			TController amplifier = room.RoomController.ControllerDetails.DedicatedAmplifier;
+			if(amplifier != null)
+			{
+				productImage = new TProductImage(amplifier, room, false, m_totalControllers);
+				productImage.Size = new Size(ImageWidth, 60);
+				AttachChild(productImage);
+				AddController(productImage);
+				m_totalControllers++;
+			}
+
+			// remote handsets
+			if(!room.RS232Control)
+			{
+				foreach(TRoomControlUnit rcu in room.RcuList)
+				{
+					productImage = new TProductImage(rcu, room, false, m_totalRcus);
+					productImage.Size = new Size(RcuImageWidth, RcuImageHeight);
+					AttachChild(productImage);
+					AddProduct(productImage);
+					m_totalRcus++;
+				}
+			}
+
+			// Sources: those on the controller, those to be unplugged, then those only on the
+			// dedicated amplifier. The caption shows the port as [controller] or, with an
+			// amplifier, [controller:amplifier].
+			IList unpluggedSources = room.UnpluggedSourceList;
+			foreach(TSourceDevice source in room.AllSources)
+			{
+				bool ghostImage = unpluggedSources.Contains(source);
+				productImage = new TProductImage(source, room, ghostImage, m_totalSources);
+				productImage.Size = new Size(ImageWidth, 60);
+				if(amplifier != null)
+				{
+					productImage.Text = productImage.Name + " [" + GetPortNbr(source) + ":" + GetAmplifierPortNbr(source) + "]";
+				}
+				else
+				{
+					productImage.Text = productImage.Name + " [" + GetPortNbr(source) + "]";
+				}
+				AttachChild(productImage);
+				AddProduct(productImage);
+				m_totalSources++;
+			}
+
+			FontSize = 10;
+		}
+
+		/// <summary>
+		/// A drag over any part of the room, including the pictures inside the product images, is
+		/// passed on as a drag over the room itself.
+		/// </summary>
+		private void AttachChild(Control child)
+		{
+			child.AllowDrop = true;
+			child.DragEnter += new DragEventHandler(Child_DragEnter);
+			child.DragOver += new DragEventHandler(Child_DragOver);
+			child.DragDrop += new DragEventHandler(Child_DragDrop);
+			child.DragLeave += new EventHandler(Child_DragLeave);
+			child.GiveFeedback += new GiveFeedbackEventHandler(Child_GiveFeedback);
+			foreach(Control grandChild in child.Controls)
+			{
+				AttachChild(grandChild);
+			}
+		}
+
 		public int HintIndex
 		{
 			get {return m_hintIndex;}
@@ -151,13 +275,13 @@ namespace Peldevio.Ixtavo.GUI
 					productImage = (TProductImage)childControl;
 					switch(productImage.ProductDetails.ItemType)
 					{
-						case TProductDetails.ItemTypes.Controller:
-						case TProductDetails.ItemTypes.DedicatedAmplifier:
-						case TProductDetails.ItemTypes.Other:
+						case TProductDetails.ItemTypes.Driver:
+						case TProductDetails.ItemTypes.DedicatedAmp:
+						case TProductDetails.ItemTypes.Receiver:
 							productImage.Location = GetControllerPosition(productImage.HintIndex);
 							productImage.Zoom  = m_zoom;
 							break;
-						case TProductDetails.ItemTypes.Rcu:
+						case TProductDetails.ItemTypes.RCU:
 							productImage.Location = GetRcuPosition(productImage.HintIndex);
 							productImage.Zoom = m_zoom;
 							break;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 
 using Peldevio.ApplicationBlocks.Factories;
-using Peldevio.ApplicationBlocks.ObjectModel;
 using Peldevio.ApplicationBlocks.FormsAndControls.Magnifier;
 
 namespace Peldevio.Ixtavo.GUI

@@ -5,8 +5,6 @@ namespace Peldevio.Ixtavo.GUI
 	using System.Collections;
 	using System.ComponentModel;
 	using System.Windows.Forms;
-	using Peldevio.ApplicationBlocks.IE;
-	using TProjectTreeNodeType = Peldevio.Ixtavo.GUI.TProjectTreeNode.NodeType;
 	
 	/// <summary>
 	/// Dialog displaying the results of a set of rule checks.
@@ -50,7 +48,7 @@ namespace Peldevio.Ixtavo.GUI
 			// empty list gives Passed.
 			get
 			{ 
-				TRuleResult.ResultType retVal = TRuleResult.ResultType.Passed;
+				TRuleResult.ResultType retVal = TRuleResult.ResultType.Pass;
 
 				foreach(TRuleResult rr in m_ruleList)
 				{
@@ -58,14 +56,14 @@ namespace Peldevio.Ixtavo.GUI
 					{
 						// Any Failed result ends the scan at once. A Warning is only remembered,
 						// so a later Failed still wins.
-						case TRuleResult.ResultType.Failed:
+						case TRuleResult.ResultType.Fail:
 						{
-							return TRuleResult.ResultType.Failed;
+							return TRuleResult.ResultType.Fail;
 						}
 
-						case TRuleResult.ResultType.Warning:
+						case TRuleResult.ResultType.Warn:
 						{
-							retVal = TRuleResult.ResultType.Warning;
+							retVal = TRuleResult.ResultType.Warn;
 							continue;
 						}
 					}
@@ -130,7 +128,7 @@ namespace Peldevio.Ixtavo.GUI
 		/// <returns></returns>
 		private TRuleResult GetFirstFailRule(TRuleResult rule)
 		{
-			return GetFirstRuleOfType(rule, TRuleResult.ResultType.Failed);
+			return GetFirstRuleOfType(rule, TRuleResult.ResultType.Fail);
 		}
 
 		/// <summary>
@@ -140,7 +138,7 @@ namespace Peldevio.Ixtavo.GUI
 		/// <returns></returns>
 		private TRuleResult GetFirstWarnRule(TRuleResult rule)
 		{
-			return GetFirstRuleOfType(rule, TRuleResult.ResultType.Warning);
+			return GetFirstRuleOfType(rule, TRuleResult.ResultType.Warn);
 		}
 
 		/// <summary>
@@ -508,7 +506,7 @@ namespace Peldevio.Ixtavo.GUI
 			TRuleResultForm form = new TRuleResultForm(title, resultList);
 
 			// A passing set never shows the dialog and returns true.
-			if(form.OverallStatus == TRuleResult.ResultType.Passed)
+			if(form.OverallStatus == TRuleResult.ResultType.Pass)
 				return true;
 
 			System.Windows.Forms.DialogResult dlgRes = form.ShowDialog(parent);
@@ -645,17 +643,17 @@ namespace Peldevio.Ixtavo.GUI
 			// instead.
 			switch(rr.Result)
 			{
-				case TRuleResult.ResultType.Failed:
+				case TRuleResult.ResultType.Fail:
 				{
 					failOrWarnReasonText = "Fail Reason :";
 					break;
 				}
-				case TRuleResult.ResultType.Warning:
+				case TRuleResult.ResultType.Warn:
 				{
 					failOrWarnReasonText = "Warn Reason :";
 					break;
 				}
-				case TRuleResult.ResultType.Passed:
+				case TRuleResult.ResultType.Pass:
 				{
 					failOrWarnReasonText = "Fail/Warn Reason :";
 					break;
@@ -781,12 +779,12 @@ namespace Peldevio.Ixtavo.GUI
 			
 				string message = "Rule passed";
 
-				if(this.OverallStatus == TRuleResult.ResultType.Failed)
+				if(this.OverallStatus == TRuleResult.ResultType.Fail)
 				{
 					message = this.FirstFailure;
 					m_simpleIcon = System.Drawing.SystemIcons.Error;
 				}
-				else if(this.OverallStatus == TRuleResult.ResultType.Warning)
+				else if(this.OverallStatus == TRuleResult.ResultType.Warn)
 				{
 					message = this.FirstWarning;
 					m_simpleIcon = System.Drawing.SystemIcons.Warning;
@@ -852,7 +850,7 @@ namespace Peldevio.Ixtavo.GUI
 			if(m_okBtn != null) this.Controls.Remove(m_okBtn);
 
 			// Only a Warning asks whether to continue. Failed and Passed both get a single OK.
-			if(this.OverallStatus == TRuleResult.ResultType.Warning)
+			if(this.OverallStatus == TRuleResult.ResultType.Warn)
 			{
 				m_yesBtn = new Button();
 				m_yesBtn.Text = "YES";

@@ -85,7 +85,7 @@ namespace Peldevio.Ixtavo.GUI
         }
 
         public TSourceConfigurationForm(TRoom room, TProductDetails productDetails, TInstallationDefinition installation, bool ixtavo1)
-            : base(TDynamicControlsForm.LayoutType.Horizontal)
+            : base(TDynamicControlsForm.LayoutType.MultiColumn)
 		{
 			InitializeComponent();
 
@@ -116,7 +116,7 @@ namespace Peldevio.Ixtavo.GUI
         }
 
         public TSourceConfigurationForm(TRoom room, TSourceDevice sourceDevice, TInstallationDefinition installation, bool bRemote, bool ixtavo1)
-            : base(TDynamicControlsForm.LayoutType.Horizontal)
+            : base(TDynamicControlsForm.LayoutType.MultiColumn)
         {
             InitializeComponent();
             this.m_RemoteControl = bRemote;
@@ -303,15 +303,15 @@ namespace Peldevio.Ixtavo.GUI
 
         private void SetupCountries()
         {
-            if (m_sourceDetails.Country == TSourceDetails.Countries.None)
+            if (m_sourceDetails.Country == TSourceDetails.Countries.Auto)
             {
                 m_CountryComboBox.Visible = false;
                 m_CountryLabel.Visible = false;
                 return;
             }
-            this.m_CountryComboBox.Items.Add(TSourceDetails.Countries.UNITED_KINGDOM);
+            this.m_CountryComboBox.Items.Add(TSourceDetails.Countries.Europe);
             this.m_CountryComboBox.Items.Add(TSourceDetails.Countries.USA);
-            this.m_CountryComboBox.Items.Add(TSourceDetails.Countries.JAPAN);
+            this.m_CountryComboBox.Items.Add(TSourceDetails.Countries.Japan);
             m_CountryComboBox.SelectedItem = m_sourceDetails.Country;
         }
 

@@ -224,7 +224,7 @@ namespace Peldevio.Ixtavo.GUI
 			bool valid = true;
 			foreach(TPreset preset in m_presetTable.Presets)
 			{
-				if(preset.SelectedType==TPreset.PresetType.NONE)
+				if(preset.SelectedType==TPreset.PresetType.None)
 				{
 					valid = false;
 					break;
@@ -283,15 +283,15 @@ namespace Peldevio.Ixtavo.GUI
 					foreach(TPreset preset in table.Presets)
 					{
 						TPreset tempPreset = preset.Clone();
-						// A preset valid as DIGITAL can be either type, so it defaults to RADIO.
+						// A preset valid as CableAerial can be either type, so it defaults to Aerial.
 						// Any other preset gets its only valid type.
-						if (tempPreset.ValidType != TPreset.PresetType.DIGITAL)
+						if (tempPreset.ValidType != TPreset.PresetType.CableAerial)
 						{
 							tempPreset.SelectedType = tempPreset.ValidType;
 						}
 						else
 						{
-							tempPreset.SelectedType = TPreset.PresetType.RADIO;
+							tempPreset.SelectedType = TPreset.PresetType.Aerial;
 						}
 						m_presetTable.Presets.Add(tempPreset);
 					}
@@ -305,13 +305,13 @@ namespace Peldevio.Ixtavo.GUI
 				foreach(TPreset preset in m_currentInstallation.GetMainRoom().Presets.Presets)
 				{
 					TPreset tempPreset = preset.Clone();
-					if (tempPreset.ValidType != TPreset.PresetType.DIGITAL)
+					if (tempPreset.ValidType != TPreset.PresetType.CableAerial)
 					{
 						tempPreset.SelectedType = tempPreset.ValidType;
 					}
 					else
 					{
-						tempPreset.SelectedType = TPreset.PresetType.RADIO;
+						tempPreset.SelectedType = TPreset.PresetType.Aerial;
 					}
 					m_presetTable.Presets.Add(tempPreset);
 				}
@@ -334,7 +334,7 @@ namespace Peldevio.Ixtavo.GUI
 			{
 				if (preset.Name == (string)m_presetsListBox.SelectedItem)
 				{
-					TEditPresetForm form = new TEditPresetForm(preset, m_presetTable, TPreset.PresetType.DIGITAL);
+					TEditPresetForm form = new TEditPresetForm(preset, m_presetTable, TPreset.PresetType.CableAerial);
 					form.ShowSelectedPresetType = true;
 					form.ShowDialog(this);
 					break;
@@ -376,25 +376,25 @@ namespace Peldevio.Ixtavo.GUI
 							TPreset preset = m_presetTable.Presets[tempPresetToolTipIndex];
 							toolTipString = preset.Name + " (";
 
-							if (preset.ValidType==TPreset.PresetType.RADIO || preset.ValidType==TPreset.PresetType.DIGITAL)
+							if (preset.ValidType==TPreset.PresetType.Aerial || preset.ValidType==TPreset.PresetType.CableAerial)
 							{
 								// The shown value is the stored frequency divided by the band's
 								// multiplier. For example, 98500 over a multiplier of 1000 shows
 								// as 98.5.
 								toolTipString += "Aerial " + ((double)preset.AerialFrequency/(double)TPreset.FrequencyMultiplier[(int)preset.AerialBand]).ToString() + TPreset.FrequencyRange[(int)preset.AerialBand] + " (" + TPreset.FrequencyBand[(int)preset.AerialBand] + ")";
-								if (preset.SelectedType==TPreset.PresetType.RADIO)
+								if (preset.SelectedType==TPreset.PresetType.Aerial)
 								{
 									toolTipString += " Selected";
 								}
 							}
-							if (preset.ValidType==TPreset.PresetType.DIGITAL)
+							if (preset.ValidType==TPreset.PresetType.CableAerial)
 							{
 								toolTipString += ", ";
 							}
-							if (preset.ValidType==TPreset.PresetType.CABLE || preset.ValidType==TPreset.PresetType.DIGITAL)
+							if (preset.ValidType==TPreset.PresetType.Cable || preset.ValidType==TPreset.PresetType.CableAerial)
 							{
 								toolTipString += "Cable " + ((double)preset.CableFrequency/(double)TPreset.FrequencyMultiplier[(int)preset.CableBand]).ToString() + TPreset.FrequencyRange[(int)preset.CableBand] + " (" + TPreset.FrequencyBand[(int)preset.CableBand] + ")";
-								if (preset.SelectedType==TPreset.PresetType.CABLE)
+								if (preset.SelectedType==TPreset.PresetType.Cable)
 								{
 									toolTipString += " Selected";
 								}
@@ -418,7 +418,7 @@ namespace Peldevio.Ixtavo.GUI
 		private void m_addButton_Click(object sender, System.EventArgs e)
 		{
 			TPreset preset = new TPreset("");
-			TEditPresetForm form = new TEditPresetForm(preset,m_presetTable,TPreset.PresetType.DIGITAL);
+			TEditPresetForm form = new TEditPresetForm(preset,m_presetTable,TPreset.PresetType.CableAerial);
 			form.ShowSelectedPresetType = true;
 			if (form.ShowDialog(this)==DialogResult.OK)
 			{

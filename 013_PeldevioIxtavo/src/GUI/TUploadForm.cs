@@ -226,8 +226,8 @@ namespace Peldevio.Ixtavo.GUI
 		/// </summary>
 		private void StatusUpdate(Object sender, TUploadStatusEventArgs e)
 		{
-			// has the upload completed?
-			if (e.CurrentStatus == UploadStatus.Completed)
+			// has the upload paused (for example between rooms)?
+			if (e.CurrentStatus == UploadStatus.Paused)
 			{
 				// has the upload has not been aborted
 				if (!m_HasAborted)
@@ -238,10 +238,10 @@ namespace Peldevio.Ixtavo.GUI
 						TUploadErrorForm ErrorForm = new TUploadErrorForm(e.Message);
 						ErrorForm.ShowDialog();
 						// The message is shown only once. Cancel and Skip set the flag again so
-						// that the next Completed or Aborted status shows one.
+						// that the next Paused or Aborted status shows one.
 						m_ShowErrorMsg = false;
 					}
-					// When uploading everything, Completed leaves the window open and enables
+					// When uploading everything, Paused leaves the window open and enables
 					// Skip. For Room, RCU, Receiver and third-party uploads the window also stays
 					// open after the message.
 					if(m_CurrentUploadType == UploadType.All)
@@ -320,7 +320,7 @@ namespace Peldevio.Ixtavo.GUI
 			}
 			
 			// has the upload just completed
-			if (e.CurrentStatus == UploadStatus.Success)
+			if (e.CurrentStatus == UploadStatus.Complete)
 			{
 				// is there a driver within the installation that needs updating?
 				if (m_CurrentInstallation.GetMainRoom().RoomController.ControllerDetails.DedicatedAmplifier != null)
@@ -820,9 +820,9 @@ namespace Peldevio.Ixtavo.GUI
 							}
 						}
 					}
-					// ViaRoomOfRcu is both the default and what "Direct" maps to.
+					// Direct is the default.
 					TInstallationDefinition.RcuConnectionType connectionType =
-						TInstallationDefinition.RcuConnectionType.ViaRoomOfRcu;
+						TInstallationDefinition.RcuConnectionType.Direct;
 					switch ((string)m_TypeConnectionComboBox.SelectedItem)
 					{
 						case "Via Driver":
@@ -832,10 +832,10 @@ namespace Peldevio.Ixtavo.GUI
 							connectionType = TInstallationDefinition.RcuConnectionType.ViaReceiver;
 							break;
 						case "Via Main room RCU":
-							connectionType = TInstallationDefinition.RcuConnectionType.ViaMainRcu;
+							connectionType = TInstallationDefinition.RcuConnectionType.ViaMainRoomRcu;
 							break;
 						case "Direct":
-							connectionType = TInstallationDefinition.RcuConnectionType.ViaRoomOfRcu;
+							connectionType = TInstallationDefinition.RcuConnectionType.Direct;
 							break;
 					}
 					// Settings is used unless "Software" is chosen.
