@@ -231,6 +231,7 @@ namespace Peldevio.Ixtavo.GUI
 			MenuItem file = menu.MenuItems.Add("&File");
 			file.MenuItems.Add(new MenuItem("&New", new EventHandler(mnuNew_Click), Shortcut.CtrlN));
 			file.MenuItems.Add(new MenuItem("&Open...", new EventHandler(mnuOpen_Click), Shortcut.CtrlO));
+			file.MenuItems.Add("&Import room definition...", new EventHandler(mnuImport_Click));
 			m_SaveMenuItem = new MenuItem("&Save", new EventHandler(mnuSave_Click), Shortcut.CtrlS);
 			file.MenuItems.Add(m_SaveMenuItem);
 			m_SaveAsMenuItem = file.MenuItems.Add("Save &As...", new EventHandler(mnuSaveAs_Click));
@@ -367,7 +368,6 @@ namespace Peldevio.Ixtavo.GUI
 			m_SaveMenuItem.Enabled = open;
 			m_SaveAsMenuItem.Enabled = open;
 			m_CloseMenuItem.Enabled = open;
-			m_InstallationMenu.Enabled = open;
 			m_DeleteMenuItem.Enabled = open;
 			if (!open)
 			{
@@ -451,6 +451,66 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			TDocumentBaseXmlManager.Save(installation, Path.GetFullPath(path));
 			AddRecentFile(installation.FullPath);
+		}
+
+		/// <summary>
+		/// Builds a new installation from a room definition file: its customer block, then each
+		/// room with its sources and RCUs. Returns null when the file is not a room definition.
+		/// </summary>
+		public TInstallationDefinition ImportRoomDefinition(string path)
+		{
+			TRoomDefFileParser parser = TRoomDefFileParser.Instance;
+			if (!parser.ValidFile(path))
+			{
+				return null;
+			}
+			// setting Complete clears what an earlier import left
+			parser.Complete = false;
+			parser.SetPath(path);
+			TInstallationDefinition installation = NewInstallation();
+			installation.InstallationName = parser.InstName;
+			installation.m_Description = parser.InstDescription;
+			installation.m_CustomerDetails.m_Name = parser.CustName;
+			installation.m_CustomerDetails.m_Street = parser.Street;
+			installation.m_CustomerDetails.m_City = parser.City;
+			installation.m_CustomerDetails.m_Region = parser.Region;
+			installation.m_CustomerDetails.m_PostCode = parser.Code;
+			installation.m_CustomerDetails.m_Telephone = parser.Phone;
+
+			// the parser's source list grows room by room
+			int sourcesCreated = 0;
+			for (int roomNumber = 1; !parser.Complete; roomNumber++)
+			{
+				parser.GetNextRoom();
+				if (!new TRoomCreationForm(installation, installation.Ixtavo1Mode).CreateRoomRemotely(roomNumber))
+				{
+					sourcesCreated = parser.Sources.Count;
+					continue;
+				}
+				TRoom room = installation.RoomList[installation.RoomList.Count - 1];
+				for (; sourcesCreated < parser.Sources.Count; sourcesCreated++)
+				{
+					TProductDetails source = FindProduct(TProductDetails.ItemTypes.Source, ((TRoomDefFileParser.SourceDef)parser.Sources[sourcesCreated]).ModelName);
+					if (source != null)
+						new TSourceConfigurationForm(room, source, installation, installation.Ixtavo1Mode).CreateSourceRemotely(sourcesCreated);
+				}
+				TProductDetails rcu = FindProduct(TProductDetails.ItemTypes.RCU, "RCU");
+				if (rcu != null)
+					new TRcuConfigurationForm(room, TRcuFactory.Instance.CreateRcuDetails(rcu), rcu, installation).CreateRcusRemotely();
+			}
+			parser.CloseFile();
+			m_ActiveDrawAreaForm.m_Document = installation;
+			return installation;
+		}
+
+		private TProductDetails FindProduct(TProductDetails.ItemTypes type, string name)
+		{
+			foreach (TProductDetails product in m_Products.GetProductsOfType(type).Values)
+			{
+				if (product.ProductName == name)
+					return product;
+			}
+			return null;
 		}
 
 		private void OpenDrawArea(TInstallationDefinition installation)
@@ -644,6 +704,16 @@ namespace Peldevio.Ixtavo.GUI
 			if (dialog.ShowDialog(this) == DialogResult.OK)
 			{
 				OpenRecentFile(dialog.FileName);
+			}
+		}
+
+		private void mnuImport_Click(object sender, EventArgs e)
+		{
+			OpenFileDialog dialog = new OpenFileDialog();
+			dialog.Filter = "Room definitions (*.txt)|*.txt|All files (*.*)|*.*";
+			if (dialog.ShowDialog(this) == DialogResult.OK && ImportRoomDefinition(dialog.FileName) == null)
+			{
+				MessageBox.Show(this, dialog.FileName + " is not a room definition file.", "Import", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 
