@@ -1107,6 +1107,10 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls{
 		
 		public  void ControlEnableChanged(object sender,System.EventArgs e)
 		{
+			// Mono disables the whole window while a dialog is shown, which reaches every pane;
+			// the layout is kept until the window is enabled again.
+			if (!this.Enabled)
+				return;
 			RelayControls();
 			TestHidePanel();
 		}

@@ -1179,8 +1179,9 @@ namespace Peldevio.Ixtavo.GUI
 			// the caller had reached.
 			m_StreamReader = new StreamReader(m_FilePath);
 			
-			while (currentLine != "END_ROOM")
+			do
 				currentLine = m_StreamReader.ReadLine();
+			while (currentLine != "END_ROOM");
 		}
 	}
 }
