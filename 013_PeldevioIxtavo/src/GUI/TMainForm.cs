@@ -55,14 +55,6 @@ namespace Peldevio.Ixtavo.GUI
 		private TUnmanagedToolBar m_ItemToolBar;
 		private TMruMenuItem m_RecentFiles;
 
-		private MenuItem m_SaveMenuItem;
-		private MenuItem m_SaveAsMenuItem;
-		private MenuItem m_CloseMenuItem;
-		private MenuItem m_CutMenuItem;
-		private MenuItem m_CopyMenuItem;
-		private MenuItem m_PasteMenuItem;
-		private MenuItem m_DeleteMenuItem;
-		private MenuItem m_InstallationMenu;
 
 		#region Start
 		[STAThread]
@@ -104,7 +96,6 @@ namespace Peldevio.Ixtavo.GUI
 			CreateToolBars();
 			MdiChildActivate += new EventHandler(TMainForm_MdiChildActivate);
 			Closing += new System.ComponentModel.CancelEventHandler(TMainForm_Closing);
-			UpdateCommands();
 		}
 		#endregion
 
@@ -232,10 +223,9 @@ namespace Peldevio.Ixtavo.GUI
 			file.MenuItems.Add(new MenuItem("&New", new EventHandler(mnuNew_Click), Shortcut.CtrlN));
 			file.MenuItems.Add(new MenuItem("&Open...", new EventHandler(mnuOpen_Click), Shortcut.CtrlO));
 			file.MenuItems.Add("&Import room definition...", new EventHandler(mnuImport_Click));
-			m_SaveMenuItem = new MenuItem("&Save", new EventHandler(mnuSave_Click), Shortcut.CtrlS);
-			file.MenuItems.Add(m_SaveMenuItem);
-			m_SaveAsMenuItem = file.MenuItems.Add("Save &As...", new EventHandler(mnuSaveAs_Click));
-			m_CloseMenuItem = file.MenuItems.Add("&Close", new EventHandler(mnuClose_Click));
+			file.MenuItems.Add(new MenuItem("&Save", new EventHandler(mnuSave_Click), Shortcut.CtrlS));
+			file.MenuItems.Add("Save &As...", new EventHandler(mnuSaveAs_Click));
+			file.MenuItems.Add("&Close", new EventHandler(mnuClose_Click));
 			file.MenuItems.Add("-");
 			m_RecentFiles = new TMruMenuItem("&Recent files", new TMruMenuItem.ClickHandler(OpenRecentFile), 4, @"Software\Peldevio\Ixtavo2\MRU", true);
 			file.MenuItems.Add(m_RecentFiles);
@@ -243,17 +233,17 @@ namespace Peldevio.Ixtavo.GUI
 			file.MenuItems.Add("E&xit", new EventHandler(mnuExit_Click));
 
 			MenuItem edit = menu.MenuItems.Add("&Edit");
-			m_CutMenuItem = edit.MenuItems.Add("Cu&t", new EventHandler(mnuCut_Click));
-			m_CopyMenuItem = edit.MenuItems.Add("&Copy", new EventHandler(mnuCopy_Click));
-			m_PasteMenuItem = edit.MenuItems.Add("&Paste", new EventHandler(mnuPaste_Click));
-			m_DeleteMenuItem = edit.MenuItems.Add("&Delete", new EventHandler(mnuDelete_Click));
+			edit.MenuItems.Add("Cu&t", new EventHandler(mnuCut_Click));
+			edit.MenuItems.Add("&Copy", new EventHandler(mnuCopy_Click));
+			edit.MenuItems.Add("&Paste", new EventHandler(mnuPaste_Click));
+			edit.MenuItems.Add("&Delete", new EventHandler(mnuDelete_Click));
 
-			m_InstallationMenu = menu.MenuItems.Add("&Installation");
-			m_InstallationMenu.MenuItems.Add("&Add room...", new EventHandler(mnuAddRoom_Click));
-			m_InstallationMenu.MenuItems.Add("&Group control...", new EventHandler(mnuGroupControl_Click));
-			m_InstallationMenu.MenuItems.Add("&Upload...", new EventHandler(mnuUpload_Click));
-			m_InstallationMenu.MenuItems.Add("-");
-			m_InstallationMenu.MenuItems.Add("&Properties...", new EventHandler(mnuProperties_Click));
+			MenuItem installation = menu.MenuItems.Add("&Installation");
+			installation.MenuItems.Add("&Add room...", new EventHandler(mnuAddRoom_Click));
+			installation.MenuItems.Add("&Group control...", new EventHandler(mnuGroupControl_Click));
+			installation.MenuItems.Add("&Upload...", new EventHandler(mnuUpload_Click));
+			installation.MenuItems.Add("-");
+			installation.MenuItems.Add("&Properties...", new EventHandler(mnuProperties_Click));
 
 			MenuItem view = menu.MenuItems.Add("&View");
 			view.MenuItems.Add("&Toolbars...", new EventHandler(mnuToolBars_Click));
@@ -359,24 +349,6 @@ namespace Peldevio.Ixtavo.GUI
 			}
 		}
 
-		/// <summary>
-		/// Enables the commands that need an open installation.
-		/// </summary>
-		private void UpdateCommands()
-		{
-			bool open = ActiveInstallation != null;
-			m_SaveMenuItem.Enabled = open;
-			m_SaveAsMenuItem.Enabled = open;
-			m_CloseMenuItem.Enabled = open;
-			m_DeleteMenuItem.Enabled = open;
-			if (!open)
-			{
-				m_CutMenuItem.Enabled = false;
-				m_CopyMenuItem.Enabled = false;
-				m_PasteMenuItem.Enabled = false;
-			}
-		}
-
 		private void TMainForm_MdiChildActivate(object sender, EventArgs e)
 		{
 			if (ActiveMdiChild is TDrawAreaForm)
@@ -396,7 +368,6 @@ namespace Peldevio.Ixtavo.GUI
 			{
 				m_Magnifier.Detach();
 			}
-			UpdateCommands();
 		}
 
 		private void TMainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -522,7 +493,6 @@ namespace Peldevio.Ixtavo.GUI
 			drawArea.Mode = installation.Ixtavo1Mode;
 			drawArea.SelRoomChangedEvent += new OnSelectedRoomChangedEvent(DrawArea_SelRoomChanged);
 			drawArea.RoomRightClickEvent += new OnRightBtnRoomClickEvent(DrawArea_RoomRightClick);
-			drawArea.MenuItemEnableChanged += new TDrawArea.MenuItemEnabledChangeDelegate(DrawArea_MenuItemEnableChanged);
 			form.Closing += new System.ComponentModel.CancelEventHandler(DrawAreaForm_Closing);
 			form.Closed += new EventHandler(DrawAreaForm_Closed);
 			form.WindowState = FormWindowState.Maximized;
@@ -594,16 +564,6 @@ namespace Peldevio.Ixtavo.GUI
 			{
 				m_Magnifier.Attach(new TRoomImageView(e.m_Room), e.m_Room.RoomName);
 			}
-		}
-
-		private void DrawArea_MenuItemEnableChanged(object sender, string menuName, bool enabled)
-		{
-			if (menuName.StartsWith("Cut"))
-				m_CutMenuItem.Enabled = enabled;
-			else if (menuName.StartsWith("Copy"))
-				m_CopyMenuItem.Enabled = enabled;
-			else if (menuName.StartsWith("Paste"))
-				m_PasteMenuItem.Enabled = enabled;
 		}
 
 		private void DrawArea_RoomRightClick(object sender, TDrawAreaRightBtnRoomEventArgs e)
@@ -811,6 +771,7 @@ namespace Peldevio.Ixtavo.GUI
 				installation.m_Description = form.Description;
 				installation.State |= TDocumentState.Modified;
 				m_ActiveDrawAreaForm.m_Document = installation;
+				m_GroupList.Installation = installation;
 			}
 		}
 
