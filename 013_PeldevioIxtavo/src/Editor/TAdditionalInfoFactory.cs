@@ -50,11 +50,13 @@ namespace Peldevio.Ixtavo.Editor
 		}
 
 		/// <summary>
-		/// A new panel for the product's type, bound to the product; null for a type that
-		/// SupportProductType rejects.
+		/// A new panel for the product's type, bound to the product; an empty panel, which shows
+		/// no additional properties, for no product or a type that SupportProductType rejects.
 		/// </summary>
 		public TAdditionalInfoControl GetAdditionalInfoControl(TProductDetails productDetails)
 		{
+			if(productDetails == null)
+				return new TAdditionalInfoControl();
 			switch(productDetails.ItemType)
 			{
 				case TProductDetails.ItemTypes.RCU:
@@ -66,7 +68,7 @@ namespace Peldevio.Ixtavo.Editor
 				case TProductDetails.ItemTypes.Source:
 					return new TSourceAdditionalInfoControl(productDetails);
 				default:
-					return null;
+					return new TAdditionalInfoControl(productDetails);
 			}
 		}
 	}
