@@ -475,8 +475,9 @@ namespace Peldevio.Ixtavo.Editor
                     File.Copy(fileDialog.FileName, dataStoreImageFolder + "\\" + imageFileName, true);
                 }
 
-				// The stored name is relative to the data store, for example Images\amp.bmp.
-				imageFileName = @"Images\" + imageFileName;
+				// The stored name is relative to the data store, for example Images/amp.bmp; Mono's
+				// bitmap loading does not map a backslash.
+				imageFileName = "Images/" + imageFileName;
 				m_productDetails.ImageName = imageFileName;
 				ChangeImage(imageFileName);
 				SetModified(true);

@@ -131,8 +131,12 @@ namespace Peldevio.Ixtavo.Editor
 
 			if (resultType == null) 
 			{
-				// This is used only when no DLL in the data folder held the type.
-				resultType = Type.GetType(className); // search in all loaded assemblies;
+				// This is used only when no DLL in the data folder held the type. Type.GetType alone
+				// searches only this assembly and mscorlib, so the loaded assemblies (those beside
+				// the program) are searched one by one.
+				foreach (Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
+					if (resultType == null)
+						resultType = loaded.GetType(className);
 			}
 			return resultType;
 		}
