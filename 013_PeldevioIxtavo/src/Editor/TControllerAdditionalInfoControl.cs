@@ -213,7 +213,7 @@ namespace Peldevio.Ixtavo.Editor
 				m_portsNumericUpDown.Value = m_portsNumericUpDown.Minimum;
 				m_controllerDetails.NumberOfControllerPorts = Convert.ToInt32(m_portsNumericUpDown.Minimum);
                 m_socketsPerSourceBoxNumericUpDown.Value = m_socketsPerSourceBoxNumericUpDown.Minimum;
-                m_controllerDetails.SourceBoxes = Convert.ToInt32(m_socketsPerSourceBoxNumericUpDown.Minimum);
+                m_controllerDetails.SocketsPerSourceBox = Convert.ToInt32(m_socketsPerSourceBoxNumericUpDown.Minimum);
                 m_maxSourceBoxesNumericUpDown.Value = m_maxSourceBoxesNumericUpDown.Minimum;
                 m_controllerDetails.SourceBoxes = Convert.ToInt32(m_maxSourceBoxesNumericUpDown.Minimum);
 			}			
