@@ -911,6 +911,10 @@ namespace Peldevio.Ixtavo.GUI
 					}
 				}
 			}
+			// Mono raises Closing when the button sets DialogResult, before this handler runs;
+			// setting it again closes the dialog once the close is allowed.
+			if (!m_cancelClose)
+				DialogResult = DialogResult.OK;
 		}
 
 		private void DisconnectLocalRooms(TController cont)
@@ -1046,6 +1050,7 @@ namespace Peldevio.Ixtavo.GUI
 		private void m_cancelButton_Click(object sender, System.EventArgs e)
 		{
 			m_cancelClose = false;
+			DialogResult = DialogResult.Cancel;
 		}
 
 		public void ShowPropertiesControl(TPropertiesControl control)
