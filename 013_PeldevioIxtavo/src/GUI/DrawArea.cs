@@ -1219,7 +1219,7 @@ namespace Peldevio.Ixtavo.GUI
 		#region public void TDrawArea_DragDrop(object sender, DragEventArgs e)
 		/// <summary>
 		/// Drops from outside are accepted only with the Copy effect, only for Room products, and
-		/// only while the main controller has a free room socket.
+		/// only while there is no main room yet or the main controller has a free room socket.
 		/// </summary>
 		public void TDrawArea_DragDrop(object sender, DragEventArgs e)
 		{
@@ -1241,8 +1241,8 @@ namespace Peldevio.Ixtavo.GUI
 
 				if (productDefinition != null)
 				{
-					if(productDefinition.ItemType == TProductDetails.ItemTypes.Room &&
-						this.m_InstallationDefinition.GetMainRoom().RoomController.ControllerDetails.AvailableRoomSockets.Count > 0)
+					if(productDefinition.ItemType == TProductDetails.ItemTypes.Room && (this.m_InstallationDefinition.GetMainRoom() == null ||
+						this.m_InstallationDefinition.GetMainRoom().RoomController.ControllerDetails.AvailableRoomSockets.Count > 0))
 						this.AddRoomWithValidation(TRoomLibrary.Instance.GetRoom(productDefinition));						
 				}
 			}

@@ -493,6 +493,7 @@ namespace Peldevio.Ixtavo.GUI
 			drawArea.Mode = installation.Ixtavo1Mode;
 			drawArea.SelRoomChangedEvent += new OnSelectedRoomChangedEvent(DrawArea_SelRoomChanged);
 			drawArea.RoomRightClickEvent += new OnRightBtnRoomClickEvent(DrawArea_RoomRightClick);
+			installation.DocumentChanged += new TDocumentChangedEventHandler(Installation_DocumentChanged);
 			form.Closing += new System.ComponentModel.CancelEventHandler(DrawAreaForm_Closing);
 			form.Closed += new EventHandler(DrawAreaForm_Closed);
 			form.WindowState = FormWindowState.Maximized;
@@ -558,6 +559,15 @@ namespace Peldevio.Ixtavo.GUI
 		#endregion
 
 		#region Draw area events
+		/// <summary>
+		/// Keeps the group list on the active installation's main room as its rooms change.
+		/// </summary>
+		private void Installation_DocumentChanged(object sender, TDocumentChangedEventArgs e)
+		{
+			if (sender == ActiveInstallation)
+				m_GroupList.Installation = ActiveInstallation;
+		}
+
 		private void DrawArea_SelRoomChanged(object sender, TDrawAreaRoomEventArgs e)
 		{
 			if (!m_Magnifier.ViewLocked && e.m_Room != null)
@@ -641,12 +651,17 @@ namespace Peldevio.Ixtavo.GUI
 		}
 
 		/// <summary>
-		/// Keeps a copy of the room in the room library, under the room's name.
+		/// Keeps a copy of the room in the room library, under the room's name. The copy is made
+		/// through XML, as the library stores it: TRoom.Clone leaves out the plugged sources.
 		/// </summary>
 		public void AddRoomToLibrary(TRoom room)
 		{
 			TProductDetails product = new TProductDetails(room.RoomName, TProductDetails.ItemTypes.Room, null);
-			m_Products.Add(product, room.Clone());
+			XmlSerializer serializer = new XmlSerializer(typeof(TRoom));
+			MemoryStream stream = new MemoryStream();
+			serializer.Serialize(stream, room);
+			stream.Position = 0;
+			m_Products.Add(product, (TRoom)serializer.Deserialize(stream));
 			m_Products.State |= TDocumentState.Modified;
 		}
 		#endregion

@@ -1025,8 +1025,9 @@ namespace Peldevio.Ixtavo.GUI
 			    }
 
                 // The amplifier checked here is always the main room's dedicated amplifier,
-                // whichever room is being configured.
-                TController dedAmplifier = m_installation.GetMainRoom().RoomController.ControllerDetails.DedicatedAmplifier;
+                // whichever room is being configured; a main room being placed from the room
+                // library is not in the installation yet.
+                TController dedAmplifier = (m_room.IsMainRoom ? m_room : m_installation.GetMainRoom()).RoomController.ControllerDetails.DedicatedAmplifier;
                 ArrayList removedports = new ArrayList();
                 if (dedAmplifier != null)
                 {
