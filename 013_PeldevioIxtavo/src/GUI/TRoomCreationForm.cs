@@ -1378,9 +1378,12 @@ namespace Peldevio.Ixtavo.GUI
 					}
 				}
 
-                m_volumeTrackBar.Value = TRoomDefFileParser.Instance.VolLimit;
-                
-                m_volumeTextBox.Text = TRoomDefFileParser.Instance.VolLimit.ToString();
+                // The parser gives -1 for a room with no VOLUME_LIMIT; the form's own limit stays.
+                if (TRoomDefFileParser.Instance.VolLimit >= 0)
+                {
+                    m_volumeTrackBar.Value = TRoomDefFileParser.Instance.VolLimit;
+                    m_volumeTextBox.Text = TRoomDefFileParser.Instance.VolLimit.ToString();
+                }
 				m_rs232CheckBox.Checked = TRoomDefFileParser.Instance.RS232;
 
 				if (m_room.IsMainRoom == true)
