@@ -700,8 +700,8 @@ namespace Peldevio.Ixtavo.GUI
 					{
 						// Switching to another product drops the old controller's sources.
 						// Embedded ones are deleted; the others, and any on the dedicated
-						// amplifier, are unplugged.
-						foreach (TSourceDevice device in m_room.RoomController.SourceList)
+						// amplifier, are unplugged. Both remove from the list, so a copy is walked.
+						foreach (TSourceDevice device in new ArrayList(m_room.RoomController.SourceList))
 						{
 							if (device.SourceDetails.IsEmbedded == true)
 							{
@@ -714,7 +714,7 @@ namespace Peldevio.Ixtavo.GUI
 						}
 						if (m_room.RoomController.ControllerDetails.DedicatedAmplifier != null)
 						{
-							foreach (TSourceDevice device in m_room.RoomController.ControllerDetails.DedicatedAmplifier.SourceList)
+							foreach (TSourceDevice device in new ArrayList(m_room.RoomController.ControllerDetails.DedicatedAmplifier.SourceList))
 							{
 								m_room.RoomController.ControllerDetails.DedicatedAmplifier.UnplugSource(device);
 							}
@@ -911,6 +911,10 @@ namespace Peldevio.Ixtavo.GUI
 					}
 				}
 			}
+			// Mono raises Closing when the button sets DialogResult, before this handler runs;
+			// setting it again closes the dialog once the close is allowed.
+			if (!m_cancelClose)
+				DialogResult = DialogResult.OK;
 		}
 
 		private void DisconnectLocalRooms(TController cont)
@@ -1046,6 +1050,7 @@ namespace Peldevio.Ixtavo.GUI
 		private void m_cancelButton_Click(object sender, System.EventArgs e)
 		{
 			m_cancelClose = false;
+			DialogResult = DialogResult.Cancel;
 		}
 
 		public void ShowPropertiesControl(TPropertiesControl control)
@@ -1127,7 +1132,7 @@ namespace Peldevio.Ixtavo.GUI
 				{
 					if (m_room.RoomController.ControllerDetails.DedicatedAmplifier != null)
 					{					
-						foreach (TSourceDevice device in m_room.RoomController.ControllerDetails.DedicatedAmplifier.SourceList)
+						foreach (TSourceDevice device in new ArrayList(m_room.RoomController.ControllerDetails.DedicatedAmplifier.SourceList))
 						{
 							m_room.RoomController.ControllerDetails.DedicatedAmplifier.UnplugSource(device);
 						}
