@@ -1,0 +1,358 @@
+using System;
+using System.Net;
+using System.Windows.Forms;
+using Peldevio.ApplicationBlocks.DocumentView;
+using Peldevio.ApplicationBlocks.FormsAndControls;
+using Peldevio.Ixtavo;
+using Peldevio.Ixtavo.GUI;
+using Xunit;
+
+namespace Ixtavo.Tests
+{
+	/// <summary>
+	/// The design jobs in the draw area: rooms, their drivers, sources, RCUs, the edit commands
+	/// and the rule checks behind them.
+	/// </summary>
+	public class DesignTests
+	{
+		public DesignTests()
+		{
+			string folder = TestData.Folder;
+		}
+
+		[Fact]
+		public void FirstRoomAddedIsTheMainRoomAndTheNextALocalRoomOnItsSocket()
+		{
+			TRoom mainRoom = NewMainRoom("DesMain");
+			TRoom localRoom = AddRoom("DesLoc", "LINE RECEIVER", null);
+
+			Assert.True(mainRoom.IsMainRoom);
+			Assert.False(localRoom.IsMainRoom);
+			Assert.Equal(new object[] {mainRoom, localRoom}, new System.Collections.ArrayList(TMainForm.Instance.ActiveInstallation.RoomList).ToArray());
+			Assert.Equal("DesLoc", mainRoom.RoomController.ControllerDetails.RoomSocketsList[0].RoomName);
+			Assert.True(TMainForm.Instance.ActiveInstallation.IsDirty);
+		}
+
+		[Fact]
+		public void DoubleClickedRoomTakesTheDriverPropertiesEditedInItsDialog()
+		{
+			TRoom room = NewMainRoom("PropMain");
+			EditRoom(room, delegate(Form form)
+			{
+				EditDriver(form, delegate(Form properties)
+				{
+					((NumericUpDown)TestUi.Field(properties.Controls[2], "m_sourceBoxesNumericUpDown")).Value = 1;
+					((Button)properties.AcceptButton).PerformClick();
+				});
+				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
+			});
+
+			Assert.Equal(1, room.RoomController.ControllerDetails.SourceBoxes);
+			Assert.Equal(4, room.RoomController.ControllerDetails.NumberOfControllerPorts);
+		}
+
+		[Fact]
+		public void SourceDroppedOnARoomIsConfiguredAndEditedThroughTheMainWindow()
+		{
+			TRoom room = NewMainRoom("SrcMain");
+			TSourceDevice source = AddSource(room, "CD", 2);
+			Assert.Equal("CD", source.SourceDetails.SourceName);
+			Assert.Equal(2, room.RoomController.GetPortNumber(source));
+
+			TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
+			{
+				ChoosePort(form, 5);
+				((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
+			}, delegate { DoubleClick(ProductImage(source)); });
+			Assert.Equal(5, room.RoomController.GetPortNumber(source));
+		}
+
+		[Fact]
+		public void RcuDroppedOnALocalRoomIsCreatedAndEditedWithItsAdvancedProperties()
+		{
+			NewMainRoom("RcuMain");
+			TRoom room = AddRoom("RcuLoc", "LINE RECEIVER", null);
+			TProductDetails product = TProducts.Instance.GetProduct("VEKTO", TProductDetails.ItemTypes.RCU);
+			TestUi.WhenShown(typeof(TRcuConfigurationForm), delegate(Form form)
+			{
+				((TSerialNumberTextBox)TestUi.Field(RcuProperties(form), "m_SerialNumberTextBox")).SerialNumber = "1234-5678-9ABC-DEF0";
+				((Button)TestUi.Field(form, "m_OKButton")).PerformClick();
+			}, delegate { TMainForm.Instance.ActiveDrawArea.TRoom_DragDrop(RoomImage(room), Drop(product)); });
+			TRoomControlUnit rcu = room.RcuList[0];
+			Assert.Equal("1234-5678-9ABC-DEF0", Property(rcu, "SerialNumber"));
+
+			TestUi.WhenShown(typeof(TRcuConfigurationForm), delegate(Form form)
+			{
+				((TIPAddressTextBox)TestUi.Field(RcuProperties(form), "m_IPAddressTextBox")).IPAddress = IPAddress.Parse("192.168.0.20");
+				((Button)TestUi.Field(form, "m_OKButton")).PerformClick();
+			}, delegate { DoubleClick(ProductImage(rcu)); });
+			Assert.Equal("192.168.0.20", Property(rcu, "IPAddress"));
+		}
+
+		[Fact]
+		public void CopiedRoomIsPastedUnderANewNameAndCutAgain()
+		{
+			NewMainRoom("CutMain");
+			TRoom room = AddRoom("CutLoc", "LINE RECEIVER", null);
+			TMainForm main = TMainForm.Instance;
+			TDrawArea drawArea = main.ActiveDrawArea;
+			drawArea.SelectedRoom = room;
+			TestUi.Click(main, "mnuCopy_Click");
+			drawArea.SelectedRoom = null;
+			TestUi.WhenShown(typeof(TRoomCreationForm), delegate(Form form)
+			{
+				((TextBox)TestUi.Field(form, "m_nameTextBox")).Text = "CutCopy";
+				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
+			}, delegate { TestUi.Click(main, "mnuPaste_Click"); });
+			TRoom copy = main.ActiveInstallation.RoomList[2];
+			Assert.Equal("CutCopy", copy.RoomName);
+			Assert.Equal("LINE RECEIVER", copy.RoomController.ProductDetails.ProductName);
+
+			drawArea.SelectedRoom = copy;
+			TestUi.Click(main, "mnuCut_Click");
+			Assert.Equal(2, main.ActiveInstallation.RoomList.Count);
+		}
+
+		[Fact]
+		public void DeleteAskedByTheDrawAreaRemovesALocalRoomButNeverTheMainRoom()
+		{
+			TRoom mainRoom = NewMainRoom("DelMain");
+			TRoom room = AddRoom("DelLoc", "LINE RECEIVER", null);
+			TInstallationDefinition installation = TMainForm.Instance.ActiveInstallation;
+			TMainForm.Instance.SaveInstallation(installation, System.IO.Path.GetTempFileName());
+			TDrawArea drawArea = TMainForm.Instance.ActiveDrawArea;
+
+			drawArea.SelectedRoom = mainRoom;
+			TestUi.Click(drawArea, "mnuDelete_Click");
+			Assert.False(installation.IsDirty);
+			drawArea.SelectedRoom = room;
+			TestUi.Click(drawArea, "mnuDelete_Click");
+
+			Assert.Equal(new object[] {mainRoom}, new System.Collections.ArrayList(installation.RoomList).ToArray());
+			Assert.Null(mainRoom.RoomController.ControllerDetails.RoomSocketsList[0].RoomName);
+			Assert.True(installation.IsDirty);
+		}
+
+		[Fact]
+		public void FewerRoomBoxesThanTheLocalRoomsUseIsRefusedWithTheRuleResultsText()
+		{
+			TRoom mainRoom = NewMainRoom("RuleMain");
+			AddRoom("RuleLoc", "LINE RECEIVER", delegate(Form form)
+			{
+				((ComboBox)TestUi.Field(form, "m_roomBoxNumberComboBox")).SelectedItem = 2;
+				((ComboBox)TestUi.Field(form, "m_roomNumberComboBox")).SelectedIndex = 0;
+			});
+			TRuleResult refused = null;
+			EditRoom(mainRoom, delegate(Form form)
+			{
+				EditDriver(form, delegate(Form properties)
+				{
+					((NumericUpDown)TestUi.Field(properties.Controls[2], "m_roomBoxesNumericUpDown")).Value = 1;
+					TestUi.WhenShown(typeof(TRuleResultForm), delegate(Form result)
+					{
+						refused = (TRuleResult)((System.Collections.ArrayList)TestUi.Field(result, "m_ruleList"))[0];
+						((Button)TestUi.Field(result, "m_okBtn")).PerformClick();
+					}, delegate { ((Button)properties.AcceptButton).PerformClick(); });
+					// the properties stay open after the refusal
+					((Button)properties.CancelButton).PerformClick();
+				});
+				((Button)TestUi.Field(form, "m_cancelButton")).PerformClick();
+			});
+
+			Assert.Equal("The controller's advanced properties cannot be applied.", refused.FailReason);
+			TRuleResult roomBoxes = (TRuleResult)refused.EmbeddedRules[1];
+			Assert.Equal("ChangeRoomBoxes", roomBoxes.RuleName);
+			Assert.StartsWith("The number of room boxes must be between 1", roomBoxes.FailReason);
+			Assert.Equal(2, mainRoom.RoomController.ControllerDetails.RoomBoxes);
+		}
+
+		[Fact]
+		public void NewDriverChosenForARoomUnplugsItsSources()
+		{
+			TRoom room = NewMainRoom("DrvMain");
+			TSourceDevice source = AddSource(room, "CD", 1);
+			EditRoom(room, delegate(Form form)
+			{
+				ChooseDriver(form, "LOEWE");
+				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
+			});
+
+			Assert.Equal("LOEWE", room.RoomController.ProductDetails.ProductName);
+			Assert.Equal(0, room.RoomController.SourceList.Count);
+			Assert.Same(source, room.UnpluggedSourceList[0]);
+		}
+
+		#region Rooms, sources and dialogs as a user works them
+		/// <summary>
+		/// File > New, then Installation > Add room with the INTERSEKT 8 driver.
+		/// </summary>
+		private static TRoom NewMainRoom(string name)
+		{
+			TMainForm.Instance.NewInstallation();
+			return AddRoom(name, "INTERSEKT 8", null);
+		}
+
+		/// <summary>
+		/// Installation > Add room with the given driver or receiver; whatever else the user does
+		/// in the dialog comes before OK.
+		/// </summary>
+		private static TRoom AddRoom(string name, string controller, TestUi.DialogHandler more)
+		{
+			TestUi.WhenShown(typeof(TRoomCreationForm), delegate(Form form)
+			{
+				((TextBox)TestUi.Field(form, "m_nameTextBox")).Text = name;
+				ChooseDriver(form, controller);
+				if (more != null)
+					more(form);
+				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
+			}, delegate { TestUi.Click(TMainForm.Instance, "mnuAddRoom_Click"); });
+			TInstallationDefinition installation = TMainForm.Instance.ActiveInstallation;
+			return installation.RoomList[installation.RoomList.Count - 1];
+		}
+
+		private static void ChooseDriver(Form roomForm, string controller)
+		{
+			ComboBox drivers = (ComboBox)TestUi.Field(roomForm, "m_driverComboBox");
+			for (int i = 0; i < drivers.Items.Count; i++)
+			{
+				if (((TImageComboBox.TImageComboBoxItem)drivers.Items[i]).Label == controller)
+					drivers.SelectedIndex = i;
+			}
+			// the user's choice raises SelectionChangeCommitted
+			TestUi.Call(roomForm, "m_driverComboBox_SelectionChangeCommitted", drivers, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Double-clicks the room in the draw area and works its dialog.
+		/// </summary>
+		private static void EditRoom(TRoom room, TestUi.DialogHandler handler)
+		{
+			TestUi.WhenShown(typeof(TRoomCreationForm), handler, delegate
+			{
+				TestUi.Call(TMainForm.Instance.ActiveDrawArea, "RoomEdit_DoubleClick", RoomImage(room), EventArgs.Empty);
+			});
+		}
+
+		/// <summary>
+		/// The room dialog's Edit button; the driver's properties come in a plain dialog.
+		/// </summary>
+		private static void EditDriver(Form roomForm, TestUi.DialogHandler handler)
+		{
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				foreach (Form form in Application.OpenForms)
+				{
+					if (form.Visible && form.Text.EndsWith("Advanced Properties") && form.Tag == null)
+					{
+						form.Tag = "handled";
+						handler(form);
+						return;
+					}
+				}
+			};
+			timer.Start();
+			try
+			{
+				TestUi.Click(roomForm, "m_editDriverButton_Click");
+			}
+			finally
+			{
+				timer.Stop();
+			}
+		}
+
+		/// <summary>
+		/// Drops the Sondek CD12 from the items area onto the room, names it and plugs it into the
+		/// port.
+		/// </summary>
+		private static TSourceDevice AddSource(TRoom room, string name, int port)
+		{
+			TProductDetails product = TProducts.Instance.GetProduct("Sondek CD12", TProductDetails.ItemTypes.Source);
+			TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
+			{
+				((TextBox)TestUi.Field(form, "m_sourceNameTextBox")).Text = name;
+				ChoosePort(form, port);
+				((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
+			}, delegate { TMainForm.Instance.ActiveDrawArea.TRoom_DragDrop(RoomImage(room), Drop(product)); });
+			return (TSourceDevice)room.RoomController.SourceList[room.RoomController.SourceList.Count - 1];
+		}
+
+		private static void ChoosePort(Form sourceForm, int port)
+		{
+			ComboBox ports = (ComboBox)TestUi.Field(sourceForm, "m_inputNumberCombo");
+			foreach (object item in ports.Items)
+			{
+				if (item is TControllerPort && ((TControllerPort)item).PortNumber == port)
+					ports.SelectedItem = item;
+			}
+		}
+
+		private static DragEventArgs Drop(TProductDetails product)
+		{
+			return new DragEventArgs(new DataObject(product), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+		}
+
+		private static TRoomImage RoomImage(TRoom room)
+		{
+			foreach (Control control in TMainForm.Instance.ActiveDrawArea.Controls)
+			{
+				if (control is TRoomImage && ((TRoomImage)control).Room == room)
+					return (TRoomImage)control;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The picture of a placed source or RCU in its room.
+		/// </summary>
+		private static TProductImage ProductImage(object placed)
+		{
+			return FindProductImage(TMainForm.Instance.ActiveDrawArea, placed);
+		}
+
+		private static TProductImage FindProductImage(Control parent, object placed)
+		{
+			foreach (Control control in parent.Controls)
+			{
+				TProductImage image = control as TProductImage;
+				if (image != null && (image.Source == placed || image.RCU == placed))
+					return image;
+				image = FindProductImage(control, placed);
+				if (image != null)
+					return image;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Selects a source or RCU with the mouse and double-clicks it: the draw area asks the
+		/// main window to edit it.
+		/// </summary>
+		private static void DoubleClick(TProductImage image)
+		{
+			TDrawArea drawArea = TMainForm.Instance.ActiveDrawArea;
+			MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+			drawArea.ProductSelect_MouseDown(image, click);
+			drawArea.ProductSelect_MouseUp(image, click);
+			TestUi.Call(drawArea, "ProductEdit_DoubleClick", image, EventArgs.Empty);
+		}
+
+		private static Control RcuProperties(Form rcuForm)
+		{
+			return ((TRcuDetails)TestUi.Field(rcuForm, "m_Details")).AdvancedPropertiesControl;
+		}
+
+		private static string Property(TRoomControlUnit rcu, string key)
+		{
+			foreach (TKeyValuePair pair in rcu.RcuDetails.AdvancedPropertiesList)
+			{
+				if (pair.Key == key)
+					return pair.Value;
+			}
+			return null;
+		}
+		#endregion
+	}
+}
