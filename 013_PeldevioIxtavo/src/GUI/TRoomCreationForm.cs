@@ -700,8 +700,8 @@ namespace Peldevio.Ixtavo.GUI
 					{
 						// Switching to another product drops the old controller's sources.
 						// Embedded ones are deleted; the others, and any on the dedicated
-						// amplifier, are unplugged.
-						foreach (TSourceDevice device in m_room.RoomController.SourceList)
+						// amplifier, are unplugged. Both remove from the list, so a copy is walked.
+						foreach (TSourceDevice device in new ArrayList(m_room.RoomController.SourceList))
 						{
 							if (device.SourceDetails.IsEmbedded == true)
 							{
@@ -714,7 +714,7 @@ namespace Peldevio.Ixtavo.GUI
 						}
 						if (m_room.RoomController.ControllerDetails.DedicatedAmplifier != null)
 						{
-							foreach (TSourceDevice device in m_room.RoomController.ControllerDetails.DedicatedAmplifier.SourceList)
+							foreach (TSourceDevice device in new ArrayList(m_room.RoomController.ControllerDetails.DedicatedAmplifier.SourceList))
 							{
 								m_room.RoomController.ControllerDetails.DedicatedAmplifier.UnplugSource(device);
 							}
@@ -1132,7 +1132,7 @@ namespace Peldevio.Ixtavo.GUI
 				{
 					if (m_room.RoomController.ControllerDetails.DedicatedAmplifier != null)
 					{					
-						foreach (TSourceDevice device in m_room.RoomController.ControllerDetails.DedicatedAmplifier.SourceList)
+						foreach (TSourceDevice device in new ArrayList(m_room.RoomController.ControllerDetails.DedicatedAmplifier.SourceList))
 						{
 							m_room.RoomController.ControllerDetails.DedicatedAmplifier.UnplugSource(device);
 						}
