@@ -470,6 +470,7 @@ namespace Peldevio.Ixtavo.GUI
 					new TRcuConfigurationForm(room, TRcuFactory.Instance.CreateRcuDetails(rcu), rcu, installation).CreateRcusRemotely();
 			}
 			parser.CloseFile();
+			installation.State |= TDocumentState.Modified;
 			m_ActiveDrawAreaForm.m_Document = installation;
 			return installation;
 		}

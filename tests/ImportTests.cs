@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using Peldevio.Ixtavo;
+using Peldevio.Ixtavo.GUI;
+using Xunit;
+
+namespace Ixtavo.Tests
+{
+	public class ImportTests
+	{
+		private static readonly string[] ROOM_DEFINITION = new string[] {
+			"CUSTOMER",
+			"PH \"\"",
+			"NAME \"Smith House\"",
+			"STREET \"1 High St\"",
+			"ID \"Demo installation\"",
+			"END_CUS",
+			"ROOM_NAME \"Lounge\"",
+			"  MAIN_ROOM TRUE",
+			"  DEDICATED_AMP \"KairnPhono\"",
+			"  CONTROLLER \"Intersekt8\"",
+			"  VOLUME_LIMIT \"80\"",
+			"  GLOBAL_OFF TRUE",
+			"  GROUPS",
+			"  \"Down\",\"Up\",",
+			"  RCUS",
+			"  RCU",
+			"    RCU_SERIAL \"12345\"",
+			"    RCU_FLAGS \"IR\", \"WATCHDOG\"",
+			"  END_RCU",
+			"  END_RCUS",
+			"  INPUT \"CD\"",
+			"    INDEX 1",
+			"    DEVICE \"Sondek CD12\"",
+			"    TYPE \"CD\"",
+			"    DEFAULT_MODE \"Normal\"",
+			"    MODES \"Normal\", \"Repeat\"",
+			"    PRESETS 1",
+			"    P1 93800 ,\"Radio4\",FM",
+			"  END_INPUT",
+			"END_ROOM",
+			"",
+			"ROOM_NAME \"Kitchen\"",
+			"  MAIN_ROOM FALSE",
+			"  INTERFACE_POSITION \"BOX 1\", \"ROOM 2\"",
+			"  CONTROLLER \"Local Receiver\"",
+			"  RS232",
+			"  REMOTE",
+			"    INPUT \"TV\"",
+			"    DEVICE \"Loewe\"",
+			"    END_INPUT",
+			"    -",
+			"  END_REMOTE",
+			"END_ROOM"
+		};
+
+		public ImportTests()
+		{
+			string folder = TestData.Folder;
+		}
+
+		private static string WriteFile(string[] lines)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllLines(path, lines);
+			return path;
+		}
+
+		[Fact]
+		public void RoomDefinitionBuildsItsRoomsWithSourcesAndRcus()
+		{
+			TInstallationDefinition installation = TMainForm.Instance.ImportRoomDefinition(WriteFile(ROOM_DEFINITION));
+
+			Assert.Equal("Smith House", installation.InstallationName);
+			Assert.Equal(2, installation.RoomList.Count);
+			TRoom lounge = installation.GetMainRoom();
+			Assert.Equal("Lounge", lounge.RoomName);
+			Assert.Equal("INTERSEKT8 Kairn Phono", lounge.RoomController.ProductDetails.ProductName);
+			Assert.Equal("Sondek CD12", ((TSourceDevice)lounge.RoomController.SourceList[0]).ProductDetails.ProductName);
+			Assert.Equal(1, lounge.RcuList.Count);
+			TRoom kitchen = installation.RoomList[1];
+			Assert.Equal("Kitchen", kitchen.RoomName);
+			Assert.False(kitchen.IsMainRoom);
+			Assert.Equal("LINE RECEIVER", kitchen.RoomController.ProductDetails.ProductName);
+		}
+
+		[Fact]
+		public void FileThatIsNotARoomDefinitionIsRefused()
+		{
+			Assert.Null(TMainForm.Instance.ImportRoomDefinition(WriteFile(new string[] { "ROOM_NAME \"Lounge\"", "END_ROOM" })));
+		}
+	}
+}
