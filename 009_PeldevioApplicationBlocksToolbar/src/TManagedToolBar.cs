@@ -336,6 +336,9 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 		}
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
+			// Mono raises ButtonClick from the base handler, so it runs while the press still
+			// counts as a click.
+			base.OnMouseUp(e);
 			if (e.Button == MouseButtons.Left)
 			{
 				if (m_dragState==DragState.DragMoving || m_dragState==DragState.DragBegin || m_dragState==DragState.DragTimed)
@@ -353,7 +356,6 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 					this.Cursor = Cursors.Default;
 				}
 			}
-			base.OnMouseUp(e);
 		}
 
 		/// <summary>
