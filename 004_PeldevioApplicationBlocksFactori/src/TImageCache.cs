@@ -101,8 +101,9 @@ namespace Peldevio.ApplicationBlocks.Factories
 					}
 					else
 					{
-						// The bitmap keeps its file open while it is cached.
-						lBitmap = (Bitmap)Image.FromFile(key);
+						// The bitmap keeps its file open while it is cached. A stream is read because
+						// Mono's Image.FromFile does not map the backslash paths that File does.
+						lBitmap = (Bitmap)Image.FromStream(File.OpenRead(key));
 					}
 
 					m_images[key] = lBitmap;

@@ -92,9 +92,9 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			si.fMask = (uint)((int)ScrollBarCommands.SIF_POS | (int)ScrollBarCommands.SIF_RANGE);
 			si.cbSize = (uint)Marshal.SizeOf(si);
 
-			// Bar type 0 selects the horizontal bar. On failure an all-zero SCROLLINFO is
-			// returned, so the range check accepts only 0.
-			if (Win32API.GetScrollInfo(this.Handle, 0, ref si))
+			// Bar type 0 selects the horizontal bar. On failure, or off Windows where user32 does
+			// not exist, an all-zero SCROLLINFO is returned, so the range check accepts only 0.
+			if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT && Win32API.GetScrollInfo(this.Handle, 0, ref si))
 			{
 				return si;
 			}
@@ -129,7 +129,9 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			// SB_THUMBTRACK goes in the low word and the position in the high word, so only
 			// positions up to 65535 travel intact.
 			wParam = (int) ScrollBarCommands.SB_THUMBTRACK + (Pos << 16);
-			Win32API.SendMessage(this.Handle, (int)WindowsMessages.WM_HSCROLL, wParam, 0);
+			// Off Windows there is no user32 to send the message to, and the list keeps its place.
+			if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
+				Win32API.SendMessage(this.Handle, (int)WindowsMessages.WM_HSCROLL, wParam, 0);
 			return Pos;
 		}
 
@@ -137,7 +139,11 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 		{
 			int wParam;
 			wParam = (int) ScrollBarCommands.SB_THUMBTRACK + (Pos << 16);
-			Win32API.SendMessage(this.Handle, (int)WindowsMessages.WM_VSCROLL, wParam, 0);
+			// Off Windows the list scrolls through its top index instead of a user32 message.
+			if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
+				Win32API.SendMessage(this.Handle, (int)WindowsMessages.WM_VSCROLL, wParam, 0);
+			else
+				this.TopIndex = Pos;
 			return Pos;	
 		}
 

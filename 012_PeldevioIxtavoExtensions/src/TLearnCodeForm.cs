@@ -327,6 +327,12 @@ namespace Peldevio.Ixtavo.Extensions {
         }
 
         private void CodeLearned(object sender, TLearnCodeEventArgs e) {
+            // The translator answers on its own thread; Mono, unlike Win32, does not pass window
+            // calls over to the window's thread, so the handler moves there itself.
+            if(InvokeRequired) {
+                Invoke(new TIrTranslator.LearnCodeDelegate(CodeLearned), new object[] {sender, e});
+                return;
+            }
             this.Enabled = true;
             // A null or empty capture counts as a failure and clears LearnedCode, so Test stays
             // disabled.

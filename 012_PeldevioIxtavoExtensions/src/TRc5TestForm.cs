@@ -282,6 +282,13 @@ namespace Peldevio.Ixtavo.Extensions
 
 		private void CommStatus( object sender, TUploadStatusEventArgs e )
 		{
+			// The translator answers on its own thread; Mono, unlike Win32, does not pass window
+			// calls over to the window's thread, so the handlers move there themselves.
+			if( InvokeRequired )
+			{
+				Invoke( new UploadStatusEventHandler( CommStatus ), new object[] { sender, e } );
+				return;
+			}
 			// Every status update from the translator is treated as a failed send.
 			MessageBox.Show( e.Message, "Error Sending Test Command" );
 			m_statusLabel.Text = "Failed to Send";
@@ -292,6 +299,11 @@ namespace Peldevio.Ixtavo.Extensions
        
 		private void TestCommandSent( object sender, EventArgs e )
 		{
+			if( InvokeRequired )
+			{
+				Invoke( new TIrTranslator.TestCommandDelegate( TestCommandSent ), new object[] { sender, e } );
+				return;
+			}
 			// The user's answer becomes TestSuccessful, replacing any earlier result.
 			DialogResult res = MessageBox.Show( this, "Was the test successful?", "Test Result", MessageBoxButtons.YesNo, MessageBoxIcon.Question );
 

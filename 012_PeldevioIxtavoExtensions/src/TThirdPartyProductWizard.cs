@@ -715,11 +715,24 @@ namespace Peldevio.Ixtavo.Extensions
 
 		private void DeviceDetected(object sender, TPollingEventArgs e)
 		{
+			// The poller calls back on its own thread; Mono, unlike Win32, does not pass window
+			// calls over to the window's thread, so the handlers move there themselves.
+			if (InvokeRequired)
+			{
+				Invoke(new TPoller.DeviceDetectedDelegate(DeviceDetected), new object[] {sender, e});
+				return;
+			}
 			m_pollingTextBox.Text += "Detected device " + e.PolledDevices[0] + Environment.NewLine;
 		}
 
 		private void FinishedDevicePolling(object sender, TPollingEventArgs e)
 		{
+			if (InvokeRequired)
+			{
+				Invoke(new TPoller.PollCompleteDelegate(FinishedDevicePolling), new object[] {sender, e});
+				return;
+			}
+
 			// check for poller error..
 			bool ignorePollingError = false;
 			if (e.PollMessage.Length > 0)

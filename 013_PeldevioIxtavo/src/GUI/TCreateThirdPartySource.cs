@@ -1969,6 +1969,18 @@ namespace Peldevio.Ixtavo.GUI
 			{
 				m_miscSourceType = m_3ppDef.SourceSubType ;
 			}
+
+			// A definition that names no sub-type, such as one written by hand, asks the user for
+			// it; the choice is kept in the definition. Cancel leaves the sub-type unknown.
+			if ( m_miscSourceType == null || m_miscSourceType.Length == 0 )
+			{
+				TMiscSourceTypeSelection selection = new TMiscSourceTypeSelection();
+				if ( selection.ShowDialog( this ) == DialogResult.OK )
+				{
+					m_miscSourceType = selection.SourceType.ToString();
+					m_3ppDef.SourceSubType = m_miscSourceType;
+				}
+			}
 		}
 
 		/// <summary>
