@@ -716,8 +716,10 @@ namespace Peldevio.Ixtavo.Extensions
 		private void DeviceDetected(object sender, TPollingEventArgs e)
 		{
 			// The poller calls back on its own thread; Mono, unlike Win32, does not pass window
-			// calls over to the window's thread, so the handlers move there themselves.
-			if (InvokeRequired)
+			// calls over to the window's thread, so the handlers move there themselves. The text
+			// box is asked, because Mono starts the poll while it is still making this window,
+			// whose InvokeRequired is false until then.
+			if (m_pollingTextBox.InvokeRequired)
 			{
 				Invoke(new TPoller.DeviceDetectedDelegate(DeviceDetected), new object[] {sender, e});
 				return;
@@ -727,7 +729,7 @@ namespace Peldevio.Ixtavo.Extensions
 
 		private void FinishedDevicePolling(object sender, TPollingEventArgs e)
 		{
-			if (InvokeRequired)
+			if (m_pollingTextBox.InvokeRequired)
 			{
 				Invoke(new TPoller.PollCompleteDelegate(FinishedDevicePolling), new object[] {sender, e});
 				return;
