@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using Peldevio.ApplicationBlocks.DocumentView;
+using Peldevio.ApplicationBlocks.InformationExchange;
 using Peldevio.Ixtavo;
 using Peldevio.Ixtavo.Extensions;
 using Peldevio.Ixtavo.GUI;
@@ -37,6 +38,8 @@ namespace Ixtavo.Tests
 		{
 			m_Folder = TestData.Folder;
 			Environment.SetEnvironmentVariable("SIO7232_PORT21", "IRT:7");
+			// Another test's second main window may have taken over the "commport" item.
+			TPeldevioInfoRegistry.Instance.RegisterItems(TMainForm.Instance);
 			m_Options = ((TGeneralOptions)TMainForm.Instance.MainOptions).UploadOptions;
 			m_OldPort = m_Options.ComPort;
 			m_Options.ComPort = PORT;
