@@ -24,7 +24,7 @@
 #define QUEUE 8192
 
 typedef struct {
-	char kind[4], id[16];
+	char kind[4], id[32];	/* ids up to 31 characters: a Vekto product ID is 19 */
 	int polling, asleep, receiving, learning, learnAddressed, uploading;
 	char *received, *document;	/* the document coming in, the last one completed */
 	char injected[128], learned[128], emitted[128];

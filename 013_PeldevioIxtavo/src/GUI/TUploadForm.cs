@@ -215,6 +215,13 @@ namespace Peldevio.Ixtavo.GUI
 		#region Private Methods
 		private void ProgressUpdate(Object sender, TUploadProgressEventArgs e)
 		{
+			// Progress and status come from the upload's worker threads. Mono's controls must be
+			// changed on the window's own thread, so both handlers are marshalled to it.
+			if (InvokeRequired)
+			{
+				Invoke(m_ProgressEventDelegate, new object[] {sender, e});
+				return;
+			}
 			m_ProgressLabel.Text = e.Progress + "%";
 			// ProgressBar throws ArgumentOutOfRangeException for a value outside Minimum..Maximum,
 			// which is 0..100 here, so e.Progress must stay in that range.
@@ -226,6 +233,11 @@ namespace Peldevio.Ixtavo.GUI
 		/// </summary>
 		private void StatusUpdate(Object sender, TUploadStatusEventArgs e)
 		{
+			if (InvokeRequired)
+			{
+				Invoke(m_StatusEventDelegate, new object[] {sender, e});
+				return;
+			}
 			// has the upload paused (for example between rooms)?
 			if (e.CurrentStatus == UploadStatus.Paused)
 			{
@@ -242,11 +254,12 @@ namespace Peldevio.Ixtavo.GUI
 						m_ShowErrorMsg = false;
 					}
 					// When uploading everything, Paused leaves the window open and enables
-					// Skip. For Room, RCU, Receiver and third-party uploads the window also stays
-					// open after the message.
+					// Skip and Continue. For Room, RCU, Receiver and third-party uploads the
+					// window also stays open after the message.
 					if(m_CurrentUploadType == UploadType.All)
 					{
 						m_SkipButton.Enabled = true;
+						m_ContinueButton.Enabled = true;
 						return;
 					}
 					else if(m_CurrentUploadType == UploadType.Driver)
