@@ -1107,6 +1107,10 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls{
 		
 		public  void ControlEnableChanged(object sender,System.EventArgs e)
 		{
+			// On Mono a modal dialog disables its owner form, and the panes' Enabled follows it;
+			// relaying then would re-raise the change for each pane without end.
+			if (!this.Enabled)
+				return;
 			RelayControls();
 			TestHidePanel();
 		}
