@@ -159,6 +159,23 @@ namespace Ixtavo.Tests
 			Assert.Equal("Upload Complete", status);
 			Assert.Equal(new object[] {true, true, false}, skip.ToArray());
 			Assert.Equal(new string[] {"Upload non-peldevio products in room Kitchen"}, messages.ToArray());
+
+			// Again, for the non-Peldevio sources alone, as the draw area's Upload Non-Peldevio
+			// opens it: only the new window reports, and only the IR translator's pause.
+			messages.Clear();
+			status = null;
+			Upload(installation, delegate
+			{
+				TUploadForm form = new TUploadForm(installation);
+				form.SelectType(installation.RoomList[1], null);
+				form.ShowDialog();
+			}, delegate(Form form)
+			{
+				status = ((Label)TestUi.Field(form, "m_StatusLabel")).Text;
+				TestUi.Click(form, "m_ContinueButton_Click");
+			}, messages);
+			Assert.Equal("Upload Complete", status);
+			Assert.Equal(new string[] {"Connect IR Device 7 or press Abort to stop upload"}, messages.ToArray());
 			XmlDocument receiver = Held(21, RECEIVER_ID);
 			Assert.Equal("RCU", receiver.SelectSingleNode("/LR2/ZoneRCU/@type").Value);
 			Assert.Equal("Intersekt", receiver.SelectSingleNode("/LR2/MainController/@type").Value);

@@ -98,7 +98,7 @@ namespace Peldevio.Ixtavo.GUI
                 this.m_Details.AdvancedPropertiesControl.Location = new Point(5, this.m_InSubzone.Height + 10);
                 Rectangle controlDrawArea = new Rectangle(5, this.m_InSubzone.Height + 10,
                     this.m_Details.AdvancedPropertiesControl.ControlSize.Width,
-                    this.m_Details.AdvancedPropertiesControl.ControlSize.Height);
+                    this.m_Details.AdvancedPropertiesControl.ControlSize.Height + this.VerticalControlSpacing);
                 this.ControlDrawArea = controlDrawArea;
                 this.m_CancelButton.Location = new Point(this.ClientSize.Width - this.m_CancelButton.Width - 5,
                     this.m_Details.AdvancedPropertiesControl.Location.Y + this.m_Details.AdvancedPropertiesControl.Height + 5);

@@ -1143,6 +1143,10 @@ namespace Peldevio.Ixtavo.GUI
 						break;
 				}
 			}
+			// A closed window no longer follows the installation, so a later upload window is
+			// the only one that hears its statuses.
+			m_CurrentInstallation.ProgressUpdate -= m_ProgressEventDelegate;
+			m_CurrentInstallation.StatusUpdate -= m_StatusEventDelegate;
 		}
 
 		private void m_TypeRoomOrRCUComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
