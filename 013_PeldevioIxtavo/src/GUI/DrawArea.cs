@@ -857,6 +857,10 @@ namespace Peldevio.Ixtavo.GUI
 			roomImg.ProductDoubleClick		+= new EventHandler(this.ProductEdit_DoubleClick);
 
 			Controls.Add(roomImg);
+			// The local room grid starts above the main room's top edge; local rooms stay in front
+			// so their products can be seen and picked.
+			if (!drawRoom.IsMainRoom)
+				roomImg.BringToFront();
 			// When an image holds the selected room, RCU or source, that room becomes m_HostRoom
 			// and the method returns true.
 			if (drawRoom == SelectedRoom) 

@@ -85,7 +85,7 @@ namespace Peldevio.Ixtavo.GUI
         }
 
         public TSourceConfigurationForm(TRoom room, TProductDetails productDetails, TInstallationDefinition installation, bool ixtavo1)
-            : base(TDynamicControlsForm.LayoutType.MultiColumn)
+            : base(TDynamicControlsForm.LayoutType.MultiColumnWithScroll)
 		{
 			InitializeComponent();
 
@@ -116,7 +116,7 @@ namespace Peldevio.Ixtavo.GUI
         }
 
         public TSourceConfigurationForm(TRoom room, TSourceDevice sourceDevice, TInstallationDefinition installation, bool bRemote, bool ixtavo1)
-            : base(TDynamicControlsForm.LayoutType.MultiColumn)
+            : base(TDynamicControlsForm.LayoutType.MultiColumnWithScroll)
         {
             InitializeComponent();
             this.m_RemoteControl = bRemote;
