@@ -23,8 +23,8 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void FirstRoomAddedIsTheMainRoomAndTheNextALocalRoomOnItsSocket()
 		{
-			TRoom mainRoom = NewMainRoom("DesMain");
-			TRoom localRoom = AddRoom("DesLoc", "LINE RECEIVER", null);
+			TRoom mainRoom = TestRooms.NewMainRoom("DesMain");
+			TRoom localRoom = TestRooms.AddRoom("DesLoc", "LINE RECEIVER", null);
 
 			Assert.True(mainRoom.IsMainRoom);
 			Assert.False(localRoom.IsMainRoom);
@@ -36,7 +36,7 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void DoubleClickedRoomTakesTheDriverPropertiesEditedInItsDialog()
 		{
-			TRoom room = NewMainRoom("PropMain");
+			TRoom room = TestRooms.NewMainRoom("PropMain");
 			EditRoom(room, delegate(Form form)
 			{
 				EditDriver(form, delegate(Form properties)
@@ -54,7 +54,7 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void SourceDroppedOnARoomIsConfiguredAndEditedThroughTheMainWindow()
 		{
-			TRoom room = NewMainRoom("SrcMain");
+			TRoom room = TestRooms.NewMainRoom("SrcMain");
 			TSourceDevice source = AddSource(room, "CD", 2);
 			Assert.Equal("CD", source.SourceDetails.SourceName);
 			Assert.Equal(2, room.RoomController.GetPortNumber(source));
@@ -70,8 +70,8 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void RcuDroppedOnALocalRoomIsCreatedAndEditedWithItsAdvancedProperties()
 		{
-			NewMainRoom("RcuMain");
-			TRoom room = AddRoom("RcuLoc", "LINE RECEIVER", null);
+			TestRooms.NewMainRoom("RcuMain");
+			TRoom room = TestRooms.AddRoom("RcuLoc", "LINE RECEIVER", null);
 			TProductDetails product = TProducts.Instance.GetProduct("VEKTO", TProductDetails.ItemTypes.RCU);
 			TestUi.WhenShown(typeof(TRcuConfigurationForm), delegate(Form form)
 			{
@@ -92,8 +92,8 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void CopiedRoomIsPastedUnderANewNameAndCutAgain()
 		{
-			NewMainRoom("CutMain");
-			TRoom room = AddRoom("CutLoc", "LINE RECEIVER", null);
+			TestRooms.NewMainRoom("CutMain");
+			TRoom room = TestRooms.AddRoom("CutLoc", "LINE RECEIVER", null);
 			TMainForm main = TMainForm.Instance;
 			TDrawArea drawArea = main.ActiveDrawArea;
 			drawArea.SelectedRoom = room;
@@ -116,8 +116,8 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void DeleteAskedByTheDrawAreaRemovesALocalRoomButNeverTheMainRoom()
 		{
-			TRoom mainRoom = NewMainRoom("DelMain");
-			TRoom room = AddRoom("DelLoc", "LINE RECEIVER", null);
+			TRoom mainRoom = TestRooms.NewMainRoom("DelMain");
+			TRoom room = TestRooms.AddRoom("DelLoc", "LINE RECEIVER", null);
 			TInstallationDefinition installation = TMainForm.Instance.ActiveInstallation;
 			TMainForm.Instance.SaveInstallation(installation, System.IO.Path.GetTempFileName());
 			TDrawArea drawArea = TMainForm.Instance.ActiveDrawArea;
@@ -136,8 +136,8 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void FewerRoomBoxesThanTheLocalRoomsUseIsRefusedWithTheRuleResultsText()
 		{
-			TRoom mainRoom = NewMainRoom("RuleMain");
-			AddRoom("RuleLoc", "LINE RECEIVER", delegate(Form form)
+			TRoom mainRoom = TestRooms.NewMainRoom("RuleMain");
+			TestRooms.AddRoom("RuleLoc", "LINE RECEIVER", delegate(Form form)
 			{
 				((ComboBox)TestUi.Field(form, "m_roomBoxNumberComboBox")).SelectedItem = 2;
 				((ComboBox)TestUi.Field(form, "m_roomNumberComboBox")).SelectedIndex = 0;
@@ -169,11 +169,11 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void NewDriverChosenForARoomUnplugsItsSources()
 		{
-			TRoom room = NewMainRoom("DrvMain");
+			TRoom room = TestRooms.NewMainRoom("DrvMain");
 			TSourceDevice source = AddSource(room, "CD", 1);
 			EditRoom(room, delegate(Form form)
 			{
-				ChooseDriver(form, "LOEWE");
+				TestRooms.ChooseDriver(form, "LOEWE");
 				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
 			});
 
@@ -183,45 +183,6 @@ namespace Ixtavo.Tests
 		}
 
 		#region Rooms, sources and dialogs as a user works them
-		/// <summary>
-		/// File > New, then Installation > Add room with the INTERSEKT 8 driver.
-		/// </summary>
-		private static TRoom NewMainRoom(string name)
-		{
-			TMainForm.Instance.NewInstallation();
-			return AddRoom(name, "INTERSEKT 8", null);
-		}
-
-		/// <summary>
-		/// Installation > Add room with the given driver or receiver; whatever else the user does
-		/// in the dialog comes before OK.
-		/// </summary>
-		private static TRoom AddRoom(string name, string controller, TestUi.DialogHandler more)
-		{
-			TestUi.WhenShown(typeof(TRoomCreationForm), delegate(Form form)
-			{
-				((TextBox)TestUi.Field(form, "m_nameTextBox")).Text = name;
-				ChooseDriver(form, controller);
-				if (more != null)
-					more(form);
-				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
-			}, delegate { TestUi.Click(TMainForm.Instance, "mnuAddRoom_Click"); });
-			TInstallationDefinition installation = TMainForm.Instance.ActiveInstallation;
-			return installation.RoomList[installation.RoomList.Count - 1];
-		}
-
-		private static void ChooseDriver(Form roomForm, string controller)
-		{
-			ComboBox drivers = (ComboBox)TestUi.Field(roomForm, "m_driverComboBox");
-			for (int i = 0; i < drivers.Items.Count; i++)
-			{
-				if (((TImageComboBox.TImageComboBoxItem)drivers.Items[i]).Label == controller)
-					drivers.SelectedIndex = i;
-			}
-			// the user's choice raises SelectionChangeCommitted
-			TestUi.Call(roomForm, "m_driverComboBox_SelectionChangeCommitted", drivers, EventArgs.Empty);
-		}
-
 		/// <summary>
 		/// Double-clicks the room in the draw area and works its dialog.
 		/// </summary>

@@ -24,7 +24,7 @@ namespace Ixtavo.Tests
 		public void RoomAddedToTheLibraryIsPlacedAgainWithItsSourceAndDeletedFromTheItemsArea()
 		{
 			TMainForm main = TMainForm.Instance;
-			TRoom room = NewMainRoom("LibMain");
+			TRoom room = TestRooms.NewMainRoom("LibMain");
 			AddSource(room, "CD");
 			main.ActiveDrawArea.SelectedRoom = room;
 			TestUi.Click(main.ActiveDrawArea, "mnuAddToLib_Click");
@@ -55,8 +55,8 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void MagnifierFollowsTheSelectedRoomUntilARoomIsLockedToIt()
 		{
-			TRoom mainRoom = NewMainRoom("MagMain");
-			TRoom localRoom = AddRoom("MagLoc", "LINE RECEIVER", null);
+			TRoom mainRoom = TestRooms.NewMainRoom("MagMain");
+			TRoom localRoom = TestRooms.AddRoom("MagLoc", "LINE RECEIVER", null);
 			TDrawArea drawArea = TMainForm.Instance.ActiveDrawArea;
 			TMagnifierView magnifier = (TMagnifierView)TestUi.Field(TMainForm.Instance, "m_Magnifier");
 
@@ -88,7 +88,7 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void TunerPresetsChosenInTheRoomDialogStayWithTheRoom()
 		{
-			TRoom room = NewMainRoom("PreMain");
+			TRoom room = TestRooms.NewMainRoom("PreMain");
 			TMainForm.Instance.ActiveDrawArea.SelectedRoom = room;
 			TestUi.WhenShown(typeof(TRoomCreationForm), delegate(Form form)
 			{
@@ -138,9 +138,9 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void MainRoomSourceUncheckedForALocalRoomIsNotShared()
 		{
-			TRoom mainRoom = NewMainRoom("SrcMain");
+			TRoom mainRoom = TestRooms.NewMainRoom("SrcMain");
 			AddSource(mainRoom, "CD");
-			TRoom localRoom = AddRoom("SrcLoc", "LINE RECEIVER", delegate(Form form)
+			TRoom localRoom = TestRooms.AddRoom("SrcLoc", "LINE RECEIVER", delegate(Form form)
 			{
 				TestUi.WhenShown(typeof(TMainRoomSourcesForm), delegate(Form sources)
 				{
@@ -156,8 +156,8 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void GroupMadeInTheGroupListHoldsTheRoomsChosenForIt()
 		{
-			TRoom mainRoom = NewMainRoom("GrpMain");
-			TRoom localRoom = AddRoom("GrpLoc", "LINE RECEIVER", null);
+			TRoom mainRoom = TestRooms.NewMainRoom("GrpMain");
+			TRoom localRoom = TestRooms.AddRoom("GrpLoc", "LINE RECEIVER", null);
 			// the list follows the installation: it knows the main room added a moment ago
 			TGroupListForm groups = (TGroupListForm)TestUi.Field(TMainForm.Instance, "m_GroupList");
 			// the panel is on screen in the program; Mono lists selected items only then
@@ -178,8 +178,8 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void GroupControlledByTheSelectedRoomFollowsItsRenaming()
 		{
-			NewMainRoom("CtlMain");
-			TRoom localRoom = AddRoom("CtlLoc", "LINE RECEIVER", null);
+			TestRooms.NewMainRoom("CtlMain");
+			TRoom localRoom = TestRooms.AddRoom("CtlLoc", "LINE RECEIVER", null);
 			TGroupListForm groups = (TGroupListForm)TestUi.Field(TMainForm.Instance, "m_GroupList");
 			TestUi.Click(groups, "m_newButton_Click");
 			TMainForm.Instance.ActiveDrawArea.SelectedRoom = localRoom;
@@ -242,41 +242,6 @@ namespace Ixtavo.Tests
 		#endregion
 
 		#region Rooms built as a user builds them
-		/// <summary>
-		/// File > New, then Installation > Add room with the INTERSEKT 8 driver.
-		/// </summary>
-		private static TRoom NewMainRoom(string name)
-		{
-			TInstallationDefinition installation = TMainForm.Instance.NewInstallation();
-			AddRoom(name, "INTERSEKT 8", null);
-			return installation.GetMainRoom();
-		}
-
-		/// <summary>
-		/// Installation > Add room with the given driver or receiver, at the first free socket;
-		/// whatever else the user does in the dialog comes before OK.
-		/// </summary>
-		private static TRoom AddRoom(string name, string controller, TestUi.DialogHandler more)
-		{
-			TestUi.WhenShown(typeof(TRoomCreationForm), delegate(Form form)
-			{
-				((TextBox)TestUi.Field(form, "m_nameTextBox")).Text = name;
-				ComboBox drivers = (ComboBox)TestUi.Field(form, "m_driverComboBox");
-				for (int i = 0; i < drivers.Items.Count; i++)
-				{
-					if (((TImageComboBox.TImageComboBoxItem)drivers.Items[i]).Label == controller)
-						drivers.SelectedIndex = i;
-				}
-				// the user's choice raises SelectionChangeCommitted
-				TestUi.Call(form, "m_driverComboBox_SelectionChangeCommitted", drivers, EventArgs.Empty);
-				if (more != null)
-					more(form);
-				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
-			}, delegate { TestUi.Click(TMainForm.Instance, "mnuAddRoom_Click"); });
-			TInstallationDefinition installation = TMainForm.Instance.ActiveInstallation;
-			return installation.RoomList[installation.RoomList.Count - 1];
-		}
-
 		/// <summary>
 		/// Drops the Sondek CD12 from the items area onto the room and names it.
 		/// </summary>
