@@ -148,12 +148,13 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 		/// </summary>
 		private void LoadExisting()
 		{
-			// Values are added in the order the registry reports their names, and anything beyond
-			// m_maxEntries is dropped.
+			// Values are added by their position names as Persist writes them, most recent first
+			// (the registry may report the names in any order), and anything beyond m_maxEntries is
+			// dropped.
 			if(m_regKey != null)
-				foreach(string valueName in m_regKey.GetValueNames())
+				for(int position = 0; position < m_regKey.ValueCount; position++)
 					if(m_mruList.Count < m_maxEntries)
-						m_mruList.Add(m_regKey.GetValue(valueName));
+						m_mruList.Add(m_regKey.GetValue(position.ToString()));
 		} // LoadExisting
 
 		/// <summary>

@@ -220,6 +220,7 @@ namespace Peldevio.Ixtavo.GUI
 			MainMenu menu = new MainMenu();
 
 			MenuItem file = menu.MenuItems.Add("&File");
+			file.Popup += new EventHandler(mnuFile_Popup);
 			file.MenuItems.Add(new MenuItem("&New", new EventHandler(mnuNew_Click), Shortcut.CtrlN));
 			file.MenuItems.Add(new MenuItem("&Open...", new EventHandler(mnuOpen_Click), Shortcut.CtrlO));
 			file.MenuItems.Add("&Import room definition...", new EventHandler(mnuImport_Click));
@@ -302,8 +303,8 @@ namespace Peldevio.Ixtavo.GUI
 			m_EditToolBar = CreateToolBar("Edit", new string[] {"Cut", "Copy", "Paste", "Delete"});
 			m_ItemToolBar = CreateToolBar("Item", new string[] {"Add room", "Properties", "Zoom"});
 			m_ToolBarManager.AddRange(new TUnmanagedToolBar[] {m_InstallationToolBar, m_EditToolBar, m_ItemToolBar});
-			m_ToolBarManager.RestoreToolbars(m_Settings.ToolBars);
 			ApplyEnabledToolBars();
+			m_ToolBarManager.RestoreToolbars(m_Settings.ToolBars);
 		}
 
 		private TUnmanagedToolBar CreateToolBar(string text, string[] buttons)
@@ -346,6 +347,21 @@ namespace Peldevio.Ixtavo.GUI
 				case "Add room": mnuAddRoom_Click(sender, e); break;
 				case "Properties": mnuProperties_Click(sender, e); break;
 				case "Zoom": mnuZoom_Click(sender, e); break;
+			}
+		}
+
+		/// <summary>
+		/// While an installation is maximized, Mono shows a copy of the menu made when it was first
+		/// maximized; the copy's recent files are brought up to date as its File menu opens.
+		/// </summary>
+		private void mnuFile_Popup(object sender, EventArgs e)
+		{
+			MenuItem recentFiles = ((MenuItem)sender).MenuItems[m_RecentFiles.Index];
+			if (recentFiles != m_RecentFiles)
+			{
+				recentFiles.MenuItems.Clear();
+				foreach (MenuItem item in m_RecentFiles.MenuItems)
+					recentFiles.MenuItems.Add(item.CloneMenu());
 			}
 		}
 
@@ -554,7 +570,14 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			if (m_ActiveDrawAreaForm == sender)
 			{
-				Activate(null);
+				// Mono raises no MdiChildActivate for the installation left in front
+				TDrawAreaForm front = null;
+				foreach (Form child in MdiChildren)
+				{
+					if (child != sender && front == null)
+						front = child as TDrawAreaForm;
+				}
+				Activate(front);
 			}
 		}
 		#endregion
@@ -657,6 +680,11 @@ namespace Peldevio.Ixtavo.GUI
 		/// </summary>
 		public void AddRoomToLibrary(TRoom room)
 		{
+			if (m_Products.ProductExists(room.RoomName))
+			{
+				MessageBox.Show(this, "A product named " + room.RoomName + " is already in the catalogue.", "Add to room library", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return;
+			}
 			TProductDetails product = new TProductDetails(room.RoomName, TProductDetails.ItemTypes.Room, null);
 			XmlSerializer serializer = new XmlSerializer(typeof(TRoom));
 			MemoryStream stream = new MemoryStream();
@@ -737,7 +765,7 @@ namespace Peldevio.Ixtavo.GUI
 		private void mnuDelete_Click(object sender, EventArgs e)
 		{
 			TDrawArea drawArea = ActiveDrawArea;
-			if (drawArea != null && drawArea.SelectedRoom != null && ActiveInstallation.GetMainRoom() != drawArea.SelectedRoom)
+			if (drawArea != null && ActiveInstallation.GetMainRoom() != drawArea.SelectedRoom)
 			{
 				DeleteItem(drawArea, ActiveInstallation, new TDrawAreaRightBtnRoomEventArgs(drawArea.SelectedSource, drawArea.SelectedRcu, drawArea.SelectedRoom, "Delete"));
 			}
@@ -793,6 +821,8 @@ namespace Peldevio.Ixtavo.GUI
 
 		private void mnuToolBars_Click(object sender, EventArgs e)
 		{
+			// the toolbars may have been shown or hidden in Customise toolbars since
+			m_Settings.EnabledToolBars = new TEnabledToolBars(m_InstallationToolBar.Visible, m_EditToolBar.Visible, m_ItemToolBar.Visible);
 			TCustomise form = new TCustomise(m_Settings.EnabledToolBars.Clone());
 			if (form.ShowDialog(this) == DialogResult.OK)
 			{
