@@ -24,23 +24,15 @@ namespace Peldevio.ApplicationBlocks.InformationExchange
 	public sealed class PeldevioInfoItemAttribute : Attribute
 	{
 		private string m_itemName;
-		private bool m_byReference;
 
 		public PeldevioInfoItemAttribute(string itemName, bool byReference)
 		{
 			m_itemName = itemName;
-			m_byReference = byReference;
 		}
 
 		public string ItemName
 		{
 			get { return m_itemName; }
-		}
-
-		/// <summary>True where the item is meant to be read by reference.</summary>
-		public bool ByReference
-		{
-			get { return m_byReference; }
 		}
 	}
 
