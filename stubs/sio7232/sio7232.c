@@ -5,9 +5,14 @@
  * listed in the environment variable SIO7232_PORT<n>, read at every sio_open, as kind:id pairs,
  * e.g. SIO7232_PORT3="IRT:7,IRT:9,LR2:42" (IRT = IR translator, LR2 = line receiver or room
  * amp, RCU = room control unit). A port whose variable is unset does not exist. Each unit
- * answers the lines the host writes with a reply computed from the request and its own state,
- * following the protocol in gaps/serial.md. The state lives with the bus, not with the open
- * handle, so it survives the host closing and reopening the port.
+ * answers the lines the host writes with a reply computed from the request and its own state.
+ * A request is one line, [@id@[ ]]$WORD[ args]$ and CR LF (@@ or no address: any unit); the
+ * reply is #id#!$WORD[ result]$ and CR LF, without #id# when the request had no address, and
+ * !$FAIL$ for a request refused. The words are those the program sends: POLL START, POLL ID,
+ * POLL SLEEP, POLL DONE, ECHO, ID ?, DEFAULTS, RESET, RS232PATH, CONNECTSTATE OFF, ENDUPLOAD,
+ * RCUSTARTUPLOAD, RCUENDUPLOAD, XMLSTART, XML '<line>' $<sum>$, XMLEND, LEARN and SEND. The
+ * state lives with the bus, not with the open handle, so it survives the host closing and
+ * reopening the port.
  *
  * Exports the sio_* calls the project makes, sio_cnt_irq, and sio_sim_* hooks for tests.
  * Build: gcc -shared -fPIC -O2 -o libsio7232.so sio7232.c -lpthread
