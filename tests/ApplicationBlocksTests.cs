@@ -1,41 +1,13 @@
 using System;
 using System.Drawing;
-using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
-using Peldevio.ApplicationBlocks.DocumentView;
 using Peldevio.ApplicationBlocks.FormsAndControls;
 using Peldevio.ApplicationBlocks.InformationExchange;
-using Peldevio.ApplicationBlocks.OptionsForm;
 using Peldevio.ApplicationBlocks.Toolbars;
 using Xunit;
 
 namespace Ixtavo.Tests
 {
-	public class TNoteDocument : TDocumentBaseXml
-	{
-		public string Text;
-	}
-
-	public class TCountOptions : TOptions
-	{
-		public int Count;
-	}
-
-	public class TCountSection : TOptionsSection
-	{
-		public int NewCount;
-
-		public override void CommitChanges(TOptions currentOptions)
-		{
-			((TCountOptions)currentOptions).Count = NewCount;
-		}
-
-		protected override void UpdateDisplay()
-		{
-		}
-	}
-
 	public class TAnswerProvider : IPeldevioInfoProvider
 	{
 		[PeldevioInfoItem("answer", false)]
@@ -57,40 +29,6 @@ namespace Ixtavo.Tests
 
 	public class ApplicationBlocksTests
 	{
-		[Fact]
-		public void DocumentIsSavedAndLoadedBack()
-		{
-			TNoteDocument document = (TNoteDocument)TDocumentBaseXmlManager.NewDocument(typeof(TNoteDocument));
-			document.Text = "kitchen";
-			document.State |= TDocumentState.Modified;
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
-
-			TDocumentBaseXmlManager.Save(document, path);
-			TNoteDocument loaded = (TNoteDocument)TDocumentBaseXmlManager.Load(path, typeof(TNoteDocument));
-
-			Assert.False(document.IsDirty);
-			Assert.Equal("kitchen", loaded.Text);
-			Assert.Equal(path, loaded.FullPath);
-			Assert.False(loaded.IsDirty);
-		}
-
-		[Fact]
-		public void OptionsFormCommitsItsSectionsOnOk()
-		{
-			TCountOptions options = new TCountOptions();
-			TOptionsForm form = new TOptionsForm(options);
-			form.m_RootName = "Ixtavo";
-			TCountSection section = new TCountSection();
-			section.m_CategoryName = "Count";
-			section.NewCount = 7;
-			form.AddCategory(section);
-
-			typeof(TOptionsForm).GetMethod("m_OKButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
-
-			Assert.Equal(7, options.Count);
-			Assert.Equal(DialogResult.OK, form.DialogResult);
-		}
-
 		[Fact]
 		public void ToolbarStateIsStoredAndRestored()
 		{

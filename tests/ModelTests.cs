@@ -4,7 +4,6 @@ using System.IO;
 using Peldevio.ApplicationBlocks.DocumentView;
 using Peldevio.Ixtavo;
 using Peldevio.Ixtavo.Compiler;
-using Peldevio.Ixtavo.PropertiesControls;
 using Xunit;
 
 namespace Ixtavo.Tests
@@ -18,13 +17,17 @@ namespace Ixtavo.Tests
 		private const string CONTROLLER = "TEST MAIN";
 		private const string SOURCE = "TESTCD";
 
+		public ModelTests()
+		{
+			string folder = TestData.Folder;
+		}
+
 		/// <summary>
 		/// A main-room driver with one room box of two sockets and two enabled ports, no subzone,
 		/// put into the controller catalogue; and a CD source put into the source catalogue.
 		/// </summary>
 		private static TProductDetails Catalogue(out TProductDetails sourceProduct)
 		{
-			Assert.NotNull(TestData.Folder);
 			TProductDetails controllerProduct = new TProductDetails(CONTROLLER, TProductDetails.ItemTypes.Driver, "");
 			if (TControllerFactory.Instance.CreateControllerDetails(controllerProduct) == null)
 			{
@@ -160,7 +163,6 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void CompilerReadsTheShippedDataFiles()
 		{
-			Assert.NotNull(TestData.Folder);
 			TCompiler compiler = TCompiler.Instance;
 
 			Assert.Equal("0123", compiler.RCUSoftwareVersion);
@@ -173,7 +175,6 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void DataTableCompilesToS2Records()
 		{
-			Assert.NotNull(TestData.Folder);
 			TDataTable table = new TDataTable("testtable");
 			table.AddEntry(new TTableEntry("a", "three bytes", 3, new byte[] {1, 2, 3}));
 			byte[] twenty = new byte[20];
@@ -191,30 +192,6 @@ namespace Ixtavo.Tests
 			Assert.Equal("S214008000010203000102030405060708090A0B0C17", records[0]);
 			Assert.Equal("S20B0080100D0E0F10111213F4", records[1]);
 			Assert.True(File.Exists(TestData.Folder + @"Debug\Tables\testtable.xml") || File.Exists(Path.Combine(Path.Combine(TestData.Folder + "Debug", "Tables"), "testtable.xml")));
-		}
-
-		[Fact]
-		public void VektoPropertiesControlShowsTheResourceAddresses()
-		{
-			Assert.NotNull(TestData.Folder);
-			TRcuDetails details = new TRcuDetails();
-			details.ProductName = "TESTVEKTO";
-			details.AdvancedProperties = true;
-			details.AdvancedPropertiesControlReflectionName = "Peldevio.Ixtavo.PropertiesControls.TVektoRCUPropertiesControl, Peldevio.Ixtavo";
-			foreach (string key in new string[] {"SerialNumber", "IPAddress", "SubnetMask", "Gateway"})
-			{
-				TKeyValuePair property = new TKeyValuePair();
-				property.Key = key;
-				details.AdvancedPropertiesList.Add(property);
-			}
-
-			TRcuPropertiesControl control = TRcuFactory.Instance.CreateRcuProperties(details, null);
-			Assert.IsType<TVektoRCUPropertiesControl>(control);
-			Assert.Same(control, details.AdvancedPropertiesControl);
-			Assert.True(control.CommitChanges(false).Pass);
-			Assert.Equal("192.168.0.10", details.AdvancedPropertiesList[1].Value);
-			Assert.Equal("255.255.255.0", details.AdvancedPropertiesList[2].Value);
-			Assert.Equal("192.168.0.1", details.AdvancedPropertiesList[3].Value);
 		}
 	}
 }

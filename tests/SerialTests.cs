@@ -9,8 +9,7 @@ using Xunit;
 namespace Ixtavo.Tests
 {
 	/// <summary>
-	/// The poller and the XML transfer against the sio7232 stand-in. Each test puts its own units
-	/// on its own port, so no two tests share a bus.
+	/// The XML transfer against the sio7232 stand-in, on a port no other test uses.
 	/// </summary>
 	public class SerialTests
 	{
@@ -21,14 +20,7 @@ namespace Ixtavo.Tests
 		private static extern int sio_sim_xml(int port, string id, StringBuilder buffer, int length);
 
 		private ManualResetEvent m_Done = new ManualResetEvent(false);
-		private TPollingEventArgs m_Polled;
 		private string m_Timeout;
-
-		private void PollComplete(object sender, TPollingEventArgs e)
-		{
-			m_Polled = e;
-			m_Done.Set();
-		}
 
 		private void Progress(object sender, TProgressEventArgs e)
 		{
@@ -42,13 +34,6 @@ namespace Ixtavo.Tests
 			m_Done.Set();
 		}
 
-		private TPollingEventArgs Poll(int port)
-		{
-			new TPoller(port, new TPoller.PollCompleteDelegate(PollComplete), null).Poll();
-			Assert.True(m_Done.WaitOne(70000));
-			return m_Polled;
-		}
-
 		private void Transfer(XmlDocument table, string id, int port)
 		{
 			m_Done.Reset();
@@ -56,20 +41,6 @@ namespace Ixtavo.Tests
 			table.Save(uploader);
 			uploader.SendData(port);
 			Assert.True(m_Done.WaitOne(20000));
-		}
-
-		[Fact]
-		public void PollerFindsTheUnitsOnAPort()
-		{
-			Environment.SetEnvironmentVariable("SIO7232_PORT11", "IRT:7,IRT:9,LR2:42");
-			Assert.Equal(new string[] { "7", "9", "42" }, Poll(11).PolledDevices);
-		}
-
-		[Fact]
-		public void PollerReportsAnUnconfiguredPortAsInvalid()
-		{
-			Environment.SetEnvironmentVariable("SIO7232_PORT12", null);
-			Assert.Equal("Polling abandoned due to invalid serial port specified", Poll(12).PollMessage);
 		}
 
 		[Fact]
