@@ -55,13 +55,13 @@ namespace Ixtavo.Tests
 		public void SourceDroppedOnARoomIsConfiguredAndEditedThroughTheMainWindow()
 		{
 			TRoom room = TestRooms.NewMainRoom("SrcMain");
-			TSourceDevice source = AddSource(room, "CD", 2);
+			TSourceDevice source = TestRooms.AddSource(room, "CD", 2);
 			Assert.Equal("CD", source.SourceDetails.SourceName);
 			Assert.Equal(2, room.RoomController.GetPortNumber(source));
 
 			TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
 			{
-				ChoosePort(form, 5);
+				TestRooms.ChoosePort(form, 5);
 				((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
 			}, delegate { DoubleClick(ProductImage(source)); });
 			Assert.Equal(5, room.RoomController.GetPortNumber(source));
@@ -77,7 +77,7 @@ namespace Ixtavo.Tests
 			{
 				((TSerialNumberTextBox)TestUi.Field(RcuProperties(form), "m_SerialNumberTextBox")).SerialNumber = "1234-5678-9ABC-DEF0";
 				((Button)TestUi.Field(form, "m_OKButton")).PerformClick();
-			}, delegate { TMainForm.Instance.ActiveDrawArea.TRoom_DragDrop(RoomImage(room), Drop(product)); });
+			}, delegate { TMainForm.Instance.ActiveDrawArea.TRoom_DragDrop(TestRooms.RoomImage(room), TestRooms.Drop(product)); });
 			TRoomControlUnit rcu = room.RcuList[0];
 			Assert.Equal("1234-5678-9ABC-DEF0", Property(rcu, "SerialNumber"));
 
@@ -170,7 +170,7 @@ namespace Ixtavo.Tests
 		public void NewDriverChosenForARoomUnplugsItsSources()
 		{
 			TRoom room = TestRooms.NewMainRoom("DrvMain");
-			TSourceDevice source = AddSource(room, "CD", 1);
+			TSourceDevice source = TestRooms.AddSource(room, "CD", 1);
 			EditRoom(room, delegate(Form form)
 			{
 				TestRooms.ChooseDriver(form, "LOEWE");
@@ -182,7 +182,7 @@ namespace Ixtavo.Tests
 			Assert.Same(source, room.UnpluggedSourceList[0]);
 		}
 
-		#region Rooms, sources and dialogs as a user works them
+		#region Rooms and dialogs as a user works them
 		/// <summary>
 		/// Double-clicks the room in the draw area and works its dialog.
 		/// </summary>
@@ -190,7 +190,7 @@ namespace Ixtavo.Tests
 		{
 			TestUi.WhenShown(typeof(TRoomCreationForm), handler, delegate
 			{
-				TestUi.Call(TMainForm.Instance.ActiveDrawArea, "RoomEdit_DoubleClick", RoomImage(room), EventArgs.Empty);
+				TestUi.Call(TMainForm.Instance.ActiveDrawArea, "RoomEdit_DoubleClick", TestRooms.RoomImage(room), EventArgs.Empty);
 			});
 		}
 
@@ -222,47 +222,6 @@ namespace Ixtavo.Tests
 			{
 				timer.Stop();
 			}
-		}
-
-		/// <summary>
-		/// Drops the Sondek CD12 from the items area onto the room, names it and plugs it into the
-		/// port.
-		/// </summary>
-		private static TSourceDevice AddSource(TRoom room, string name, int port)
-		{
-			TProductDetails product = TProducts.Instance.GetProduct("Sondek CD12", TProductDetails.ItemTypes.Source);
-			TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
-			{
-				((TextBox)TestUi.Field(form, "m_sourceNameTextBox")).Text = name;
-				ChoosePort(form, port);
-				((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
-			}, delegate { TMainForm.Instance.ActiveDrawArea.TRoom_DragDrop(RoomImage(room), Drop(product)); });
-			return (TSourceDevice)room.RoomController.SourceList[room.RoomController.SourceList.Count - 1];
-		}
-
-		private static void ChoosePort(Form sourceForm, int port)
-		{
-			ComboBox ports = (ComboBox)TestUi.Field(sourceForm, "m_inputNumberCombo");
-			foreach (object item in ports.Items)
-			{
-				if (item is TControllerPort && ((TControllerPort)item).PortNumber == port)
-					ports.SelectedItem = item;
-			}
-		}
-
-		private static DragEventArgs Drop(TProductDetails product)
-		{
-			return new DragEventArgs(new DataObject(product), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
-		}
-
-		private static TRoomImage RoomImage(TRoom room)
-		{
-			foreach (Control control in TMainForm.Instance.ActiveDrawArea.Controls)
-			{
-				if (control is TRoomImage && ((TRoomImage)control).Room == room)
-					return (TRoomImage)control;
-			}
-			return null;
 		}
 
 		/// <summary>

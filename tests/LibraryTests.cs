@@ -25,7 +25,7 @@ namespace Ixtavo.Tests
 		{
 			TMainForm main = TMainForm.Instance;
 			TRoom room = TestRooms.NewMainRoom("LibMain");
-			AddSource(room, "CD");
+			TestRooms.AddSource(room, "CD", 1);
 			main.ActiveDrawArea.SelectedRoom = room;
 			TestUi.Click(main.ActiveDrawArea, "mnuAddToLib_Click");
 			TProductDetails product = TProducts.Instance.GetProduct("LibMain", TProductDetails.ItemTypes.Room);
@@ -41,7 +41,7 @@ namespace Ixtavo.Tests
 				TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
 				{
 					((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
-				}, delegate { main.ActiveDrawArea.TDrawArea_DragDrop(main.ActiveDrawArea, Drop(product)); });
+				}, delegate { main.ActiveDrawArea.TDrawArea_DragDrop(main.ActiveDrawArea, TestRooms.Drop(product)); });
 			});
 			Assert.Equal("LibMain", other.GetMainRoom().RoomName);
 			Assert.Equal("CD", ((TSourceDevice)other.GetMainRoom().RoomController.SourceList[0]).SourceDetails.SourceName);
@@ -139,7 +139,7 @@ namespace Ixtavo.Tests
 		public void MainRoomSourceUncheckedForALocalRoomIsNotShared()
 		{
 			TRoom mainRoom = TestRooms.NewMainRoom("SrcMain");
-			AddSource(mainRoom, "CD");
+			TestRooms.AddSource(mainRoom, "CD", 1);
 			TRoom localRoom = TestRooms.AddRoom("SrcLoc", "LINE RECEIVER", delegate(Form form)
 			{
 				TestUi.WhenShown(typeof(TMainRoomSourcesForm), delegate(Form sources)
@@ -241,32 +241,7 @@ namespace Ixtavo.Tests
 		}
 		#endregion
 
-		#region Rooms built as a user builds them
-		/// <summary>
-		/// Drops the Sondek CD12 from the items area onto the room and names it.
-		/// </summary>
-		private static void AddSource(TRoom room, string name)
-		{
-			TDrawArea drawArea = TMainForm.Instance.ActiveDrawArea;
-			TRoomImage image = null;
-			foreach (Control control in drawArea.Controls)
-			{
-				if (control is TRoomImage && ((TRoomImage)control).Room == room)
-					image = (TRoomImage)control;
-			}
-			TProductDetails product = TProducts.Instance.GetProduct("Sondek CD12", TProductDetails.ItemTypes.Source);
-			TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
-			{
-				((TextBox)TestUi.Field(form, "m_sourceNameTextBox")).Text = name;
-				((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
-			}, delegate { drawArea.TRoom_DragDrop(image, Drop(product)); });
-		}
-
-		private static DragEventArgs Drop(TProductDetails product)
-		{
-			return new DragEventArgs(new DataObject(product), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
-		}
-
+		#region Message boxes answered as a user answers them
 		private static Type MessageBoxType
 		{
 			get { return typeof(MessageBox).GetNestedType("MessageBoxForm", System.Reflection.BindingFlags.NonPublic); }

@@ -7,7 +7,8 @@ using Peldevio.Ixtavo.GUI;
 namespace Ixtavo.Tests
 {
 	/// <summary>
-	/// Rooms added through the main window's Add room dialog, as a user adds them.
+	/// Rooms added through the main window's Add room dialog and sources dropped on them, as a
+	/// user adds them.
 	/// </summary>
 	public static class TestRooms
 	{
@@ -48,6 +49,47 @@ namespace Ixtavo.Tests
 			}
 			// the user's choice raises SelectionChangeCommitted
 			TestUi.Call(roomForm, "m_driverComboBox_SelectionChangeCommitted", drivers, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Drops the Sondek CD12 from the items area onto the room, names it and plugs it into the
+		/// port.
+		/// </summary>
+		public static TSourceDevice AddSource(TRoom room, string name, int port)
+		{
+			TProductDetails product = TProducts.Instance.GetProduct("Sondek CD12", TProductDetails.ItemTypes.Source);
+			TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
+			{
+				((TextBox)TestUi.Field(form, "m_sourceNameTextBox")).Text = name;
+				ChoosePort(form, port);
+				((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
+			}, delegate { TMainForm.Instance.ActiveDrawArea.TRoom_DragDrop(RoomImage(room), Drop(product)); });
+			return (TSourceDevice)room.RoomController.SourceList[room.RoomController.SourceList.Count - 1];
+		}
+
+		public static void ChoosePort(Form sourceForm, int port)
+		{
+			ComboBox ports = (ComboBox)TestUi.Field(sourceForm, "m_inputNumberCombo");
+			foreach (object item in ports.Items)
+			{
+				if (item is TControllerPort && ((TControllerPort)item).PortNumber == port)
+					ports.SelectedItem = item;
+			}
+		}
+
+		public static DragEventArgs Drop(TProductDetails product)
+		{
+			return new DragEventArgs(new DataObject(product), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+		}
+
+		public static TRoomImage RoomImage(TRoom room)
+		{
+			foreach (Control control in TMainForm.Instance.ActiveDrawArea.Controls)
+			{
+				if (control is TRoomImage && ((TRoomImage)control).Room == room)
+					return (TRoomImage)control;
+			}
+			return null;
 		}
 	}
 }
