@@ -69,5 +69,27 @@ namespace Ixtavo.Tests
 			Assert.Equal(3, options.UploadOptions.ComPort);
 			Assert.True(options.UploadOptions.AllowRoomSkip);
 		}
+
+		[Fact]
+		public void InstallationPropertiesEnteredInTheirDialogAreSaved()
+		{
+			TMainForm main = TMainForm.Instance;
+			TInstallationDefinition installation = main.NewInstallation();
+			string[] entered = new string[] {"Jones", "Two floors", "Ann Jones", "2 Mill Lane", "Leeds", "Yorkshire", "LS1 4AB", "0113 496 0000"};
+			string[] boxes = new string[] {"m_NameTextBox", "m_DescriptionTextBox", "m_CustomerNameTextBox", "m_CustomerStreetTextBox",
+				"m_CustomerCityTextBox", "m_CustomerRegionTextBox", "m_CustomerPostCodeTextBox", "m_CustomerTelephoneTextBox"};
+			TestUi.WhenShown(typeof(TInstallationDetailsForm), delegate(Form form)
+			{
+				for (int i = 0; i < boxes.Length; i++)
+					((TextBox)TestUi.Field(form, boxes[i])).Text = entered[i];
+				((Button)TestUi.Field(form, "m_OKButton")).PerformClick();
+			}, delegate { TestUi.Click(main, "mnuProperties_Click"); });
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+			main.SaveInstallation(installation, path);
+
+			string saved = File.ReadAllText(path);
+			foreach (string text in entered)
+				Assert.Contains(">" + text + "<", saved);
+		}
 	}
 }
