@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Peldevio.ApplicationBlocks.FormsAndControls;
 using Peldevio.ApplicationBlocks.InformationExchange;
-using Peldevio.ApplicationBlocks.Toolbars;
 using Xunit;
 
 namespace Ixtavo.Tests
@@ -29,41 +28,6 @@ namespace Ixtavo.Tests
 
 	public class ApplicationBlocksTests
 	{
-		[Fact]
-		public void ToolbarStateIsStoredAndRestored()
-		{
-			Form host = new Form();
-			TToolBarManager manager = new TToolBarManager(host);
-			TUnmanagedToolBar edit = NewToolBar("Edit");
-			TUnmanagedToolBar item = NewToolBar("Item");
-			manager.AddRange(new TUnmanagedToolBar[] { edit, item });
-			host.Show();
-			item.Visible = false;
-			TEnabledToolBarList stored = manager.StoreToolbars();
-			host.Close();
-
-			Form nextHost = new Form();
-			TToolBarManager nextManager = new TToolBarManager(nextHost);
-			TUnmanagedToolBar nextEdit = NewToolBar("Edit");
-			TUnmanagedToolBar nextItem = NewToolBar("Item");
-			nextManager.AddRange(new TUnmanagedToolBar[] { nextEdit, nextItem });
-			nextHost.Show();
-			nextManager.RestoreToolbars(stored);
-
-			Assert.True(nextEdit.Visible);
-			Assert.False(nextItem.Visible);
-			nextHost.Close();
-		}
-
-		private static TUnmanagedToolBar NewToolBar(string text)
-		{
-			TUnmanagedToolBar toolBar = new TUnmanagedToolBar();
-			toolBar.Text = text;
-			toolBar.Dock = DockStyle.Top;
-			toolBar.Buttons.Add(new TManagedToolBarButton());
-			return toolBar;
-		}
-
 		[Fact]
 		public void RegistryAnswersFromProviderAndRefusesUnknownNames()
 		{

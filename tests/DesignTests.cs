@@ -134,6 +134,17 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
+		public void EditDeleteOfTheMainWindowRemovesTheSelectedSource()
+		{
+			TRoom room = TestRooms.NewMainRoom("DelSrc");
+			TSourceDevice source = TestRooms.AddSource(room, "CD", 1);
+			TMainForm.Instance.ActiveDrawArea.ProductSelect_MouseDown(ProductImage(source), new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+			TestUi.Click(TMainForm.Instance, "mnuDelete_Click");
+
+			Assert.Equal(0, room.RoomController.SourceList.Count);
+		}
+
+		[Fact]
 		public void FewerRoomBoxesThanTheLocalRoomsUseIsRefusedWithTheRuleResultsText()
 		{
 			TRoom mainRoom = TestRooms.NewMainRoom("RuleMain");

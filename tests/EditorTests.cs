@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Peldevio.ApplicationBlocks.FormsAndControls;
 using Peldevio.Ixtavo;
@@ -17,8 +16,6 @@ namespace Ixtavo.Tests
 	/// </summary>
 	public class EditorTests
 	{
-		private static readonly Type FILE_DIALOG = typeof(Form).Assembly.GetType("System.Windows.Forms.CommonDialog+DialogForm");
-		private static readonly Type MESSAGE_BOX = typeof(Form).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm");
 		private const string SEKTOR_UPLOADER = "Peldevio.Ixtavo.UploadInterfaces.TSektorUploader,Peldevio.Ixtavo";
 
 		public EditorTests()
@@ -61,7 +58,7 @@ namespace Ixtavo.Tests
 			((TextBox)TestUi.Field(mode, "m_modeTextBox")).Text = "Repeat";
 			Answering(delegate
 			{
-				TestUi.WhenShown(FILE_DIALOG, delegate(Form dialog) { ChooseFile(dialog, picture); },
+				TestUi.WhenShown(TestUi.FileDialogType, delegate(Form dialog) { TestUi.ChooseFile(dialog, picture); },
 					delegate { TestUi.Click(control, "m_browseButton_Click"); });
 			});
 			Assert.NotNull(((PictureBox)TestUi.Field(control, "m_productImagePictureBox")).Image);
@@ -121,7 +118,7 @@ namespace Ixtavo.Tests
 			{
 				Answering(delegate
 				{
-					TestUi.WhenShown(FILE_DIALOG, delegate(Form dialog) { ChooseFile(dialog, assembly); },
+					TestUi.WhenShown(TestUi.FileDialogType, delegate(Form dialog) { TestUi.ChooseFile(dialog, assembly); },
 						delegate { TestUi.Click(panel, "m_uploaderButton_Click"); });
 				});
 			});
@@ -331,16 +328,7 @@ namespace Ixtavo.Tests
 		/// <summary>Runs the command, answering OK to each message box it shows.</summary>
 		private static void Answering(TestUi.Command command)
 		{
-			TestUi.WhenShown(MESSAGE_BOX, delegate(Form box) { box.DialogResult = DialogResult.OK; }, command);
-		}
-
-		/// <summary>Types the path into the file dialog and presses its Open button.</summary>
-		private static void ChooseFile(Form dialog, string path)
-		{
-			object fileDialog = TestUi.Field(dialog, "owner");
-			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-			((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", flags).GetValue(fileDialog)).Text = path;
-			((Button)typeof(FileDialog).GetField("openSaveButton", flags).GetValue(fileDialog)).PerformClick();
+			TestUi.WhenShown(TestUi.MessageBoxType, delegate(Form box) { box.DialogResult = DialogResult.OK; }, command);
 		}
 
 		/// <summary>Fills an upload data control with one byte each and the map file's tables.</summary>

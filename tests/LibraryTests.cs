@@ -47,7 +47,7 @@ namespace Ixtavo.Tests
 			Assert.Equal("CD", ((TSourceDevice)other.GetMainRoom().RoomController.SourceList[0]).SourceDetails.SourceName);
 
 			main.ItemsArea.SelectedItem = product;
-			TestUi.WhenShown(MessageBoxType, delegate(Form form) { Answer(form, DialogResult.Yes); }, delegate { TestUi.Click(main.ItemsArea, "mnuDelete_Click"); });
+			TestUi.WhenShown(TestUi.MessageBoxType, delegate(Form form) { TestUi.Answer(form, DialogResult.Yes); }, delegate { TestUi.Click(main.ItemsArea, "mnuDelete_Click"); });
 			Assert.Null(TProducts.Instance.GetProduct("LibMain", TProductDetails.ItemTypes.Room));
 			Assert.Null(TRoomLibrary.Instance.GetRoom(product));
 		}
@@ -238,22 +238,6 @@ namespace Ixtavo.Tests
 		private static TRoom Magnified(TMagnifierView magnifier)
 		{
 			return ((TRoomImageView)TestUi.Field(magnifier, "m_magnifiee")).Room;
-		}
-		#endregion
-
-		#region Message boxes answered as a user answers them
-		private static Type MessageBoxType
-		{
-			get { return typeof(MessageBox).GetNestedType("MessageBoxForm", System.Reflection.BindingFlags.NonPublic); }
-		}
-
-		private static void Answer(Form messageBox, DialogResult answer)
-		{
-			foreach (Control control in messageBox.Controls)
-			{
-				if (control is Button && control.Text == answer.ToString())
-					((Button)control).PerformClick();
-			}
 		}
 		#endregion
 	}

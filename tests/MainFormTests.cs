@@ -1,8 +1,11 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
+using Peldevio.ApplicationBlocks.DocumentView;
 using Peldevio.ApplicationBlocks.OptionsForm;
+using Peldevio.ApplicationBlocks.Toolbars;
 using Peldevio.Ixtavo;
 using Peldevio.Ixtavo.GUI;
 using Xunit;
@@ -68,6 +71,61 @@ namespace Ixtavo.Tests
 
 			Assert.Equal(3, options.UploadOptions.ComPort);
 			Assert.True(options.UploadOptions.AllowRoomSkip);
+		}
+
+		[Fact]
+		public void CloseThatSavesLeavesTheOtherInstallationActiveAndTheFileInRecentFiles()
+		{
+			// a window that was never shown closes without asking
+			TMainForm main = (TMainForm)Activator.CreateInstance(typeof(TMainForm), true);
+			main.Show();
+			TInstallationDefinition left = main.NewInstallation();
+			main.NewInstallation().State |= TDocumentState.Modified;
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+			TestUi.WhenShown(TestUi.MessageBoxType, delegate(Form box) { TestUi.Answer(box, DialogResult.Yes); }, delegate
+			{
+				TestUi.WhenShown(TestUi.FileDialogType, delegate(Form dialog) { TestUi.ChooseFile(dialog, path); },
+					delegate { TestUi.Click(main, "mnuClose_Click"); });
+			});
+
+			Assert.True(File.Exists(path));
+			Assert.Same(left, main.ActiveInstallation);
+			// the menu shown, which Mono copies while an installation is maximized
+			MenuItem file = null;
+			foreach (MenuItem item in ((Menu)typeof(Form).GetProperty("ActiveMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main, null)).MenuItems)
+			{
+				if (item.Text == "&File")
+					file = item;
+			}
+			TestUi.Call(file, "OnPopup", EventArgs.Empty);
+			Assert.Equal(path, file.MenuItems[7].MenuItems[0].Text);
+			main.Dispose();
+		}
+
+		[Fact]
+		public void ToolbarHiddenInCustomiseIsUntickedInToolbarsAndStaysHiddenAtTheNextStart()
+		{
+			TMainForm main = (TMainForm)Activator.CreateInstance(typeof(TMainForm), true);
+			main.Show();
+			TestUi.WhenShown(typeof(TManagedToolBarSelector), delegate(Form form)
+			{
+				((CheckedListBox)TestUi.Field(form, "m_toolBarListBox")).SetItemChecked(1, false);
+				((Button)form.AcceptButton).PerformClick();
+			}, delegate { TestUi.Click(main, "mnuCustomiseToolBars_Click"); });
+			bool editTicked = true;
+			TestUi.WhenShown(typeof(TCustomise), delegate(Form form)
+			{
+				editTicked = ((TCustomise)form).m_EnabledToolBars.m_EditToolBar;
+				form.Close();
+			}, delegate { TestUi.Click(main, "mnuToolBars_Click"); });
+			main.Close();
+			Assert.False(editTicked);
+
+			TMainForm next = (TMainForm)Activator.CreateInstance(typeof(TMainForm), true);
+			next.Show();
+			Assert.False(((Control)TestUi.Field(next, "m_EditToolBar")).Visible);
+			Assert.True(((Control)TestUi.Field(next, "m_ItemToolBar")).Visible);
+			next.Close();
 		}
 
 		[Fact]

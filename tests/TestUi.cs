@@ -43,6 +43,28 @@ namespace Ixtavo.Tests
 			}
 		}
 
+		/// <summary>The windows of Mono's message box and file dialogs.</summary>
+		public static readonly Type MessageBoxType = typeof(Form).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm");
+		public static readonly Type FileDialogType = typeof(Form).Assembly.GetType("System.Windows.Forms.CommonDialog+DialogForm");
+
+		/// <summary>Clicks the message box's button for the answer.</summary>
+		public static void Answer(Form messageBox, DialogResult answer)
+		{
+			foreach (Control control in messageBox.Controls)
+			{
+				if (control is Button && control.Text == answer.ToString())
+					((Button)control).PerformClick();
+			}
+		}
+
+		/// <summary>Types the path into the file dialog and presses its Open or Save button.</summary>
+		public static void ChooseFile(Form dialog, string path)
+		{
+			object fileDialog = Field(dialog, "owner");
+			((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", ANY_MEMBER).GetValue(fileDialog)).Text = path;
+			((Button)typeof(FileDialog).GetField("openSaveButton", ANY_MEMBER).GetValue(fileDialog)).PerformClick();
+		}
+
 		/// <summary>Reads a private field of the program's class.</summary>
 		public static object Field(object target, string name)
 		{
