@@ -73,6 +73,9 @@ namespace Peldevio.Ixtavo.GUI
 			m_roomImagePanel = new Panel();
 			m_roomImagePanel.Dock = DockStyle.Fill;
 			m_roomImagePanel.AutoScroll = true;
+			// Mono shows the scroll bars only from a layout made once the panel has its handle,
+			// and the products are placed before the room joins the draw area.
+			m_roomImagePanel.HandleCreated += new EventHandler(ImagePanel_HandleCreated);
 			m_roomImagePanel.BackColor = SystemColors.Window;
 			AttachChild(m_roomImagePanel);
 
@@ -172,6 +175,11 @@ namespace Peldevio.Ixtavo.GUI
 			{
 				AttachChild(grandChild);
 			}
+		}
+
+		private void ImagePanel_HandleCreated(object sender, EventArgs e)
+		{
+			m_roomImagePanel.PerformLayout();
 		}
 
 		public int HintIndex
