@@ -23,9 +23,14 @@ namespace Ixtavo.Tests
 			"  GLOBAL_OFF TRUE",
 			"  GROUPS",
 			"  \"Down\",\"Up\",",
+			"  TIME \"45s\"",
 			"  RCUS",
 			"  RCU",
 			"    RCU_SERIAL \"12345\"",
+			"    RCU_FLAGS \"IR\", \"WATCHDOG\"",
+			"  END_RCU",
+			"  RCU",
+			"    RCU_SERIAL \"12346\"",
 			"    RCU_FLAGS \"IR\", \"WATCHDOG\"",
 			"  END_RCU",
 			"  END_RCUS",
@@ -45,6 +50,8 @@ namespace Ixtavo.Tests
 			"  INTERFACE_POSITION \"BOX 1\", \"ROOM 2\"",
 			"  CONTROLLER \"Local Receiver\"",
 			"  RS232",
+			"  GROUPS",
+			"  \"Down\",",
 			"  REMOTE",
 			"    INPUT \"TV\"",
 			"    DEVICE \"Loewe\"",
@@ -67,7 +74,7 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
-		public void RoomDefinitionBuildsItsRoomsWithSourcesAndRcus()
+		public void RoomDefinitionBuildsItsRoomsWithSourcesRcusAndGroups()
 		{
 			TInstallationDefinition installation = TMainForm.Instance.ImportRoomDefinition(WriteFile(ROOM_DEFINITION));
 
@@ -77,7 +84,12 @@ namespace Ixtavo.Tests
 			Assert.Equal("Lounge", lounge.RoomName);
 			Assert.Equal("INTERSEKT8 Kairn Phono", lounge.RoomController.ProductDetails.ProductName);
 			Assert.Equal("Sondek CD12", ((TSourceDevice)lounge.RoomController.SourceList[0]).ProductDetails.ProductName);
-			Assert.Equal(1, lounge.RcuList.Count);
+			Assert.Equal(2, lounge.RcuList.Count);
+			Assert.Equal("12346", lounge.RcuList[1].RcuDetails.AdvancedPropertiesList[0].Value);
+			Assert.Equal("45 sec", lounge.RcuList[1].RcuDetails.AdvancedPropertiesList[5].Value);
+			TGroup down = lounge.RoomController.ControllerDetails.Groups[0];
+			Assert.Equal("Down", down.Name);
+			Assert.Equal(new object[] {"Lounge", "Kitchen"}, down.Rooms.ToArray());
 			TRoom kitchen = installation.RoomList[1];
 			Assert.Equal("Kitchen", kitchen.RoomName);
 			Assert.False(kitchen.IsMainRoom);

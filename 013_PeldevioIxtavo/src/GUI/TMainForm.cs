@@ -466,10 +466,29 @@ namespace Peldevio.Ixtavo.GUI
 						new TSourceConfigurationForm(room, source, installation, installation.Ixtavo1Mode).CreateSourceRemotely(sourcesCreated);
 				}
 				TProductDetails rcu = FindProduct(TProductDetails.ItemTypes.RCU, "RCU");
-				if (rcu != null)
+				// each unit made takes its serial number out of the parser's pairs
+				int serialNumbers = 0;
+				foreach (TKeyValuePair pair in parser.KeyValuePairs)
+				{
+					if (pair.Key.StartsWith("SerialNumber"))
+						serialNumbers++;
+				}
+				for (; rcu != null && serialNumbers > 0; serialNumbers--)
 					new TRcuConfigurationForm(room, TRcuFactory.Instance.CreateRcuDetails(rcu), rcu, installation).CreateRcusRemotely();
 			}
 			parser.CloseFile();
+			// the file's groups go to the main room's controller, as the Groups panel adds them
+			TRoom mainRoom = installation.GetMainRoom();
+			if (mainRoom != null && mainRoom.RoomController.ControllerDetails.SupportsGroups)
+			{
+				foreach (TRoomDefFileParser.Group fileGroup in parser.Groups)
+				{
+					TGroup group = new TGroup();
+					group.Name = fileGroup.Name;
+					group.Rooms.AddRange(fileGroup.Rooms);
+					mainRoom.RoomController.ControllerDetails.Groups.Add(group);
+				}
+			}
 			installation.State |= TDocumentState.Modified;
 			m_ActiveDrawAreaForm.m_Document = installation;
 			return installation;

@@ -450,7 +450,7 @@ namespace Peldevio.Ixtavo.GUI
                         if (((TKeyValuePair)keyvaluepairs[kvpIndex]).Key == tmpKeyValuePair.Key)
                         {
                             TKeyValuePair kvp = (TKeyValuePair)keyvaluepairs[kvpIndex];
-                            tmpKeyValuePair.Value = kvp.Value;
+                            tmpKeyValuePair.Value = ConvertTime(kvp.Value);
                             break;
                         }
                     }
