@@ -141,6 +141,21 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
+		public void RcuIsRefusedInTheZoneOfARoomUnderRs232Control()
+		{
+			TProductDetails sourceProduct;
+			TRoom room = Installation(out sourceProduct).GetMainRoom();
+			room.RS232Control = true;
+			TRcuDetails details = new TRcuDetails();
+			details.ProductName = "TESTRCU";
+
+			TRuleResult zone = room.AddRcu(TRcuFactory.Instance.CreateRcu(details, new TProductDetails("TESTRCU", TProductDetails.ItemTypes.RCU, "")));
+			Assert.Equal("RcuValidForZone", zone.RuleName);
+			Assert.Contains("under RS232 control", zone.FailReason);
+			Assert.Equal(0, room.RcuList.Count);
+		}
+
+		[Fact]
 		public void DuplicateRoomNameIsRefusedAndANewNameAccepted()
 		{
 			TProductDetails sourceProduct;

@@ -260,7 +260,8 @@ namespace Peldevio.Ixtavo
 		}
 
 		/// <summary>
-		/// An RCU may go in the zone of any room that has a controller.
+		/// An RCU may go in the zone of a room that has a controller and is not under RS232
+		/// control.
 		/// </summary>
 		[PeldevioRule("RcuValidForZone")]
 		public TRuleResult RcuValidForZone(TRoom room)
@@ -270,6 +271,10 @@ namespace Peldevio.Ixtavo
 			if (room.RoomController == null)
 			{
 				return TRuleResult.GetFailRuleResult(methodInfo, "Room", room.RoomName);
+			}
+			if (room.RS232Control)
+			{
+				return TRuleResult.GetFailRuleResult(methodInfo, "RS232Control", room.RoomName);
 			}
 			return TRuleResult.GetPassRuleResult(methodInfo);
 		}
