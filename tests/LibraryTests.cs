@@ -26,6 +26,7 @@ namespace Ixtavo.Tests
 			TMainForm main = TMainForm.Instance;
 			TRoom room = TestRooms.NewMainRoom("LibMain");
 			AddSource(room, "CD");
+			NewGroup(TestRooms.AddRoom("LibLoc", "LINE RECEIVER", null));
 			main.ActiveDrawArea.SelectedRoom = room;
 			TestUi.Click(main.ActiveDrawArea, "mnuAddToLib_Click");
 			TProductDetails product = TProducts.Instance.GetProduct("LibMain", TProductDetails.ItemTypes.Room);
@@ -45,6 +46,11 @@ namespace Ixtavo.Tests
 			});
 			Assert.Equal("LibMain", other.GetMainRoom().RoomName);
 			Assert.Equal("CD", ((TSourceDevice)other.GetMainRoom().RoomController.SourceList[0]).SourceDetails.SourceName);
+			// the local room stayed behind: no socket or group of the library room names it
+			TControllerDetails controller = other.GetMainRoom().RoomController.ControllerDetails;
+			foreach (TControllerRoomSocket socket in controller.RoomSocketsList)
+				Assert.Null(socket.RoomName);
+			Assert.Equal(0, controller.Groups[0].Rooms.Count);
 
 			main.ItemsArea.SelectedItem = product;
 			TestUi.WhenShown(MessageBoxType, delegate(Form form) { Answer(form, DialogResult.Yes); }, delegate { TestUi.Click(main.ItemsArea, "mnuDelete_Click"); });
@@ -159,16 +165,7 @@ namespace Ixtavo.Tests
 			TRoom mainRoom = TestRooms.NewMainRoom("GrpMain");
 			TRoom localRoom = TestRooms.AddRoom("GrpLoc", "LINE RECEIVER", null);
 			// the list follows the installation: it knows the main room added a moment ago
-			TGroupListForm groups = (TGroupListForm)TestUi.Field(TMainForm.Instance, "m_GroupList");
-			// the panel is on screen in the program; Mono lists selected items only then
-			IntPtr handle = ((Control)TestUi.Field(groups, "m_groupListView")).Handle;
-			TestUi.Click(groups, "m_newButton_Click");
-			TestUi.WhenShown(typeof(TGroupEditForm), delegate(Form form)
-			{
-				((ListBox)TestUi.Field(form, "m_roomsNotInGroupListBox")).SelectedItem = localRoom;
-				TestUi.Click(form, "m_addButton_Click");
-				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
-			}, delegate { TestUi.Click(groups, "m_editButton_Click"); });
+			NewGroup(localRoom);
 
 			TGroup group = mainRoom.RoomController.ControllerDetails.Groups[0];
 			Assert.Equal("GROUP1", group.Name);
@@ -242,6 +239,23 @@ namespace Ixtavo.Tests
 		#endregion
 
 		#region Rooms built as a user builds them
+		/// <summary>
+		/// A new group of the Groups panel, edited to hold the room.
+		/// </summary>
+		private static void NewGroup(TRoom room)
+		{
+			TGroupListForm groups = (TGroupListForm)TestUi.Field(TMainForm.Instance, "m_GroupList");
+			// the panel is on screen in the program; Mono lists selected items only then
+			IntPtr handle = ((Control)TestUi.Field(groups, "m_groupListView")).Handle;
+			TestUi.Click(groups, "m_newButton_Click");
+			TestUi.WhenShown(typeof(TGroupEditForm), delegate(Form form)
+			{
+				((ListBox)TestUi.Field(form, "m_roomsNotInGroupListBox")).SelectedItem = room;
+				TestUi.Click(form, "m_addButton_Click");
+				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
+			}, delegate { TestUi.Click(groups, "m_editButton_Click"); });
+		}
+
 		/// <summary>
 		/// Drops the Sondek CD12 from the items area onto the room and names it.
 		/// </summary>

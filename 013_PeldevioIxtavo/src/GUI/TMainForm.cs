@@ -681,7 +681,18 @@ namespace Peldevio.Ixtavo.GUI
 			MemoryStream stream = new MemoryStream();
 			serializer.Serialize(stream, room);
 			stream.Position = 0;
-			m_Products.Add(product, (TRoom)serializer.Deserialize(stream));
+			TRoom copy = (TRoom)serializer.Deserialize(stream);
+			// the copy stands alone: its sockets and groups name none of the installation's other rooms
+			foreach (TControllerRoomSocket socket in copy.RoomController.ControllerDetails.RoomSocketsList)
+				socket.RoomName = null;
+			foreach (TGroup group in copy.RoomController.ControllerDetails.Groups)
+			{
+				bool ownGroup = group.Rooms.Contains(copy.RoomName);
+				group.Rooms.Clear();
+				if (ownGroup)
+					group.Rooms.Add(copy.RoomName);
+			}
+			m_Products.Add(product, copy);
 			m_Products.State |= TDocumentState.Modified;
 		}
 		#endregion
