@@ -482,10 +482,29 @@ namespace Peldevio.Ixtavo.GUI
 						new TSourceConfigurationForm(room, source, installation, installation.Ixtavo1Mode).CreateSourceRemotely(sourcesCreated);
 				}
 				TProductDetails rcu = FindProduct(TProductDetails.ItemTypes.RCU, "RCU");
-				if (rcu != null)
+				// each unit made takes its serial number out of the parser's pairs
+				int serialNumbers = 0;
+				foreach (TKeyValuePair pair in parser.KeyValuePairs)
+				{
+					if (pair.Key.StartsWith("SerialNumber"))
+						serialNumbers++;
+				}
+				for (; rcu != null && serialNumbers > 0; serialNumbers--)
 					new TRcuConfigurationForm(room, TRcuFactory.Instance.CreateRcuDetails(rcu), rcu, installation).CreateRcusRemotely();
 			}
 			parser.CloseFile();
+			// the file's groups go to the main room's controller, as the Groups panel adds them
+			TRoom mainRoom = installation.GetMainRoom();
+			if (mainRoom != null && mainRoom.RoomController.ControllerDetails.SupportsGroups)
+			{
+				foreach (TRoomDefFileParser.Group fileGroup in parser.Groups)
+				{
+					TGroup group = new TGroup();
+					group.Name = fileGroup.Name;
+					group.Rooms.AddRange(fileGroup.Rooms);
+					mainRoom.RoomController.ControllerDetails.Groups.Add(group);
+				}
+			}
 			installation.State |= TDocumentState.Modified;
 			m_ActiveDrawAreaForm.m_Document = installation;
 			return installation;
@@ -690,7 +709,18 @@ namespace Peldevio.Ixtavo.GUI
 			MemoryStream stream = new MemoryStream();
 			serializer.Serialize(stream, room);
 			stream.Position = 0;
-			m_Products.Add(product, (TRoom)serializer.Deserialize(stream));
+			TRoom copy = (TRoom)serializer.Deserialize(stream);
+			// the copy stands alone: its sockets and groups name none of the installation's other rooms
+			foreach (TControllerRoomSocket socket in copy.RoomController.ControllerDetails.RoomSocketsList)
+				socket.RoomName = null;
+			foreach (TGroup group in copy.RoomController.ControllerDetails.Groups)
+			{
+				bool ownGroup = group.Rooms.Contains(copy.RoomName);
+				group.Rooms.Clear();
+				if (ownGroup)
+					group.Rooms.Add(copy.RoomName);
+			}
+			m_Products.Add(product, copy);
 			m_Products.State |= TDocumentState.Modified;
 		}
 		#endregion
