@@ -212,7 +212,9 @@ namespace Ixtavo.Tests
 			TestUi.WhenShown(typeof(TZoomForm), delegate(Form form)
 			{
 				((RadioButton)TestUi.Field(form, choice)).Checked = true;
-				((Button)TestUi.Field(form, "btnOK")).PerformClick();
+				Button ok = (Button)TestUi.Field(form, "btnOK");
+				Assert.True(form.ClientRectangle.Contains(ok.Bounds));
+				ok.PerformClick();
 			}, delegate { TestUi.Click(TMainForm.Instance, "mnuZoom_Click"); });
 		}
 

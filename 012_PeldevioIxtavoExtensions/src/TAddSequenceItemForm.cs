@@ -395,6 +395,7 @@ namespace Peldevio.Ixtavo.Extensions
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Add IR Sequence Item";
+            this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
             this.TopMost = true;
             this.m_tabControl.ResumeLayout(false);
             this.m_keyTab.ResumeLayout(false);

@@ -251,6 +251,7 @@ namespace Peldevio.Ixtavo.Extensions
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Edit IR Sequence";
+            this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
             this.ResumeLayout(false);
 
         }

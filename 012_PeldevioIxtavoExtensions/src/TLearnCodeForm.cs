@@ -255,6 +255,7 @@ namespace Peldevio.Ixtavo.Extensions {
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Learn IR Code";
+            this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
             this.m_statusGroupBox.ResumeLayout(false);
             this.ResumeLayout(false);
 

@@ -116,6 +116,7 @@ namespace Peldevio.Ixtavo.Editor
             this.Name = "TEditAdvancedPropertiesListForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Edit Advanced Properties";
+            this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
             this.ResumeLayout(false);
         }
 		#endregion

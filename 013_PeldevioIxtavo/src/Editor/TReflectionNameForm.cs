@@ -201,6 +201,7 @@ namespace Peldevio.Ixtavo.Editor
 			InitializeComponent();
 
 			this.Text = superclassDescription + " " + reflectionProduct;
+			this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
 			m_promptLabel.Text = "Select the class which implements " + superclassDescription + " for " + reflectionProduct + ".";
 			foreach ( string sName in classes )
 				m_classListBox.Items.Add( sName );

@@ -118,6 +118,7 @@ namespace Peldevio.Ixtavo.Editor
 			ShowInTaskbar = false;
 			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			Text = "TUploadControllerDataForm";
+			ClientSize = ClientSize; // again now that Text has added the title bar; Mono sized the window without it
 			ResumeLayout(false);
 
 		}

@@ -189,6 +189,7 @@ namespace Peldevio.Ixtavo.Editor
 			this.Name = "TUploadSourceDataForm";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "TUploadSourceDataForm";
+			this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
 			this.ResumeLayout(false);
 		}
 

@@ -229,6 +229,7 @@ namespace Peldevio.Ixtavo.GUI
 			this.Name = "TAboutForm";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "About Ixtavo 2";
+			this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
 			this.m_BottomPanel.ResumeLayout(false);
 			this.ResumeLayout(false);
 

@@ -329,6 +329,7 @@ namespace Peldevio.Ixtavo.GUI
 			this.Name = "TAuthorDetailsForm";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "Author Details";
+			this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
 			this.ResumeLayout(false);
 
 		}

@@ -457,6 +457,7 @@ namespace Peldevio.Ixtavo.GUI {
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Edit Tuner Preset";
+            this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
             this.m_aerialGroupBox.ResumeLayout(false);
             this.m_cableGroupBox.ResumeLayout(false);
             this.m_selectedPresetGroupBox.ResumeLayout(false);

@@ -504,6 +504,7 @@ namespace Peldevio.Ixtavo.GUI
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "Installation Properties";
+			this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
 			this.m_CustomerDetailsGroupBox.ResumeLayout(false);
 			this.ResumeLayout(false);
 

@@ -106,6 +106,7 @@ namespace Peldevio.Ixtavo.GUI {
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Sources";
+            this.ClientSize = this.ClientSize; // again now that Text has added the title bar; Mono sized the window without it
             this.ResumeLayout(false);
 
         }
