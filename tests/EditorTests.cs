@@ -223,31 +223,34 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
-		public void RcuAdvancedPropertiesEditedInTheListAreStored()
+		public void RcuAdvancedPropertyScrolledToInTheListIsStored()
 		{
 			string name = Unique("Ed rcu");
-			TProductDetails vekto = TProducts.Instance.GetProduct("VEKTO", TProductDetails.ItemTypes.RCU);
-			TRcuDetails details = TRcuFactory.Instance.CreateRcuDetails(vekto).Clone();
+			TProductDetails standard = TProducts.Instance.GetProduct("RCU", TProductDetails.ItemTypes.RCU);
+			TRcuDetails details = TRcuFactory.Instance.CreateRcuDetails(standard).Clone();
 			details.ProductName = name;
-			TProducts.Instance.Add(new TProductDetails(name, TProductDetails.ItemTypes.RCU, vekto.ImageName), details);
+			TProducts.Instance.Add(new TProductDetails(name, TProductDetails.ItemTypes.RCU, standard.ImageName), details);
 			TEditorMainForm editor = OpenEditor();
 			((TreeView)TestUi.Field(editor, "m_productsTreeView")).SelectedNode = Node(editor, "RCU", name);
 			TEditorControl control = (TEditorControl)TestUi.Field(editor, "m_editorControl");
 
 			TestUi.WhenShown(typeof(TEditAdvancedPropertiesListForm), delegate(Form form)
 			{
-				foreach (TAdvancedPropertyControl property in ((TControlListBox)TestUi.Field(form, "m_propertyListBox")).Items)
-					if (property.PropertyName == "IPAddress")
-						((TextBox)TestUi.Field(property, "m_propertyTextBox")).Text = "192.168.1.20";
+				TControlListBox list = (TControlListBox)TestUi.Field(form, "m_propertyListBox");
+				list.Refresh();
+				TestUi.Call(list, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
+				list.Update();
+				Control lastRow = list.GetChildAtPoint(new System.Drawing.Point(1, list.ClientSize.Height - list.ItemHeight / 2));
+				((TextBox)TestUi.Field(lastRow, "m_propertyTextBox")).Text = "True";
 				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
 			}, delegate { TestUi.Click(TestUi.Field(control, "m_additionalInfoControl"), "m_editButton_Click"); });
 			TestUi.Click(control, "m_applyButton_Click");
 
-			string address = null;
+			string newHandset = null;
 			foreach (TKeyValuePair pair in TRcuFactory.Instance.CreateRcuDetails(TProducts.Instance.GetProduct(name, TProductDetails.ItemTypes.RCU)).AdvancedPropertiesList)
-				if (pair.Key == "IPAddress")
-					address = pair.Value;
-			Assert.Equal("192.168.1.20", address);
+				if (pair.Key == "NewHandset")
+					newHandset = pair.Value;
+			Assert.Equal("True", newHandset);
 			editor.Close();
 		}
 

@@ -193,6 +193,10 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls{
                     c.Location = new Point(e.Bounds.Left,e.Bounds.Top);
                     c.Size= new Size(e.Bounds.Width,e.Bounds.Height);
                     c.Invalidate();
+                    // Mono scrolls the rows without the controls on them and draws only the rows that
+                    // come into view, so every control is moved to its own row, counted from this one.
+                    for (int index = 0; index < this.Items.Count; index++)
+                        ((Control)this.Items[index]).Top = e.Bounds.Top + (index - e.Index) * this.ItemHeight;
                 }
                 catch(Exception)
                 {
