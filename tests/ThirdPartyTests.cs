@@ -145,6 +145,15 @@ namespace Ixtavo.Tests
 			return page;
 		}
 
+		/// <summary>All the wizard's pages, to its end: a DVD of the model with command-set 1.</summary>
+		private static void DefineDvd(Form wizard, string model)
+		{
+			ChooseModelAndCommandSet(wizard, model);
+			UseNumberingScheme(wizard);
+			TestUi.Click(wizard, "m_nextButton_Click");
+			TestUi.Click(wizard, "m_nextButton_Click");
+		}
+
 		private static string Emitted()
 		{
 			StringBuilder emitted = new StringBuilder(128);
@@ -157,13 +166,7 @@ namespace Ixtavo.Tests
 		{
 			Answering("Yes", delegate
 			{
-				InWizard(delegate(Form wizard)
-				{
-					ChooseModelAndCommandSet(wizard, "Wizard DVD");
-					UseNumberingScheme(wizard);
-					TestUi.Click(wizard, "m_nextButton_Click");
-					TestUi.Click(wizard, "m_nextButton_Click");
-				});
+				InWizard(delegate(Form wizard) { DefineDvd(wizard, "Wizard DVD"); });
 			});
 
 			TThirdPartyProductDefinition saved = (TThirdPartyProductDefinition)TDocumentBaseXmlManager.Load(
@@ -175,6 +178,34 @@ namespace Ixtavo.Tests
 			foreach (Control control in TMainForm.Instance.ItemsArea.Controls)
 				tabs.Add(control.Text);
 			Assert.True(tabs.Contains("DVD"));
+		}
+
+		[Fact]
+		public void ASecondDefinitionInTheSameWindowIsLaidOutAsTheFirst()
+		{
+			ArrayList layouts = new ArrayList();
+			Answering("Yes", delegate
+			{
+				TestUi.WhenShown(typeof(TCreateThirdPartySource), delegate(Form create)
+				{
+					foreach (string model in new string[] {"First DVD", "Second DVD"})
+					{
+						TestUi.WhenShown(typeof(TThirdPartyProductWizard), delegate(Form wizard)
+						{
+							WaitFor(delegate { return Page(wizard) != null; });
+							DefineDvd(wizard, model);
+						}, delegate { TestUi.Click(create, "m_newButton_Click"); });
+						ArrayList places = new ArrayList();
+						foreach (Control mode in (ArrayList)TestUi.Field(create, "m_dynamicControls"))
+							places.Add(mode.Location);
+						layouts.Add(places.ToArray());
+					}
+					create.Close();
+				}, delegate { TestUi.Click(TMainForm.Instance, "mnuNewThirdPartySource_Click"); });
+			});
+
+			Assert.NotEmpty((object[])layouts[0]);
+			Assert.Equal(layouts[0], layouts[1]);
 		}
 
 		[Fact]

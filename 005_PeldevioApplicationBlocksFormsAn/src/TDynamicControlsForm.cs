@@ -288,15 +288,18 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			{
 				foreach (System.Windows.Forms.Control ctrl in m_currentControls)
 				{
-					// The panel is cleared before the controls are disposed. Emptying the list
-					// then makes GetNextYlocation return 0 for the next control in single-column
-					// layouts.
+					// The panel is cleared before the controls are disposed.
 					ctrl.Dispose();
 				}
 
 				//clear the list
 				m_currentControls.Clear();
 			}
+
+			// The next control is placed as the first one of a new form is.
+			m_lastControlLocation = System.Drawing.Point.Empty;
+			m_lastControlDimensions = System.Drawing.Size.Empty;
+			m_hScrollBarShown = false;
 		}
 		#endregion
 
