@@ -206,8 +206,8 @@ static const char *command(unit_t *u, char *cmd, int addressed, char *out, size_
 		snprintf(out, size, "ECHO <%s>", cmd + 5);
 		return out;
 	} else if (!strcmp(cmd, "ID ?")) {
-		if (strcmp(u->kind, "LR2"))
-			return NULL;
+		if (!strcmp(u->kind, "IRT"))
+			return NULL;	/* line receivers and RCUs tell their id */
 		snprintf(out, size, "ID %s", u->id);
 		return out;
 	} else if (!strcmp(cmd, "DEFAULTS")) {
