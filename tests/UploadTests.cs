@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
@@ -17,8 +18,10 @@ namespace Ixtavo.Tests
 	/// </summary>
 	public class UploadTests
 	{
+		private const string DRIVER_ID = "1";
 		private const string RECEIVER_ID = "42";
 		private const string VEKTO_ID = "0123-4567-89AB-CDEF";
+		private const string LOUNGE_VEKTO_ID = "FEDC-BA98-7654-3210";
 		private const string IR_TRANSLATOR_ID = "7";
 
 		/// <summary>
@@ -36,9 +39,10 @@ namespace Ixtavo.Tests
 
 		/// <summary>
 		/// A new installation on the given COM port: the main room "Lounge" on the shipped
-		/// INTERSEKT 8, and the local room "Kitchen" on a LINE RECEIVER with product ID 42 in box 1
-		/// socket 1, holding a VEKTO and a non-Peldevio DVD on receiver port 2 behind IR translator
-		/// 7, flasher 1.
+		/// INTERSEKT 8 with an AV 5103 dedicated amplifier and a VEKTO, and the local room "Kitchen"
+		/// on a LINE RECEIVER with product ID 42 in box 1 socket 2 (the amplifier takes socket 1),
+		/// holding a VEKTO and a non-Peldevio DVD on receiver port 2 behind IR translator 7,
+		/// flasher 1.
 		/// </summary>
 		private static TInstallationDefinition Installation(int port, bool allowRoomSkip)
 		{
@@ -49,20 +53,19 @@ namespace Ixtavo.Tests
 
 			TRoom lounge = new TRoom("Lounge", true);
 			Assert.True(lounge.SetRoomController(installation, Controller("INTERSEKT 8", TProductDetails.ItemTypes.Driver), false).Pass);
+			Assert.True(lounge.SetDedicatedAmplifier(Controller("AV 5103", TProductDetails.ItemTypes.DedicatedAmp), lounge.RoomController.ControllerDetails, false).Pass);
 			installation.RoomList.Add(lounge);
+			AddVekto(lounge, LOUNGE_VEKTO_ID);
 
 			TRoom kitchen = new TRoom("Kitchen", false);
 			TController receiver = Controller("LINE RECEIVER", TProductDetails.ItemTypes.Receiver);
 			receiver.ControllerDetails.AdvancedPropertiesList[0].Value = RECEIVER_ID;
 			Assert.True(kitchen.SetRoomController(installation, receiver, false).Pass);
 			kitchen.MainRoomConnectionBoxNumber = 1;
-			kitchen.MainRoomConnectionRoomNumber = 1;
+			kitchen.MainRoomConnectionRoomNumber = 2;
 			installation.PlugInRoom(kitchen);
 
-			TProductDetails vekto = new TProductDetails("VEKTO", TProductDetails.ItemTypes.RCU, "");
-			TRcuDetails rcuDetails = TRcuFactory.Instance.CreateRcuDetails(vekto);
-			rcuDetails.AdvancedPropertiesList[0].Value = VEKTO_ID;
-			Assert.True(kitchen.AddRcu(TRcuFactory.Instance.CreateRcu(rcuDetails, vekto)).Pass);
+			AddVekto(kitchen, VEKTO_ID);
 
 			TThirdPartyProductDefinition definition = new TThirdPartyProductDefinition();
 			definition.SourceType = "DVD";
@@ -80,10 +83,19 @@ namespace Ixtavo.Tests
 			return installation;
 		}
 
+		private static void AddVekto(TRoom room, string id)
+		{
+			TProductDetails vekto = new TProductDetails("VEKTO", TProductDetails.ItemTypes.RCU, "");
+			TRcuDetails rcuDetails = TRcuFactory.Instance.CreateRcuDetails(vekto).Clone();
+			rcuDetails.AdvancedPropertiesList[0].Value = id;
+			Assert.True(room.AddRcu(TRcuFactory.Instance.CreateRcu(rcuDetails, vekto)).Pass);
+		}
+
 		private static TController Controller(string name, TProductDetails.ItemTypes type)
 		{
 			TProductDetails product = new TProductDetails(name, type, "");
-			return TControllerFactory.Instance.CreateController(TControllerFactory.Instance.CreateControllerDetails(product), product);
+			// A copy, as the Add room dialog takes: the catalogue's own entry stays as shipped.
+			return TControllerFactory.Instance.CreateController(TControllerFactory.Instance.CreateControllerDetails(product).Clone(), product);
 		}
 
 		private static XmlDocument Held(int port, string id)
@@ -113,9 +125,12 @@ namespace Ixtavo.Tests
 			{
 				TestUi.WhenShown(typeof(TUploadForm), delegate(Form form)
 				{
+					// Counted after the window has handled each status: the count joins the window's
+					// own handler, which Continue hands to the installation (whose first status may
+					// come before Continue returns) and to the driver's uploader.
+					FieldInfo handler = typeof(TUploadForm).GetField("m_StatusEventDelegate", BindingFlags.NonPublic | BindingFlags.Instance);
+					handler.SetValue(form, Delegate.Combine((Delegate)handler.GetValue(form), new UploadStatusEventHandler(delegate { statuses[0]++; })));
 					TestUi.Click(form, "m_ContinueButton_Click");
-					// Counted after the window has handled each status.
-					installation.StatusUpdate += delegate { statuses[0]++; };
 					Timer poll = new Timer();
 					poll.Interval = 100;
 					poll.Tick += delegate
@@ -141,14 +156,16 @@ namespace Ixtavo.Tests
 		[Fact]
 		public void UploadSendsEachUnitWhatTheInstallationHolds()
 		{
-			Environment.SetEnvironmentVariable("SIO7232_PORT21", "LR2:" + RECEIVER_ID + ",RCU:" + VEKTO_ID + ",IRT:" + IR_TRANSLATOR_ID);
+			Environment.SetEnvironmentVariable("SIO7232_PORT21", "LR2:" + DRIVER_ID + ",LR2:" + RECEIVER_ID + ",RCU:" + VEKTO_ID + ",RCU:" + LOUNGE_VEKTO_ID
+				+ ",IRT:" + IR_TRANSLATOR_ID);
 			TInstallationDefinition installation = Installation(21, true);
 			ArrayList messages = new ArrayList();
 			ArrayList skip = new ArrayList();
 			string status = null;
 
-			// The pause before the non-Peldevio sources offers Skip and Continue, with a message;
-			// the pause for the IR translator, Continue again, which polls for it; the end, OK.
+			// The pauses before each room, the first with a message, and before the non-Peldevio
+			// sources offer Skip and Continue; the pause for the IR translator, Continue again,
+			// which polls for it; the end, after the driver's own upload, OK.
 			Upload(installation, delegate { TestUi.Click(TMainForm.Instance, "mnuUpload_Click"); }, delegate(Form form)
 			{
 				status = ((Label)TestUi.Field(form, "m_StatusLabel")).Text;
@@ -157,8 +174,10 @@ namespace Ixtavo.Tests
 			}, messages);
 
 			Assert.Equal("Upload Complete", status);
-			Assert.Equal(new object[] {true, true, false}, skip.ToArray());
-			Assert.Equal(new string[] {"Upload non-peldevio products in room Kitchen"}, messages.ToArray());
+			Assert.Equal(new object[] {true, true, true, true, false}, skip.ToArray());
+			Assert.Equal(new string[] {"Upload room Lounge"}, messages.ToArray());
+			Assert.Equal("Lounge", Held(21, LOUNGE_VEKTO_ID).SelectSingleNode("/VEKTO/Room/@name").Value);
+			Assert.Equal("RCU", Held(21, DRIVER_ID).SelectSingleNode("/LR2/ZoneRCU/@type").Value);
 
 			// Again, for the non-Peldevio sources alone, as the draw area's Upload Non-Peldevio
 			// opens it: only the new window reports, and only the IR translator's pause.
@@ -206,7 +225,7 @@ namespace Ixtavo.Tests
 				TestUi.Click(form, "m_AbortButton_Click");
 			}, messages);
 
-			Assert.Equal("Communications with Line Receiver/Room Amp 2 have timed out", status);
+			Assert.Equal("Communications with Vekto have timed out", status);
 			// Without AllowRoomSkip the error offers Continue but not Skip.
 			Assert.False(skip);
 			Assert.Equal(new string[] {"Upload Aborted"}, messages.ToArray());

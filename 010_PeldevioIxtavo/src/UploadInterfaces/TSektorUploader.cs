@@ -166,7 +166,13 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 
 		public override void SetTimeAndDate(TRoom room) {}
 
-		public override void SwitchToRoom(TRoom room) {}
+		/// <summary>
+		/// As UploadControllerForRoom: nothing to send for a room.
+		/// </summary>
+		public override void SwitchToRoom(TRoom room)
+		{
+			CurrentStatus = UploadStatus.Complete;
+		}
 
 		public override void Upload() {}
 
@@ -1249,7 +1255,17 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 			}
 		}
 
-		public override void UploadControllerForRoom(TInstallationDefinition installation, TRoom room, TRoom targetRoom) {}
+		/// <summary>
+		/// A Sektor unit takes all its settings in UploadController and routes nothing room by
+		/// room, so as a main room's driver it has nothing to send for a room and the walk over the
+		/// rooms goes straight on. The installation is kept for UploadEnd, which ends the main
+		/// room's upload after its RCUs.
+		/// </summary>
+		public override void UploadControllerForRoom(TInstallationDefinition installation, TRoom room, TRoom targetRoom)
+		{
+			m_CurrentInstallation = installation;
+			CurrentStatus = UploadStatus.Complete;
+		}
 	
 		public override void UploadSkip() {}
 
