@@ -852,8 +852,7 @@ namespace Peldevio.Ixtavo.GUI
 		private void mnuToolBars_Click(object sender, EventArgs e)
 		{
 			// the toolbars may have been shown or hidden in Customise toolbars since
-			m_Settings.EnabledToolBars = new TEnabledToolBars(m_InstallationToolBar.Visible, m_EditToolBar.Visible, m_ItemToolBar.Visible);
-			TCustomise form = new TCustomise(m_Settings.EnabledToolBars.Clone());
+			TCustomise form = new TCustomise(new TEnabledToolBars(m_InstallationToolBar.Visible, m_EditToolBar.Visible, m_ItemToolBar.Visible));
 			if (form.ShowDialog(this) == DialogResult.OK)
 			{
 				m_Settings.EnabledToolBars = form.m_EnabledToolBars;
