@@ -66,36 +66,17 @@ namespace Ixtavo.Tests
 		/// <summary>Runs the command, answering each message box with the button, or OK.</summary>
 		private static void Answering(string answer, TestUi.Command command)
 		{
-			Timer timer = new Timer();
-			timer.Interval = 50;
-			timer.Tick += delegate
+			TestUi.WhenShown(TestUi.MessageBoxType, delegate(Form form)
 			{
-				foreach (Form form in Application.OpenForms)
+				foreach (Control button in form.Controls)
 				{
-					if (form.GetType().Name == "MessageBoxForm" && form.Visible && form.Tag == null)
+					if (button.Text == answer || button.Text == "OK")
 					{
-						form.Tag = "answered";
-						foreach (Control button in form.Controls)
-						{
-							if (button.Text == answer || button.Text == "OK")
-							{
-								((Button)button).PerformClick();
-								break;
-							}
-						}
-						return;
+						((Button)button).PerformClick();
+						break;
 					}
 				}
-			};
-			timer.Start();
-			try
-			{
-				command();
-			}
-			finally
-			{
-				timer.Stop();
-			}
+			}, command);
 		}
 
 		/// <summary>
