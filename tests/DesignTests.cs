@@ -197,7 +197,7 @@ namespace Ixtavo.Tests
 		/// <summary>
 		/// Double-clicks the room in the draw area and works its dialog.
 		/// </summary>
-		private static void EditRoom(TRoom room, TestUi.DialogHandler handler)
+		internal static void EditRoom(TRoom room, TestUi.DialogHandler handler)
 		{
 			TestUi.WhenShown(typeof(TRoomCreationForm), handler, delegate
 			{
@@ -208,7 +208,7 @@ namespace Ixtavo.Tests
 		/// <summary>
 		/// The room dialog's Edit button; the driver's properties come in a plain dialog.
 		/// </summary>
-		private static void EditDriver(Form roomForm, TestUi.DialogHandler handler)
+		internal static void EditDriver(Form roomForm, TestUi.DialogHandler handler)
 		{
 			Timer timer = new Timer();
 			timer.Interval = 50;
@@ -238,7 +238,7 @@ namespace Ixtavo.Tests
 		/// <summary>
 		/// The picture of a placed source or RCU in its room.
 		/// </summary>
-		private static TProductImage ProductImage(object placed)
+		internal static TProductImage ProductImage(object placed)
 		{
 			return FindProductImage(TMainForm.Instance.ActiveDrawArea, placed);
 		}

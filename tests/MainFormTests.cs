@@ -37,8 +37,23 @@ namespace Ixtavo.Tests
 		public void NewSaveAndOpenGiveBackTheInstallation()
 		{
 			TMainForm main = TMainForm.Instance;
-			TInstallationDefinition installation = main.NewInstallation();
+			TRoom lounge = TestRooms.NewMainRoom("Lounge");
+			TInstallationDefinition installation = main.ActiveInstallation;
 			installation.InstallationName = "Smith";
+			// the driver's properties tick its dedicated amplifier; each source takes a driver and an amplifier port
+			DesignTests.EditRoom(lounge, delegate(Form form)
+			{
+				DesignTests.EditDriver(form, delegate(Form properties)
+				{
+					((CheckBox)TestUi.Field(properties.Controls[2], "m_dedicatedAmplifierCheckBox")).Checked = true;
+					((ComboBox)TestUi.Field(properties.Controls[2], "m_dedicatedAmplifierComboBox")).SelectedIndex = 0;
+					TestUi.Call(properties.Controls[2], "m_dedicatedAmplifierComboBox_SelectionChangeCommitted", null, EventArgs.Empty);
+					((Button)properties.AcceptButton).PerformClick();
+				});
+				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
+			});
+			TestRooms.AddSource(lounge, "CD", 2);
+			TestRooms.AddSource(lounge, "CD2", 3);
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
 
 			main.SaveInstallation(installation, path);
@@ -47,6 +62,15 @@ namespace Ixtavo.Tests
 			Assert.Equal("Smith", opened.InstallationName);
 			Assert.False(opened.IsDirty);
 			Assert.Same(opened, main.ActiveInstallation);
+			TRoom room = opened.GetMainRoom();
+			Assert.Equal(2, room.AllSources.Count);
+			TSourceDevice source = (TSourceDevice)room.AllSources[0];
+			Assert.Equal(1, room.GetDedicatedAmplifierPortNumber(source));
+			main.ActiveDrawArea.ProductSelect_MouseDown(DesignTests.ProductImage(source), new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+			TestUi.Click(main, "mnuDelete_Click");
+			Assert.Equal(-1, room.RoomController.GetPortNumber(source));
+			Assert.Equal(-1, room.GetDedicatedAmplifierPortNumber(source));
+			Assert.Equal(1, room.AllSources.Count);
 		}
 
 		[Fact]

@@ -1575,6 +1575,8 @@ namespace Peldevio.Ixtavo {
         				
         				foreach(TSourceDevice source in amp.SourceList) {
         					if (sourceName == source.SourceDetails.SourceName) {
+        						// the driver's list takes the same object as its port
+        						ctrl.SourceList[((System.Collections.IList) ctrl.SourceList).IndexOf(port.Source)] = source;
         						port.Source = source;
         						break;
         					}
