@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using Peldevio.Ixtavo;
 using Peldevio.Ixtavo.GUI;
 using Xunit;
@@ -87,6 +88,9 @@ namespace Ixtavo.Tests
 			Assert.Equal(2, lounge.RcuList.Count);
 			Assert.Equal("12346", lounge.RcuList[1].RcuDetails.AdvancedPropertiesList[0].Value);
 			Assert.Equal("45 sec", lounge.RcuList[1].RcuDetails.AdvancedPropertiesList[5].Value);
+			// the RCU dialog's properties show GLOBAL_OFF TRUE ticked
+			Control properties = TRcuFactory.Instance.CreateRcuProperties(lounge.RcuList[1].RcuDetails, installation);
+			Assert.True(((CheckBox)TestUi.Field(properties, "m_GlobalOffEnable")).Checked);
 			TGroup down = lounge.RoomController.ControllerDetails.Groups[0];
 			Assert.Equal("Down", down.Name);
 			Assert.Equal(new object[] {"Lounge", "Kitchen"}, down.Rooms.ToArray());

@@ -95,6 +95,7 @@ namespace Ixtavo.Tests
 		public void TunerPresetsChosenInTheRoomDialogStayWithTheRoom()
 		{
 			TRoom room = TestRooms.NewMainRoom("PreMain");
+			object[] shown = null;
 			TMainForm.Instance.ActiveDrawArea.SelectedRoom = room;
 			TestUi.WhenShown(typeof(TRoomCreationForm), delegate(Form form)
 			{
@@ -107,12 +108,19 @@ namespace Ixtavo.Tests
 						((RadioButton)TestUi.Field(preset, "m_aerialRadioButton")).Checked = true;
 						FillPreset(preset, "Jazz", "102.2");
 					}, delegate { TestUi.Click(presets, "m_addButton_Click"); });
+					// an edit shows the new name in the list
+					ListBox current = (ListBox)TestUi.Field(presets, "m_presetsListBox");
+					current.SelectedItem = "Jazz";
+					TestUi.WhenShown(typeof(TEditPresetForm), delegate(Form preset) { FillPreset(preset, "Blues", "102.2"); },
+						delegate { TestUi.Click(presets, "m_editButton_Click"); });
+					shown = new ArrayList(current.Items).ToArray();
 					((Button)TestUi.Field(presets, "m_okButton")).PerformClick();
 				}, delegate { TestUi.Click(form, "m_presetButton_Click"); });
 				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
 			}, delegate { TestUi.Click(TMainForm.Instance.ActiveDrawArea, "mnuEdit_Click"); });
 
-			Assert.Equal(new string[] {"Radio4", "Radio3", "Jazz"}, PresetNames(room.Presets));
+			Assert.Equal(new object[] {"Radio4", "Radio3", "Blues"}, shown);
+			Assert.Equal(new string[] {"Radio4", "Radio3", "Blues"}, PresetNames(room.Presets));
 			Assert.Equal(TPreset.PresetType.Aerial, room.Presets.Presets[2].SelectedType);
 			Assert.Equal(102200, room.Presets.Presets[2].AerialFrequency);
 		}
@@ -190,6 +198,15 @@ namespace Ixtavo.Tests
 
 			TestUi.Call(groups, "m_groupListView_AfterLabelEdit", TestUi.Field(groups, "m_groupListView"), new LabelEditEventArgs(0, "Kids"));
 			Assert.Equal(new object[] {"Kids"}, localRoom.ControlledGroupNames.ToArray());
+
+			// a list shown to the user has its handle; Mono selects only then
+			ListView list = (ListView)TestUi.Field(groups, "m_groupListView");
+			IntPtr handle = list.Handle;
+			list.Items[0].Selected = true;
+			TestUi.WhenShown(TestUi.MessageBoxType, delegate(Form box) { TestUi.Answer(box, DialogResult.Yes); },
+				delegate { TestUi.Click(groups, "m_deleteButton_Click"); });
+			Assert.Equal(0, TMainForm.Instance.ActiveInstallation.GetMainRoom().RoomController.ControllerDetails.Groups.Count);
+			Assert.Empty(localRoom.ControlledGroupNames);
 		}
 
 		[Fact]

@@ -292,6 +292,8 @@ namespace Peldevio.Ixtavo.GUI {
                 ListViewItem item = m_groupListView.SelectedItems[0];
                 int index = item.Index;
                 m_mainRoomControllerDetails.Groups.Remove( (TGroup)item.Tag );
+                foreach( TRoom room in m_installationDefinition.RoomList )
+                    room.ControlledGroupNames.Remove( ((TGroup)item.Tag).Name );
                 item.Remove();
                 if( index >= m_groupListView.Items.Count)
                     index--;

@@ -744,7 +744,7 @@ namespace Peldevio.Ixtavo.GUI
 						break;
 					case 11:
 						m_pairGlobalOffEnable.Key = "GlobalOffEnable";
-						m_pairGlobalOffEnable.Value = GetBool(currentLine);
+						m_pairGlobalOffEnable.Value = (GetBool(currentLine) == "TRUE").ToString();
 						m_KeyValuePairs.Add(m_pairGlobalOffEnable);
 						currentLine = m_StreamReader.ReadLine();
 						line2Word = GetNextLine(currentLine, 4);

@@ -338,6 +338,7 @@ namespace Peldevio.Ixtavo.GUI
 					TEditPresetForm form = new TEditPresetForm(preset, m_presetTable, TPreset.PresetType.CableAerial);
 					form.ShowSelectedPresetType = true;
 					form.ShowDialog(this);
+					RefreshCurrentPresets();
 					break;
 				}
 			}
