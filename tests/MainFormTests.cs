@@ -103,6 +103,8 @@ namespace Ixtavo.Tests
 			// a window that was never shown closes without asking
 			TMainForm main = (TMainForm)Activator.CreateInstance(typeof(TMainForm), true);
 			main.Show();
+			main.NewInstallation();
+			// Mono brings the one opened before the closed one to the front
 			TInstallationDefinition left = main.NewInstallation();
 			main.NewInstallation().State |= TDocumentState.Modified;
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
@@ -124,6 +126,29 @@ namespace Ixtavo.Tests
 			TestUi.Call(file, "OnPopup", EventArgs.Empty);
 			Assert.Equal(path, file.MenuItems[7].MenuItems[0].Text);
 			main.Dispose();
+		}
+
+		[Fact]
+		public void ExitAsksOnceForEachUnsavedInstallationAndCancelKeepsTheProgramOpen()
+		{
+			TMainForm main = (TMainForm)Activator.CreateInstance(typeof(TMainForm), true);
+			main.Show();
+			main.NewInstallation().State |= TDocumentState.Modified;
+			main.NewInstallation().State |= TDocumentState.Modified;
+			int asked = 0;
+			TestUi.WhenShown(TestUi.MessageBoxType, delegate(Form box) { asked++; TestUi.Answer(box, DialogResult.Cancel); },
+				delegate { TestUi.Click(main, "mnuExit_Click"); });
+			Assert.Equal(1, asked);
+			Assert.Equal(2, main.MdiChildren.Length);
+
+			string settings = Path.Combine(TestData.Folder, "Ixtavo.xml");
+			File.Delete(settings);
+			asked = 0;
+			TestUi.WhenShown(TestUi.MessageBoxType, delegate(Form box) { asked++; TestUi.Answer(box, DialogResult.No); },
+				delegate { TestUi.Click(main, "mnuExit_Click"); });
+			Assert.Equal(2, asked);
+			Assert.True(main.IsDisposed);
+			Assert.True(File.Exists(settings));
 		}
 
 		[Fact]

@@ -388,16 +388,9 @@ namespace Peldevio.Ixtavo.GUI
 
 		private void TMainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			foreach (Form child in MdiChildren)
-			{
-				child.Close();
-				if (!child.IsDisposed && child.Visible)
-				{
-					e.Cancel = true;
-					return;
-				}
-			}
-			SaveSettings();
+			// each installation has been asked in its own Closing, which a Cancel leaves set here
+			if (!e.Cancel)
+				SaveSettings();
 		}
 		#endregion
 
@@ -577,7 +570,8 @@ namespace Peldevio.Ixtavo.GUI
 		private void DrawAreaForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			TInstallationDefinition installation = (TInstallationDefinition)((TDrawAreaForm)sender).m_Document;
-			if (installation != null && installation.IsDirty)
+			// once one installation is kept open, a closing main window asks no more
+			if (!e.Cancel && installation != null && installation.IsDirty)
 			{
 				DialogResult answer = MessageBox.Show(this, "Save changes to " + installation.InstallationName + "?", "Ixtavo", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
 				if (answer == DialogResult.Cancel || (answer == DialogResult.Yes && !Save(installation, false)))
@@ -587,17 +581,9 @@ namespace Peldevio.Ixtavo.GUI
 
 		private void DrawAreaForm_Closed(object sender, EventArgs e)
 		{
+			// Mono raises no MdiChildActivate for the installation it has left in front
 			if (m_ActiveDrawAreaForm == sender)
-			{
-				// Mono raises no MdiChildActivate for the installation left in front
-				TDrawAreaForm front = null;
-				foreach (Form child in MdiChildren)
-				{
-					if (child != sender && front == null)
-						front = child as TDrawAreaForm;
-				}
-				Activate(front);
-			}
+				Activate(ActiveMdiChild as TDrawAreaForm);
 		}
 		#endregion
 
