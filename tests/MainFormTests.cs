@@ -34,6 +34,16 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
+		public void SplashIsDrawnBeforeItBuildsTheMainWindow()
+		{
+			TIxtavoSplashScreen splash = new TIxtavoSplashScreen();
+			bool drawn = false;
+			((Control)TestUi.Field(splash, "m_TitleLabel")).Paint += delegate { drawn = true; };
+			splash.ShowDialog();
+			Assert.True(drawn);
+		}
+
+		[Fact]
 		public void NewSaveAndOpenGiveBackTheInstallation()
 		{
 			TMainForm main = TMainForm.Instance;

@@ -192,6 +192,8 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			// Stop first so the work below runs once, not every ten milliseconds.
 			m_InitialisationTimer.Stop();
+			// Mono may tick before it has drawn the splash
+			Application.DoEvents();
 			
 			// Gets the main window instance while the splash is still visible.
 			TMainForm MainForm = TMainForm.Instance;
