@@ -717,11 +717,12 @@ namespace Peldevio.Ixtavo.Extensions
 		{
 			// The poller calls back on its own thread; Mono, unlike Win32, does not pass window
 			// calls over to the window's thread, so the handlers move there themselves. The text
-			// box is asked, because Mono starts the poll while it is still making this window,
-			// whose InvokeRequired is false until then.
+			// box is asked and invoked on, because Mono starts the poll while it is still making
+			// this window, whose InvokeRequired is false until then (and whose Invoke would then
+			// call straight back here, on the poller's thread).
 			if (m_pollingTextBox.InvokeRequired)
 			{
-				Invoke(new TPoller.DeviceDetectedDelegate(DeviceDetected), new object[] {sender, e});
+				m_pollingTextBox.Invoke(new TPoller.DeviceDetectedDelegate(DeviceDetected), new object[] {sender, e});
 				return;
 			}
 			m_pollingTextBox.Text += "Detected device " + e.PolledDevices[0] + Environment.NewLine;
@@ -731,7 +732,7 @@ namespace Peldevio.Ixtavo.Extensions
 		{
 			if (m_pollingTextBox.InvokeRequired)
 			{
-				Invoke(new TPoller.PollCompleteDelegate(FinishedDevicePolling), new object[] {sender, e});
+				m_pollingTextBox.Invoke(new TPoller.PollCompleteDelegate(FinishedDevicePolling), new object[] {sender, e});
 				return;
 			}
 
