@@ -94,19 +94,30 @@ namespace Ixtavo.Tests
 		{
 			TestRooms.NewMainRoom("CutMain");
 			TRoom room = TestRooms.AddRoom("CutLoc", "LINE RECEIVER", null);
+			TestRooms.AddSource(room, "CutCD", 1);
+			TestRooms.AddSource(room, "CutDisc", 2);
 			TMainForm main = TMainForm.Instance;
 			TDrawArea drawArea = main.ActiveDrawArea;
 			drawArea.SelectedRoom = room;
 			TestUi.Click(main, "mnuCopy_Click");
 			drawArea.SelectedRoom = null;
+			string shown = "";
 			TestUi.WhenShown(typeof(TRoomCreationForm), delegate(Form form)
 			{
 				((TextBox)TestUi.Field(form, "m_nameTextBox")).Text = "CutCopy";
 				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
-			}, delegate { TestUi.Click(main, "mnuPaste_Click"); });
+			}, delegate
+			{
+				TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
+				{
+					shown += ((TextBox)TestUi.Field(form, "m_sourceNameTextBox")).Text + " ";
+					((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
+				}, delegate { TestUi.Click(main, "mnuPaste_Click"); });
+			});
 			TRoom copy = main.ActiveInstallation.RoomList[2];
 			Assert.Equal("CutCopy", copy.RoomName);
 			Assert.Equal("LINE RECEIVER", copy.RoomController.ProductDetails.ProductName);
+			Assert.Equal("CutCD CutDisc ", shown);
 
 			drawArea.SelectedRoom = copy;
 			TestUi.Click(main, "mnuCut_Click");
@@ -114,7 +125,7 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
-		public void DeleteAskedByTheDrawAreaRemovesALocalRoomButNeverTheMainRoom()
+		public void DeleteAskedByTheDrawAreaAndItsDelKeyRemovesALocalRoomButNeverTheMainRoom()
 		{
 			TRoom mainRoom = TestRooms.NewMainRoom("DelMain");
 			TRoom room = TestRooms.AddRoom("DelLoc", "LINE RECEIVER", null);
@@ -126,7 +137,7 @@ namespace Ixtavo.Tests
 			TestUi.Click(drawArea, "mnuDelete_Click");
 			Assert.False(installation.IsDirty);
 			drawArea.SelectedRoom = room;
-			TestUi.Click(drawArea, "mnuDelete_Click");
+			TestUi.Call(drawArea, "OnKeyUp", new KeyEventArgs(Keys.Delete));
 
 			Assert.Equal(new object[] {mainRoom}, new System.Collections.ArrayList(installation.RoomList).ToArray());
 			Assert.Null(mainRoom.RoomController.ControllerDetails.RoomSocketsList[0].RoomName);

@@ -182,6 +182,8 @@ namespace Peldevio.Ixtavo.GUI
 			this.DragDrop += new System.Windows.Forms.DragEventHandler(this.TDrawArea_DragDrop);
 			this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.TDrawArea_MouseUp);
 			this.DragOver += new System.Windows.Forms.DragEventHandler(this.TDrawArea_DragOver);
+			this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.DrawArea_KeyUp);
+			this.MouseHover += new System.EventHandler(this.DrawArea_MouseHover);
 
 		}
 		#endregion
@@ -1286,11 +1288,13 @@ namespace Peldevio.Ixtavo.GUI
 			
 			if (mainRoomValid)
 			{
-				for (int sourcesIndex = 0; sourcesIndex < room.RoomController.SourceList.Count; sourcesIndex++) 
+				// each OK takes its source out and plugs it in again at the end of the list
+				ArrayList sources = new ArrayList((ICollection)room.RoomController.SourceList);
+				for (int sourcesIndex = 0; sourcesIndex < sources.Count; sourcesIndex++) 
 				{
 					if (bValid) 
 					{
-						TSourceDevice sourceDevice = ((TSourceDevice)room.RoomController.SourceList[sourcesIndex]);
+						TSourceDevice sourceDevice = ((TSourceDevice)sources[sourcesIndex]);
 						if (sourceDevice.SourceDetails.PeldevioSource)
 						{
 							TSourceConfigurationForm sourceForm = new TSourceConfigurationForm(room, sourceDevice, this.m_InstallationDefinition, false, this.Mode);
