@@ -42,7 +42,7 @@ namespace Ixtavo.Tests
 			"    DEFAULT_MODE \"Normal\"",
 			"    MODES \"Normal\", \"Repeat\"",
 			"    PRESETS 1",
-			"    P1 93800 ,\"Radio4\",FM",
+			"    P1 938 ,\"Radio4\",FM",
 			"  END_INPUT",
 			"END_ROOM",
 			"",
@@ -85,6 +85,7 @@ namespace Ixtavo.Tests
 			Assert.Equal("Lounge", lounge.RoomName);
 			Assert.Equal("INTERSEKT8 Kairn Phono", lounge.RoomController.ProductDetails.ProductName);
 			Assert.Equal("Sondek CD12", ((TSourceDevice)lounge.RoomController.SourceList[0]).ProductDetails.ProductName);
+			Assert.Equal(93800, lounge.Presets.Presets[0].AerialFrequency);
 			Assert.Equal(2, lounge.RcuList.Count);
 			Assert.Equal("12346", lounge.RcuList[1].RcuDetails.AdvancedPropertiesList[0].Value);
 			Assert.Equal("45 sec", lounge.RcuList[1].RcuDetails.AdvancedPropertiesList[5].Value);
