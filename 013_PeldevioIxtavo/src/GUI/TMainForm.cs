@@ -525,6 +525,8 @@ namespace Peldevio.Ixtavo.GUI
 			installation.DocumentChanged += new TDocumentChangedEventHandler(Installation_DocumentChanged);
 			form.Closing += new System.ComponentModel.CancelEventHandler(DrawAreaForm_Closing);
 			form.Closed += new EventHandler(DrawAreaForm_Closed);
+			// a click on an installation brings it to the front with its Activated alone; Mono raises no MdiChildActivate
+			form.Activated += new EventHandler(TMainForm_MdiChildActivate);
 			form.WindowState = FormWindowState.Maximized;
 			form.Show();
 			Activate(form);
