@@ -108,6 +108,21 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
+		public void InstallationBroughtToTheFrontWithoutAnEventIsTheActiveOne()
+		{
+			TMainForm main = (TMainForm)Activator.CreateInstance(typeof(TMainForm), true);
+			main.Show();
+			TInstallationDefinition first = main.NewInstallation();
+			Form firstForm = main.ActiveMdiChild;
+			main.NewInstallation();
+			// after a dialog, a click brings it to the front as this does, raising neither MdiChildActivate nor Activated
+			firstForm.BringToFront();
+
+			Assert.Same(first, main.ActiveInstallation);
+			main.Dispose();
+		}
+
+		[Fact]
 		public void CloseThatSavesLeavesTheOtherInstallationActiveAndTheFileInRecentFiles()
 		{
 			// a window that was never shown closes without asking

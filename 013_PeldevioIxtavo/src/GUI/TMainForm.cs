@@ -95,6 +95,11 @@ namespace Peldevio.Ixtavo.GUI
 			CreatePanels();
 			CreateToolBars();
 			MdiChildActivate += new EventHandler(TMainForm_MdiChildActivate);
+			foreach (Control control in Controls)
+			{
+				if (control is MdiClient)
+					control.Layout += new LayoutEventHandler(MdiClient_Layout);
+			}
 			Closing += new System.ComponentModel.CancelEventHandler(TMainForm_Closing);
 		}
 		#endregion
@@ -371,6 +376,16 @@ namespace Peldevio.Ixtavo.GUI
 				Activate((TDrawAreaForm)ActiveMdiChild);
 		}
 
+		/// <summary>
+		/// Mono brings an installation to the front by a click with its Activated alone, and after a dialog
+		/// with no event at all; either way the new order lays out the MDI client again.
+		/// </summary>
+		private void MdiClient_Layout(object sender, LayoutEventArgs e)
+		{
+			if (ActiveMdiChild != m_ActiveDrawAreaForm)
+				TMainForm_MdiChildActivate(sender, e);
+		}
+
 		private void Activate(TDrawAreaForm form)
 		{
 			m_ActiveDrawAreaForm = form;
@@ -525,8 +540,6 @@ namespace Peldevio.Ixtavo.GUI
 			installation.DocumentChanged += new TDocumentChangedEventHandler(Installation_DocumentChanged);
 			form.Closing += new System.ComponentModel.CancelEventHandler(DrawAreaForm_Closing);
 			form.Closed += new EventHandler(DrawAreaForm_Closed);
-			// a click on an installation brings it to the front with its Activated alone; Mono raises no MdiChildActivate
-			form.Activated += new EventHandler(TMainForm_MdiChildActivate);
 			form.WindowState = FormWindowState.Maximized;
 			form.Show();
 			Activate(form);
