@@ -156,6 +156,25 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
+		public void ClickOnASourceTakesTheKeyboardFromTheGroupsPanelForDel()
+		{
+			TRoom room = TestRooms.NewMainRoom("KeySrc");
+			TestRooms.AddSource(room, "CD", 1);
+			string path = System.IO.Path.GetTempFileName();
+			TMainForm.Instance.SaveInstallation(TMainForm.Instance.ActiveInstallation, path);
+			// the keyboard goes only to a window that is shown
+			TMainForm main = (TMainForm)Activator.CreateInstance(typeof(TMainForm), true);
+			main.Show();
+			TInstallationDefinition opened = main.OpenInstallation(path);
+			((Control)TestUi.Field(TestUi.Field(main, "m_GroupList"), "m_groupListView")).Focus();
+			main.ActiveDrawArea.ProductSelect_MouseDown(FindProductImage(main.ActiveDrawArea, opened.GetMainRoom().AllSources[0]), new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+			bool focused = main.ActiveDrawArea.Focused;
+			main.Dispose();
+
+			Assert.True(focused);
+		}
+
+		[Fact]
 		public void FewerRoomBoxesThanTheLocalRoomsUseIsRefusedWithTheRuleResultsText()
 		{
 			TRoom mainRoom = TestRooms.NewMainRoom("RuleMain");

@@ -1129,6 +1129,7 @@ namespace Peldevio.Ixtavo.GUI
 					senderControl = (Control)senderControl.Parent.Parent;
 				}
 				room = ((TRoomImage)senderControl).Room;
+				Select();
 				DeselectAllObjects();
 				((TRoomImage)senderControl).Selected = true;
 				SelectedRoom = room;
@@ -1503,7 +1504,8 @@ namespace Peldevio.Ixtavo.GUI
 
 		#region public void ProductSelect_MouseDown(object sender, MouseEventArgs e)
 		/// <summary>
-		/// Every mouse-down clears all selections and then selects the product under the cursor.
+		/// Every mouse-down clears all selections and then selects the product under the cursor; like a
+		/// click on the background, it leaves the keyboard in the draw area for Del.
 		/// m_MouseDown and m_InternalDrag are reset here for ProductSelect_MouseMove to use.
 		/// </summary>
 		public void ProductSelect_MouseDown(object sender, MouseEventArgs e)
@@ -1513,6 +1515,7 @@ namespace Peldevio.Ixtavo.GUI
 				m_Timer.Start();
 				m_InternalDrag = false;
 				m_MouseDown = true;
+				Select();
 
 				DeselectAllObjects();
 				if(sender.GetType() == typeof(TProductImage))
