@@ -60,11 +60,6 @@ namespace Peldevio.ApplicationBlocks.Containers
 			}
 
 			// Nothing is raised for an empty array.
-			if(m_AddItemHandler != null && btns.Length > 0)
-			{
-				m_AddItemHandler(this, new TCollectionWithEventsEventArgs(btns[0], List.Count));
-			}
-			
 			// Each Add raises its own event as it runs.
 			foreach(Button btn in btns)
 			{
