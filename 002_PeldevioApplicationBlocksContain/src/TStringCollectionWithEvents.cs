@@ -59,11 +59,6 @@ namespace Peldevio.ApplicationBlocks.Containers
 			}
 
 			// An empty array raises nothing.
-			if(m_AddItemHandler != null && stringItems.Length > 0)
-			{
-				m_AddItemHandler(this, new TCollectionWithEventsEventArgs(stringItems[0], List.Count));
-			}
-			
 			// Each item goes through Add, which raises its own event.
 			foreach(string str in stringItems)
 			{
