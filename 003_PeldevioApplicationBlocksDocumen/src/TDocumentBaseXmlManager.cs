@@ -131,8 +131,8 @@ namespace Peldevio.ApplicationBlocks.DocumentView
         // serialized stream following which
         // serialize the stream into a byte array
         StringBuilder sxBuilder = new StringBuilder();
-        // GetBuffer returns the whole internal buffer, which can be longer than the written data.
-        foreach (byte b in ((MemoryStream)sstStream).GetBuffer())
+        // ToArray returns only the bytes actually written to the stream.
+        foreach (byte b in ((MemoryStream)sstStream).ToArray())
           sxBuilder.Append(System.Convert.ToChar(b));
         // Load and reformat the streamed XML into
         // a valid text-based XML string of 
