@@ -89,22 +89,24 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 		public new void Clear()
 		{
 			base.Clear();
-			// The event is raised after the items are removed; with no subscriber, invoking the
-			// null event throws.
-			ClearItemsHandler(this, new TBaseImageListItemEventArgs(-1, ItemModificationTypes.IMT_CLEAR));
+			// The event is raised after the items are removed, when it has a subscriber.
+			if (ClearItemsHandler != null)
+				ClearItemsHandler(this, new TBaseImageListItemEventArgs(-1, ItemModificationTypes.IMT_CLEAR));
 		}
 		
 		public virtual int Add(object OneObj)
 		{
 			// Subclasses call this after adding, yet base.Count is read here before the later
 			// Count - 1 result, so both point to the new last item.
-			AddItemHandler(this, new TBaseImageListItemEventArgs(base.Count - 1, ItemModificationTypes.IMT_ADD));
+			if (AddItemHandler != null)
+				AddItemHandler(this, new TBaseImageListItemEventArgs(base.Count - 1, ItemModificationTypes.IMT_ADD));
 			return -1;
 		}
 
 		public virtual void Insert(int Index, object OneObj)
 		{
-			InsertItemHandler(this, new TBaseImageListItemEventArgs(Index, ItemModificationTypes.IMT_INSERT));
+			if (InsertItemHandler != null)
+				InsertItemHandler(this, new TBaseImageListItemEventArgs(Index, ItemModificationTypes.IMT_INSERT));
 		}
 		
 		public virtual void Remove(int Index)
@@ -116,7 +118,8 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			}
 			
 			List.RemoveAt(Index);	
-			RemoveItemHandler(this, new TBaseImageListItemEventArgs(Index, ItemModificationTypes.IMT_REMOVE));
+			if (RemoveItemHandler != null)
+				RemoveItemHandler(this, new TBaseImageListItemEventArgs(Index, ItemModificationTypes.IMT_REMOVE));
 		}
 		
 		public TBaseImageListEnumerator GetEnumerator()
