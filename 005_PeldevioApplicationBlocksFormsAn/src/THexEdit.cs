@@ -291,8 +291,24 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 
 		private void m_lengthNumericUpDown_TextChanged(object sender, System.EventArgs e)
 		{
-			m_length = System.Convert.ToInt16(m_lengthNumericUpDown.Text);
-			ChangeLength();
+			int length;
+			try
+			{
+				length = System.Convert.ToInt16(m_lengthNumericUpDown.Text);
+			}
+			catch (System.FormatException)
+			{
+				return;
+			}
+			catch (System.OverflowException)
+			{
+				return;
+			}
+			if (length < m_lengthNumericUpDown.Minimum || length > m_lengthNumericUpDown.Maximum)
+			{
+				return;
+			}
+			Length = length;
 		}
 
 		/// <summary>
