@@ -90,9 +90,13 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 				this.m_IPAddressPart3.Text + "." +
 				this.m_IPAddressPart4.Text;
 
-			// IPAddress.Parse accepts forms such as a leading zero part ("010"), so what the boxes
+			// Each part is read as decimal, so a leading zero part ("010") gives 10; what the boxes
 			// show may not match ToString of the result.
-			m_CurrentIPAddress = System.Net.IPAddress.Parse(IPAddressStr);
+			m_CurrentIPAddress = new System.Net.IPAddress(new byte[] {
+				System.Convert.ToByte(this.m_IPAddressPart1.Text, 10),
+				System.Convert.ToByte(this.m_IPAddressPart2.Text, 10),
+				System.Convert.ToByte(this.m_IPAddressPart3.Text, 10),
+				System.Convert.ToByte(this.m_IPAddressPart4.Text, 10)});
 		}
 
 		/// <summary>
