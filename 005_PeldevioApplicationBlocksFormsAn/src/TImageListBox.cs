@@ -152,6 +152,9 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 				m_Items.ClearItemsHandler += new TBaseImageList.ClearItemsDelegate(this.OnClearItems);
 			}
 
+			ImageDrawHandler -= new ImageDrawDelegate(this.OnImageDraw);
+			MouseOverImageHandler -= new MouseOverImageDelegate(this.OnMouseOverImage);
+			MouseOverSpaceHandler -= new MouseOverSpaceDelegate(this.OnMouseOverSpace);
 			ImageDrawHandler += new ImageDrawDelegate(this.OnImageDraw);
 			MouseOverImageHandler += new MouseOverImageDelegate(this.OnMouseOverImage);
 			MouseOverSpaceHandler += new MouseOverSpaceDelegate(this.OnMouseOverSpace);
@@ -181,6 +184,10 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 
 		protected virtual void OnInsertItem(object sender, TBaseImageListItemEventArgs e)
 		{
+			if (e.ItemIndex < m_itemHeightList.Count)
+			{
+				m_itemHeightList.Insert(e.ItemIndex, 0);
+			}
 			base.Items.Insert(e.ItemIndex, e.ItemIndex);
 			m_Resized = false;
 		}
@@ -188,6 +195,10 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 		protected virtual void OnRemoveItem(object sender, TBaseImageListItemEventArgs e)
 		{
 			base.Items.RemoveAt(e.ItemIndex);
+			if (e.ItemIndex < m_itemHeightList.Count)
+			{
+				m_itemHeightList.RemoveAt(e.ItemIndex);
+			}
 			m_Resized = false;
 		}
 
@@ -290,6 +301,7 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			if (m_MultipleImagesPerIndex)
 			{
 				ArrayList TempItemList = (ArrayList)Items.Item(index);
+				PrevPosX = e.Bounds.Left;
 
 				for (int i=0; i<TempItemList.Count; i++)
 				{
@@ -314,7 +326,7 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			{
 				Image TempImage = (Image)Items.Item(index);
 
-				// Only this branch offsets by e.Bounds.Left.
+				// Both branches start at e.Bounds.Left, which carries the horizontal scroll offset.
 				int CurPosX = e.Bounds.Left + PrevPosX + PrevWidth + m_HorizontalSpacing;
 				int CurPosY = NextItemYPos(index, TopIndex) + m_VerticalSpacing;
 
@@ -358,6 +370,7 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
+			base.OnMouseMove(e);
 			int index = base.IndexFromPoint(e.X, e.Y);
 
 			if ((index<0) || (index>=Items.Count))
