@@ -80,7 +80,9 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 
 		public virtual void OnKeyDown (object sender, TKeyDownEventArgs e)
 		{
-			if (e.VirtKeyCode == (int)WindowsMessages.VK_UP || e.VirtKeyCode == (int)WindowsMessages.VK_DOWN)
+			if (e.VirtKeyCode == (int)WindowsMessages.VK_UP || e.VirtKeyCode == (int)WindowsMessages.VK_DOWN
+				|| e.VirtKeyCode == (int)Keys.PageUp || e.VirtKeyCode == (int)Keys.PageDown
+				|| e.VirtKeyCode == (int)Keys.Home || e.VirtKeyCode == (int)Keys.End)
 			{
 				m_VerticalScrollBarPosition = this.TopIndex;
 			}
