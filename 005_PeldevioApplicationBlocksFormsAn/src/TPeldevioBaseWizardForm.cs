@@ -299,9 +299,21 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			foreach (string fileName in fileList)
 			{
 				// Every dll in the folder is loaded. A file that fails to load, or whose types
-				// cannot be read, throws out of this method.
-				Assembly currentAssembly = Assembly.LoadFrom(fileName);
-				Type[] assemblyTypes = currentAssembly.GetTypes();
+				// cannot be read, is skipped.
+				Type[] assemblyTypes;
+				try
+				{
+					Assembly currentAssembly = Assembly.LoadFrom(fileName);
+					assemblyTypes = currentAssembly.GetTypes();
+				}
+				catch (BadImageFormatException)
+				{
+					continue;
+				}
+				catch (ReflectionTypeLoadException)
+				{
+					continue;
+				}
 
 				foreach (Type typeCheck in assemblyTypes)
 				{
@@ -330,12 +342,14 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 				}
 
 
+			}
+
 				//store the pages in the correct order
 				for ( int i = 0 ; i < m_pageConfigDoc.Pages.Count ; i++)
 				{
 
-					// hashPage keeps growing across files, so this pass runs after every file. The
-					// Contains check stops a page added after an earlier file from being added
+					// This pass runs once, after every file has been searched. The
+					// Contains check stops a page name from being added
 					// again.
 					if ( 
 						hashPage.ContainsKey(i) &&
@@ -347,7 +361,6 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 
 				}
 					
-			}
 
 			//the number of pages we have stored doesnt match the number that the configuration
 			//says where there, so we havent got the right pages.
