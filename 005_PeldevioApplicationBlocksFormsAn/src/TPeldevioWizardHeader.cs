@@ -260,17 +260,19 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
                     // This holds the horizontal space to the right of the logo, less a 10 pixel
                     // margin.
                     int availHeight = this.ClientRectangle.Right - m_peldevioLogoImage.Right - 10;
+                    if (availHeight <= 0)
+                        return;
 
                     // Reset label width and height if required
                     m_captionLabel.AutoSize = true;
                     // Text wider than the space is wrapped by fixing the width and multiplying the
-                    // height by the integer width ratio. For example, a preferred 450x13 label
-                    // with 200 available becomes 200x26 (450/200 = 2). At 300 wide the ratio is 1,
-                    // so it becomes 200x13.
+                    // height by the width ratio rounded up. For example, a preferred 450x13 label
+                    // with 200 available becomes 200x39 (450/200 rounds up to 3). At 300 wide the
+                    // ratio rounds up to 2, so it becomes 200x26.
                     if (availWidth > availHeight)
                     {
                         maxWidth = availHeight;
-                        maxHeight = (maxHeight * (availWidth / availHeight));
+                        maxHeight = (maxHeight * ((availWidth + availHeight - 1) / availHeight));
                         m_captionLabel.AutoSize = false;
                         m_captionLabel.Width = maxWidth;
                         m_captionLabel.Height = maxHeight;
