@@ -50,6 +50,7 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			int myWidth = m_label.Width + m_spacing + m_textBox.Width;
 			int myHeight = m_textBox.Height;
 			if(m_label.Height>myHeight) myHeight = m_label.Height;
+			m_textBox.Location = new Point(m_label.Right+m_spacing,GetTextBoxYLoc());
 			ClientSize = new Size(myWidth,myHeight);
 		}
 
