@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.ComponentModel.Design;
 using System.ComponentModel;
 using System.Collections;
+using System.Globalization;
 
 namespace Peldevio.ApplicationBlocks.FormsAndControls{
     //Contains all the definitions of user controls that should not
@@ -57,7 +58,7 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls{
 		/// <param name="ce">Change event args</param>
 		private void OnComponentChanged(object sender, ComponentChangedEventArgs ce)
 		{
-			if ( Control != null)
+			if ( Control != null && ce.Component == Control && ce.Member != null)
 			{
 				TFormattedTextBox c = (TFormattedTextBox)Control;
 				string[] props = c.DesignModeProperties();
@@ -821,11 +822,11 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls{
 		{
 			get 
 				{ 
-					// Empty text reads as zero. Text such as "-" or "." still passes the filter,
-					// and Convert throws FormatException on it.
-					if ( Text.Length == 0 )
+					// Empty text, or text such as "-" or "." that passes the filter but holds no
+					// digits, reads as zero.
+					if ( Text.IndexOfAny("0123456789".ToCharArray()) == -1 )
 						return 0;
-					return Convert.ToDecimal(Text);
+					return decimal.Parse(Text, NumberStyles.Number, CultureInfo.InvariantCulture);
 				}
 		}
 
@@ -836,9 +837,9 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls{
 		{
 			get 
 				{ 
-					if ( Text.Length == 0 )
+					if ( Text.IndexOfAny("0123456789".ToCharArray()) == -1 )
 						return 0;
-					return Convert.ToDouble(Text);
+					return double.Parse(Text, NumberStyles.Number, CultureInfo.InvariantCulture);
 				}
 		}
 
