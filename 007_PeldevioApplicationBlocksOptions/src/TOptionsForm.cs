@@ -30,8 +30,7 @@ namespace Peldevio.ApplicationBlocks.OptionsForm
 		private System.ComponentModel.Container components = null;
 		private static int						m_MaxCategoriesInternal = 5;
 		/// <summary>
-		/// Fixed capacity of five; a sixth AddCategory indexes past the array, which is caught by
-		/// the handler below and ends the application.
+		/// Initial capacity of five; AddCategory enlarges the array when more room is needed.
 		/// </summary>
 		private TOptionsSection[]				m_Categories =	new TOptionsSection[m_MaxCategoriesInternal];
 		private int								m_NumberOfCategories = 0;
@@ -431,6 +430,12 @@ namespace Peldevio.ApplicationBlocks.OptionsForm
 			{
 				// Slot index equals the current count, so m_NumberOfCategories must only be
 				// incremented after the slot is filled.
+				if (m_NumberOfCategories == m_Categories.Length)
+				{
+					TOptionsSection[] grown = new TOptionsSection[m_Categories.Length * 2];
+					Array.Copy(m_Categories, grown, m_NumberOfCategories);
+					m_Categories = grown;
+				}
 				m_Categories[m_NumberOfCategories] = newCategory;
 				if(!newCategory.Hidden)
 				{
