@@ -304,7 +304,7 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 
 		private void m_dragTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			// Runs on a timer thread, not the UI thread; holding the button for 500 ms turns the
+			// Runs on the UI thread through the timer's SynchronizingObject; holding the button for 500 ms turns the
 			// press into a drag.
 			m_dragState = DragState.DragBegin;
 			this.Cursor=Cursors.SizeAll;
@@ -327,6 +327,7 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 				// AutoReset is off so the timer fires once per press.
 				m_dragTimer = new System.Timers.Timer(500.0);
 				m_dragTimer.AutoReset=false;
+				m_dragTimer.SynchronizingObject=this;
 				m_dragTimer.Enabled=true;
 				m_dragTimer.Elapsed+=new System.Timers.ElapsedEventHandler(this.m_dragTimer_Elapsed);
 				m_dragState=DragState.DragTimed;
