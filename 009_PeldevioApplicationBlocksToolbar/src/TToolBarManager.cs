@@ -114,9 +114,21 @@ namespace Peldevio.ApplicationBlocks.Toolbars
 			//Remove From Each ManagedToolbar
 			foreach(TManagedToolBar mtb in m_managedToolbars)
 			{
+				//Remove Toolbar events
+				foreach(TUnmanagedToolBar utb in mtb)
+				{
+					((Control)utb).DockChanged-= new EventHandler(Toolbar_DockChanged);
+					((Control)utb).VisibleChanged-=new EventHandler(Toolbar_VisibleChanged);
+				}
 				// Context menus are rebuilt before the list is emptied, so every group, including
 				// those about to be dropped, is refreshed while still reachable.
 				mtb.Clear();
+				//Take emptied groups off the form
+				if(mtb!=m_invisibleToolbar)
+				{
+					mtb.UnfloatToolbar();
+					m_parentForm.Controls.Remove(mtb);
+				}
 			}
 
 			//Redo Context menu
