@@ -48,11 +48,6 @@ namespace Peldevio.Ixtavo.IxtavoCollections
 				throw new ArgumentNullException("groups");
 			}
 
-			// Nothing fires for an empty array; otherwise the first group is announced here and
-			// again from Add.
-			if (AddItemHandler != null && groups.Length > 0)
-				AddItemHandler(this,new TCollectionWithEventsEventArgs(groups[0], Count)); 
-            
 			for(int i = 0; (i < groups.Length); i = (i + 1))
 			{
 				Add(groups[i]);
