@@ -268,13 +268,16 @@ namespace Peldevio.Ixtavo.PropertiesControls
 
 					Peldevio.Ixtavo.IxtavoCollections.TControllerRoomSocketList newControllerRoomSocketList = new Peldevio.Ixtavo.IxtavoCollections.TControllerRoomSocketList();
 
-					port = 1;
-					// Every existing room socket is carried over. Port is stepped each time a
-					// socket's box number differs from the current count.
+					port = 0;
+					// Existing room sockets on boxes up to the new count are carried over. Port
+					// ends up holding the box number of the last socket kept.
 					foreach (TControllerRoomSocket controllerRoomSocket in m_controllerDetails.RoomSocketsList)
 					{
-						if (controllerRoomSocket.RoomBoxNumber != port) port++;
-						newControllerRoomSocketList.Add(controllerRoomSocket);
+						if (controllerRoomSocket.RoomBoxNumber <= m_controllerDetails.RoomBoxes)
+						{
+							newControllerRoomSocketList.Add(controllerRoomSocket);
+							port = controllerRoomSocket.RoomBoxNumber;
+						}
 					}
 
 					port++;	//increment so can set current number of ports on room to the next port
