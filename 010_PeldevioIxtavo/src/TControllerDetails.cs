@@ -465,6 +465,7 @@ namespace Peldevio.Ixtavo
             clonedControllerDetails.RoomBoxes = this.RoomBoxes;
             clonedControllerDetails.SocketsPerRoomBox = this.SocketsPerRoomBox;
             clonedControllerDetails.SupportRoomBox = this.SupportRoomBox;
+            clonedControllerDetails.UploadDomainInputRequired = this.UploadDomainInputRequired;
             clonedControllerDetails.AdvancedPropertiesControlReflectionName = this.AdvancedPropertiesControlReflectionName;
             // Reading the getter here can create an uploader for the original through the factory,
             // and that same uploader instance is then shared with the copy.
