@@ -973,12 +973,13 @@ namespace Peldevio.Ixtavo {
         /// </summary>
         public void UploadSkip() {
         	// Skipping moves to the next socket, or the next box at a socket boundary. At the last
-        	// socket of the last box, Complete is reported and a worker is still started.
+        	// socket of the last box, Complete is reported and no worker is started.
         	if (m_UploadRoomNumber == GetMainRoom().RoomController.ControllerDetails.SocketsPerRoomBox) {
         		if (m_UploadRoomBoxNumber == GetMainRoom().RoomController.ControllerDetails.RoomBoxes) {
         			this.CurrentProgress = 100;
         			m_CurrentUploadMessage = "Upload Complete";
         			this.CurrentStatus = Peldevio.Ixtavo.UploadInterfaces.UploadStatus.Complete;
+        			return;
         		} else {
         			m_UploadRoomBoxNumber++;
         			m_UploadRoomNumber = 1;
@@ -1041,9 +1042,9 @@ namespace Peldevio.Ixtavo {
         	}
         	
         	m_UploadNextRoom = nextRoomToCheck;
-        	// The stage is set to ThirdParty while SetTimeAndDate runs. A pause-free Continue or
-        	// Skip here therefore follows the third-party path.
-        	m_CurrentUploadStage = UploadStage.ThirdParty;
+        	// The stage is set to SettingTimeAndDate while SetTimeAndDate runs, so its Complete
+        	// moves the time and date pass on to the next room.
+        	m_CurrentUploadStage = UploadStage.SettingTimeAndDate;
         	
         	m_CurrentUploader = mainRoom.RoomController.ControllerDetails.ControllerUploader;
     		m_CurrentUploader.ProgressUpdate += this.m_ProgressEventDelegate;
@@ -1368,14 +1369,14 @@ namespace Peldevio.Ixtavo {
         		} else if (m_CurrentUploadStage == UploadStage.ThirdParty) {
         			m_CurrentUploader.ProgressUpdate -= this.m_ProgressEventDelegate;
         			m_CurrentUploader.StatusUpdate -= this.m_StatusEventDelegate;
-        			// At the last socket of the last box the upload is reported Complete.
-        			// NonPeldevioFullUploadWorker is still queued afterwards from the same
-        			// position.
+        			// At the last socket of the last box the upload is reported Complete and
+        			// no further worker is queued.
         			if (m_UploadRoomNumber == GetMainRoom().RoomController.ControllerDetails.SocketsPerRoomBox) {
         				if (m_UploadRoomBoxNumber == GetMainRoom().RoomController.ControllerDetails.RoomBoxes) {
         					this.CurrentProgress = 100;
         					m_CurrentUploadMessage = "Upload Complete";
         					this.CurrentStatus = Peldevio.Ixtavo.UploadInterfaces.UploadStatus.Complete;
+        					return;
         				} else {
         					m_UploadRoomBoxNumber++;
         					m_UploadRoomNumber = 1;
