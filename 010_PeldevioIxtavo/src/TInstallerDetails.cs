@@ -14,17 +14,17 @@ namespace Peldevio.Ixtavo
 
 		/// <summary>
 		/// Loaded lazily from Installer.xml in the data store folder and cached for the whole
-		/// process. Any load failure replaces it with an empty instance, which the setter then
-		/// writes back over Installer.xml.
+		/// process. Any load failure replaces it with an empty instance; only a missing file is
+		/// then written back as Installer.xml by the setter.
 		/// </summary>
 		[XmlIgnore] public static TInstallerDetails m_DefaultInstallerDetails {
 			get {
 				if (m_DefaultInstallerDetailsInternal == null) {
 					FileStream fs = null;
 					try {
-						// m_DataStore is only set by the instance constructor, so it stays null
-						// until some TInstallerDetails has been constructed. The resulting
-						// exception lands in the catch-all below.
+						// m_DataStore is otherwise only set by the instance constructor, so it is
+						// taken here in case no TInstallerDetails has been constructed yet.
+						m_DataStore = TDataStore.Instance;
 						string sPath = m_DataStore.FullPath;
 						// The file name is appended directly, so FullPath is expected to end with
 						// a path separator.
@@ -42,7 +42,7 @@ namespace Peldevio.Ixtavo
 						}
 					}  catch (Exception e) {
 						// catch-all so bad file doesn't crash app
-						m_DefaultInstallerDetails = new TInstallerDetails();
+						m_DefaultInstallerDetailsInternal = new TInstallerDetails();
 
 						if (Environment.OSVersion.Platform == PlatformID.Win32NT) {
 							ExceptionManager.Publish(e);
