@@ -41,11 +41,6 @@ namespace Peldevio.Ixtavo
 			}
 			else
 			{
-				// This extra add event precedes the loop, so listeners see one more add than
-				// items; an empty array throws on presets[0].
-				if(AddItemHandler != null)
-					AddItemHandler(this, new TCollectionWithEventsEventArgs(presets[0], List.Count));
-
 				foreach(TPreset preset in presets) 
 				{
 					this.Add(preset);
