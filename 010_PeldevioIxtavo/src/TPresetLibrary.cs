@@ -96,16 +96,17 @@ namespace Peldevio.Ixtavo
 			
 			try
 			{
-				// A missing or unreadable file falls to the catch and is overwritten with the
-				// current, empty, library.
+				// A missing file falls to the catch and is created with the current, empty,
+				// library; an existing file that cannot be read is not overwritten here.
 				TPresetLibrarySerializationHelper lib = TPresetLibrarySerializationHelper.Deserialize(m_presetPath);
 				PresetTables = lib.PresetTables;	
 			}
 			catch(Exception)
 			{
 				// couldn't load the file - meaning it's either corrupt or doesn't exist.
-				// either way, just save an empty library to go through this iteration again
-				Save(m_presetPath);
+				// only save an empty library when there is no file yet, so existing presets are kept
+				if (!System.IO.File.Exists(m_presetPath))
+					Save(m_presetPath);
 			}
 			// attach our change handlers to the tables
 			foreach(TPresetTable table in PresetTables)
