@@ -46,10 +46,6 @@ namespace Peldevio.Ixtavo
 				{
 					this.Add(presetTable);
 				}
-				// Here the extra add event follows the loop; an empty array throws on
-				// presetTables[0] after adding nothing.
-				if(AddItemHandler != null)
-					AddItemHandler(this, new TCollectionWithEventsEventArgs(presetTables[0], List.Count));
 			}		
 		}
 
