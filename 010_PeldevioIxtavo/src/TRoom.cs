@@ -497,10 +497,10 @@ namespace Peldevio.Ixtavo
 				// This only applies on a full upload when the main controller also needs upload.
 				// The flag alternates, so the next call, made once the switch reports Complete,
 				// takes the else branch and uploads the RCU.
-				if (uploadableRcu != 0 && !m_MainRoomSwitchedAgain && !m_RoomOnlyUpload && m_CurrentInstallation.GetMainRoom().RoomController.NeedsUpload)
+				if (m_CurrentUploadableRcu > -1 && !m_MainRoomSwitchedAgain && !m_RoomOnlyUpload && m_CurrentInstallation.GetMainRoom().RoomController.NeedsUpload)
 				{
 					m_MainRoomSwitchedAgain = true;
-					// m_CurrentUploadableRcu is at least 0 here, because uploadableRcu != 0 means
+					// m_CurrentUploadableRcu is at least 0 here, because the condition requires that
 					// an earlier RCU was already uploaded.
 					TRoomControlUnit roomControlUnit = RcuList[m_CurrentUploadableRcu];
 					roomControlUnit.RcuDetails.RcuUploader.ProgressUpdate -= new Peldevio.Ixtavo.UploadInterfaces.UploadProgressEventHandler(UpdateProgress);
@@ -1220,11 +1220,11 @@ namespace Peldevio.Ixtavo
 
 		private void TransferGroups(TController ctrlr)
 		{
-			// Copies groups only when the new controller's MaxGroups is no larger than the current
+			// Copies groups only when the new controller's MaxGroups is no smaller than the current
 			// group count. Groups are shared, not cloned.
 			if (ctrlr.ControllerDetails.SupportsGroups
 				&& RoomController.ControllerDetails.Groups != null && RoomController.ControllerDetails.Groups.Count > 0
-				&& ctrlr.ControllerDetails.MaxGroups <= RoomController.ControllerDetails.Groups.Count)
+				&& ctrlr.ControllerDetails.MaxGroups >= RoomController.ControllerDetails.Groups.Count)
 			{
 				foreach (TGroup grp in RoomController.ControllerDetails.Groups)
 				{
@@ -1349,6 +1349,10 @@ namespace Peldevio.Ixtavo
 							// box throws rather than looping forever.
 							while (!foundMatch)
 							{
+								if (roomBox > roomBoxes)
+								{
+									throw new Exception("Attempting to add too many room boxes into controller");
+								}
 								boxNumber = roomBox;
 								socketNumber = roomSocket;
 								// A new box is created when the walk reaches its first socket, so
@@ -1378,7 +1382,7 @@ namespace Peldevio.Ixtavo
 								{
 									roomBox++;
 									roomSocket = 1;
-									if (roomBox > roomBoxes)
+									if (roomBox > roomBoxes && !foundMatch)
 									{
 										throw new Exception("Attempting to add too many room boxes into controller");
 									}
