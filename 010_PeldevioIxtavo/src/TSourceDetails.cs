@@ -894,8 +894,10 @@ namespace Peldevio.Ixtavo
 				IsEmbedded,
 				Country);
 
-			// The main room name, port number and dedicated amp input are not copied; the clone
-			// has the local name as its main room name, and null for the other two.
+			// The port number and dedicated amp input are copied as well; the clone's main room
+			// name is the source name it was made from, which a local room's copy points back to.
+			CopySource.MainRoomSourcePortNumber = MainRoomSourcePortNumber;
+			CopySource.MainRoomSourceDedAmpInput = MainRoomSourceDedAmpInput;
 			CopySource.KivorIPAddress = KivorIPAddress;
 			CopySource.KivorSourceNumber = KivorSourceNumber;
 			// make sure it's a valid clone
