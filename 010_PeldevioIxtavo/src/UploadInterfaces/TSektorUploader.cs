@@ -224,6 +224,7 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 		{
 			try
 			{
+				m_RetrieveID = false;
 				// Scans for the "ProductID" property and stops at the first one found. An empty
 				// value or a missing key selects the unaddressed RCU-start path below.
 				m_productID = "";
@@ -658,6 +659,7 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 							{
 								if (m_NumberRetry == 0)
 								{
+									if (m_RetrieveID) m_RetrieveIDTimeout = true;
 									m_CurrentUploadMessage = "Invalid reply from Line Receiver/Room Amp 2";
 									CurrentProgress = 0;
 									CurrentStatus = UploadStatus.Error;
@@ -723,26 +725,31 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 			}
 			catch (TInvalidPortNumberException)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = "Invalid serial port";
 				CurrentStatus = UploadStatus.Error;
 			}
 			catch (TPortInUseException)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = "Serial Port in use by another application";
 				CurrentStatus = UploadStatus.Error;
 			}
 			catch (TPortNotOpenedException)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = "Serial Port could not be opened";
 				CurrentStatus = UploadStatus.Error;
 			}
 			catch (TWriteTimeoutException)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = "Serial Port failure whilst writing to port";
 				CurrentStatus = UploadStatus.Error;
 			}
 			catch (Exception e2)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = e2.Message;
 				CurrentStatus = UploadStatus.Error;
 			}
@@ -932,26 +939,31 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 			}
 			catch (TInvalidPortNumberException)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = "Invalid serial port";
 				CurrentStatus = UploadStatus.Error;
 			}
 			catch (TPortInUseException)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = "Serial Port in use by another application";
 				CurrentStatus = UploadStatus.Error;
 			}
 			catch (TPortNotOpenedException)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = "Serial Port could not be opened";
 				CurrentStatus = UploadStatus.Error;
 			}
 			catch (TWriteTimeoutException)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = "Serial Port failure whilst writing to port";
 				CurrentStatus = UploadStatus.Error;
 			}
 			catch (Exception e2)
 			{
+				if (m_RetrieveID) m_RetrieveIDTimeout = true;
 				m_CurrentUploadMessage = e2.Message;
 				CurrentStatus = UploadStatus.Error;
 			}
@@ -1305,8 +1317,9 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 				Thread.Sleep(TIMEOUT);
 			}
 
-			// Both exits clear m_RetrieveID, so that a later UploadController call takes the
-			// addressed, non-discovery branches in Reply and Timeout.
+			// The timeout exit clears m_RetrieveID. After an ID is found it stays set, so the
+			// RS232PATH and ENDUPLOAD steps keep their discovery branches; UploadController
+			// clears it so that it takes the addressed, non-discovery branches in Reply and Timeout.
 			if (m_RetrieveIDTimeout)
 			{
 				m_RetrieveIDTimeout = false;
@@ -1315,7 +1328,6 @@ namespace Peldevio.Ixtavo.UploadInterfaces
 			}
 			else
 			{
-				m_RetrieveID = false;
 				return m_productID;
 			}
 		}
