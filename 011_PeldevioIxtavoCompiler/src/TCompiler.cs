@@ -301,9 +301,12 @@ namespace Peldevio.Ixtavo.Compiler
 								num+=ch;
 								ch=buf[index++];
 							}
-							// The last character of the line is not added to the address token,
-							// unlike the VERSION branch, so the hex digits must be followed by at
-							// least one more character.
+							// The loop exits after reading the last character without appending it,
+							// so it is added here unless it was a space, as in the VERSION branch.
+							if(ch!=' ')
+							{
+								num+=ch;
+							}
 							num=num.Substring(2,num.Length-2);
 							int x = Convert.ToInt32(num,16);
 							// A duplicate table name makes Add throw, which is reported as an
