@@ -332,7 +332,7 @@ namespace Peldevio.Ixtavo.Extensions
             // 
             // m_okButton
             // 
-            this.m_okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.m_okButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.m_okButton.Location = new System.Drawing.Point(192, 224);
             this.m_okButton.Name = "m_okButton";
             this.m_okButton.TabIndex = 1;
@@ -448,13 +448,18 @@ namespace Peldevio.Ixtavo.Extensions
 				// learned code it is the object from learnedCodes, so OK also changes that entry's
 				// down time and flags.
 				TIrSequenceItem seqItem = ((TKeyDisplayItem)this.m_keys[this.m_keysComboBox.SelectedIndex]).m_Item;
+				long downTime;
+				if (!this.TryReadTime(this.m_downTimeTextBox, out downTime))
+				{
+					return;
+				}
 				if (seqItem is TIrSequenceKeyItem)
 				{
-					((TIrSequenceKeyItem)seqItem).DownTime = Convert.ToInt64(this.m_downTimeTextBox.Text);
+					((TIrSequenceKeyItem)seqItem).DownTime = downTime;
 				}
 				else if (seqItem is TIrSequenceCodeItem)
 				{
-					((TIrSequenceCodeItem)seqItem).DownTime = Convert.ToInt64(this.m_downTimeTextBox.Text);
+					((TIrSequenceCodeItem)seqItem).DownTime = downTime;
 				}
 				seqItem.Repeat = m_repeatableCheckBox.Checked;
 				seqItem.NumberFollows = this.m_numberFollowsCheckbox.Checked;
@@ -464,12 +469,37 @@ namespace Peldevio.Ixtavo.Extensions
 			else if (this.m_tabControl.SelectedTab.Equals(this.m_delayTab) == true)
 			{
 				// A delay is always created as a new item named "Delay", even when editing.
-				TIrSequenceDelayItem delayItem = new TIrSequenceDelayItem("Delay", Convert.ToInt64(this.m_delayTimeTextBox.Text), this.m_repeatableCheckBox.Checked);
+				long delayTime;
+				if (!this.TryReadTime(this.m_delayTimeTextBox, out delayTime))
+				{
+					return;
+				}
+				TIrSequenceDelayItem delayItem = new TIrSequenceDelayItem("Delay", delayTime, this.m_repeatableCheckBox.Checked);
 				delayItem.NumberFollows = this.m_numberFollowsCheckbox.Checked;
 				delayItem.NumberRepeats = this.m_numberRepeatsCheckbox.Checked;
 				this.AddOrReplaceItem(delayItem);
 			}
+			// The dialog closes only once the entry was read.
+			this.DialogResult = DialogResult.OK;
         }
+
+		private bool TryReadTime(TextBox textBox, out long value)
+		{
+			try
+			{
+				value = Convert.ToInt64(textBox.Text);
+				return true;
+			}
+			catch (FormatException)
+			{
+			}
+			catch (OverflowException)
+			{
+			}
+			value = 0;
+			MessageBox.Show(this, "Please enter a whole number.", this.Text);
+			return false;
+		}
 
 		/// <summary>
 		/// In edit mode the item at m_position is replaced. Otherwise the item is inserted there
