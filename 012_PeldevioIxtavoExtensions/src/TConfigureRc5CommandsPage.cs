@@ -206,7 +206,8 @@ namespace Peldevio.Ixtavo.Extensions
 			foreach(TRc5Command c in m_rc5Commands)
 				m_rc5CommandsCombo.Items.Add(c.Name);
 	
-			DisplayRc5Command((TRc5Command)m_rc5Commands[0]);
+			if (m_rc5Commands.Count > 0)
+				DisplayRc5Command((TRc5Command)m_rc5Commands[0]);
 
 			// register for data changes
 			((TPeldevioBaseWizardForm)m_parentWizard).DataChanged += new TPeldevioBaseWizardForm.DataChangedHandler(DataChanged);
@@ -274,6 +275,7 @@ namespace Peldevio.Ixtavo.Extensions
 				// rebuilds the list only from the data files for the new product type and
 				// sub-type.
 				m_rc5Commands.Clear();
+				m_sortedRc5CommandNames.Clear();
 
 				//Stop listening for datachanged events while we reload the source types stuff
 				//When we re-initialise we will re-register the event handler
@@ -415,7 +417,9 @@ namespace Peldevio.Ixtavo.Extensions
 			if (c != null)
 			{
 				DisplayIrSequence(c); 
+				m_numberSchemeCombo.SelectedIndexChanged -= new EventHandler(m_numberSchemeCombo_SelectedIndexChanged);
 				m_numberSchemeCombo.SelectedItem = GetNumberingSchemeFromId(c.NumberSchemeId);
+				m_numberSchemeCombo.SelectedIndexChanged += new EventHandler(m_numberSchemeCombo_SelectedIndexChanged);
 			}
 			else
 				m_irSequencesImageBox.Items.Clear();		
@@ -1022,7 +1026,7 @@ namespace Peldevio.Ixtavo.Extensions
 
 		private void LoadRc5CommandsForProductType()
 		{
-			ArrayList generatedRc5CommandData = null;
+			ArrayList generatedRc5CommandData = new ArrayList();
 
 			TSourceTypes _sourceTypes=null;
 
@@ -1065,7 +1069,7 @@ namespace Peldevio.Ixtavo.Extensions
 				((TPeldevioBaseWizardForm)m_parentWizard).FatalPageError(e, PageName);
 			}
 
-			// When no data set matches, generatedRc5CommandData stays null.
+			// When no data set matches, generatedRc5CommandData stays empty.
 			foreach (TRc5CommandData data in generatedRc5CommandData)
 			{
 				//Add a command to the overall collection
@@ -1104,6 +1108,8 @@ namespace Peldevio.Ixtavo.Extensions
 					}
 
 					m_rc5Commands.Add(newCommand);
+					m_sortedRc5CommandNames.Add(newCommand.Name.ToLower());
+					m_sortedRc5CommandNames.Sort();
 				}
 			}
 		}
