@@ -65,7 +65,8 @@ namespace Peldevio.Ixtavo.Extensions
 		{
 			TKeyDef typedCompareObject;
 			
-			typedCompareObject = (TKeyDef)compareObject;
+			typedCompareObject = compareObject as TKeyDef;
+			if (typedCompareObject == null) return false;
 
 			return KeyName.CompareTo(typedCompareObject.KeyName) == 0;
 		}
