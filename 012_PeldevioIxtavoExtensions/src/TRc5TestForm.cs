@@ -531,8 +531,23 @@ namespace Peldevio.Ixtavo.Extensions
         private void m_resetButton_Click(object sender, System.EventArgs e)
         {
             // Resets the translator named on the selected tab.
-            TIrTranslator translator = new TIrTranslator((string)m_irTranslatorTab.SelectedTab.Text, m_commPort, "1" );
-            translator.ResetDevice();
+            try
+            {
+                TIrTranslator translator = new TIrTranslator((string)m_irTranslatorTab.SelectedTab.Text, m_commPort, "1" );
+                translator.ResetDevice();
+            }
+            catch( TPortInUseException )
+            {
+                MessageBox.Show( "The serial port is already in use", "Reset Error", MessageBoxButtons.OK, MessageBoxIcon.Error );
+            }
+            catch( TInvalidPortNumberException )
+            {
+                MessageBox.Show( "The serial port specified is invalid for this machine", "Reset Error", MessageBoxButtons.OK, MessageBoxIcon.Error );
+            }
+            catch( TSerialPortException )
+            {
+                MessageBox.Show( "An error occurred while accssing the serial port", "Reset Error", MessageBoxButtons.OK, MessageBoxIcon.Error );
+            }
         }
     }
 }
