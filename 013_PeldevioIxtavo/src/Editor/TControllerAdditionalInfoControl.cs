@@ -206,16 +206,16 @@ namespace Peldevio.Ixtavo.Editor
 			{
                 m_portsNumericUpDown.Value = m_controllerDetails.SourceBoxes;
                 m_socketsPerSourceBoxNumericUpDown.Value = m_controllerDetails.SocketsPerSourceBox;
-                m_maxSourceBoxesNumericUpDown.Value = m_controllerDetails.SourceBoxes;
+                m_maxSourceBoxesNumericUpDown.Value = m_controllerDetails.MaxSourceBoxes;
 			}
 			catch (Exception)
 			{
 				m_portsNumericUpDown.Value = m_portsNumericUpDown.Minimum;
-				m_controllerDetails.NumberOfControllerPorts = Convert.ToInt32(m_portsNumericUpDown.Minimum);
+				m_controllerDetails.SourceBoxes = Convert.ToInt32(m_portsNumericUpDown.Minimum);
                 m_socketsPerSourceBoxNumericUpDown.Value = m_socketsPerSourceBoxNumericUpDown.Minimum;
                 m_controllerDetails.SocketsPerSourceBox = Convert.ToInt32(m_socketsPerSourceBoxNumericUpDown.Minimum);
                 m_maxSourceBoxesNumericUpDown.Value = m_maxSourceBoxesNumericUpDown.Minimum;
-                m_controllerDetails.SourceBoxes = Convert.ToInt32(m_maxSourceBoxesNumericUpDown.Minimum);
+                m_controllerDetails.MaxSourceBoxes = Convert.ToInt32(m_maxSourceBoxesNumericUpDown.Minimum);
 			}			
 			// Ports are rebuilt only after the source-box counts are set, because the port count
 			// is derived from them.
@@ -1041,7 +1041,7 @@ namespace Peldevio.Ixtavo.Editor
 		{
 			if (m_controllerDetails != null)
 			{
-				m_controllerDetails.NumberOfControllerPorts = Convert.ToInt32(m_portsNumericUpDown.Value);
+				m_controllerDetails.SourceBoxes = Convert.ToInt32(m_portsNumericUpDown.Value);
 				CreateControllerPortsList();
                 this.Modified = true;
 			}
