@@ -430,9 +430,13 @@ namespace Peldevio.Ixtavo.Editor
 
 			if (! m_sourceAttachedCheckBox.Checked)
 			{
-				// Unchecking discards the working source and its edits; checking again does not
-				// bring it back.
+				// Unchecking discards the working source and its edits; checking again starts
+				// over from the model selected in the tree.
 				m_source = null;
+			}
+			else if ((m_source == null) && (m_sourceTreeView.SelectedNode != null))
+			{
+				m_sourceTreeView_AfterSelect(m_sourceTreeView, null);
 			}
 			
 			PopulateConfiguration();
@@ -444,7 +448,7 @@ namespace Peldevio.Ixtavo.Editor
 		{
 			if (m_source != null)
 			{
-				m_source.SourceDetails.IsMostUsedDefault = true;
+				m_source.SourceDetails.IsMostUsedDefault = m_mostUsedRadioBtn.Checked;
 			}
 			EnableOKButton();
 		}
@@ -453,7 +457,7 @@ namespace Peldevio.Ixtavo.Editor
 		{
 			if (m_source != null)
 			{
-				m_source.SourceDetails.IsLastUsedDefault = true;
+				m_source.SourceDetails.IsLastUsedDefault = m_lastUsedRadioBtn.Checked;
 			}
 			EnableOKButton();
 		}
