@@ -169,7 +169,7 @@ namespace Peldevio.Ixtavo.Editor
 				width = width * newHeight/height;
 				if(width > newWidth)
 				{
-					height = height * newWidth/width;
+					height = newHeight * newWidth/width;
 					width = newWidth;
 				}
 				else
