@@ -36,6 +36,7 @@ namespace Peldevio.Ixtavo.Editor
 		{
 			if( disposing )
 			{
+				TProducts.Instance.DocumentChanged -= new TDocumentChangedEventHandler(ProductsListChanged);
 				if (components != null) 
 				{
 					components.Dispose();
@@ -85,6 +86,12 @@ namespace Peldevio.Ixtavo.Editor
         /// </summary>
         private void ProductsListChanged(object sender, TDocumentChangedEventArgs e)
 		{
+            if (InvokeRequired)
+            {
+                Invoke(new TDocumentChangedEventHandler(ProductsListChanged), new object[] { sender, e });
+                return;
+            }
+
             string oldSelection = null;
             TagInfo oldSelectionTag = null;
 
@@ -491,7 +498,8 @@ namespace Peldevio.Ixtavo.Editor
 
         void m_treeContextMenuRename_Click(object sender, EventArgs e)
         {
-            m_productsTreeView.SelectedNode.BeginEdit();
+            if (m_productsTreeView.SelectedNode != null)
+                m_productsTreeView.SelectedNode.BeginEdit();
         }
 
         void m_treeContextMenuCopy_Click(object sender, EventArgs e)
