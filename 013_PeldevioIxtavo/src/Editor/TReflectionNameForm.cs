@@ -152,8 +152,16 @@ namespace Peldevio.Ixtavo.Editor
 			ArrayList subclasses = new ArrayList();
 			if (interfaceType != null) 
 			{
-				Assembly _assembly = Assembly.LoadFrom(DllName);
-				Type[] types = _assembly.GetTypes();
+				Type[] types;
+				try
+				{
+					Assembly _assembly = Assembly.LoadFrom(DllName);
+					types = _assembly.GetTypes();
+				}
+				catch (Exception)
+				{
+					return subclasses;
+				}
 				foreach(Type type in types) 
 				{
 					// The match uses the interface's simple name only, so the namespace plays no
@@ -172,8 +180,16 @@ namespace Peldevio.Ixtavo.Editor
 			ArrayList subclasses = new ArrayList();
 			if (superClass != null) 
 			{
-				Assembly _assembly = Assembly.LoadFrom(DllName);
-				Type[] types = _assembly.GetTypes();
+				Type[] types;
+				try
+				{
+					Assembly _assembly = Assembly.LoadFrom(DllName);
+					types = _assembly.GetTypes();
+				}
+				catch (Exception)
+				{
+					return subclasses;
+				}
 				foreach(Type type in types) 
 				{
 					if (IsSubclassOf(type, superClass))
