@@ -89,6 +89,12 @@ namespace Peldevio.Ixtavo.Editor
 		{
 			InitializeComponent();
 			PopulateLists();
+			// An edit from one valid value to another raises no ValidChanged, so the hex edits'
+			// text boxes are followed as well.
+			foreach ( THexEdit edit in new THexEdit[] { m_driverDataHexEdit, m_productInfoHexEdit, m_driverDListHexEdit } )
+				foreach ( Control inner in edit.Controls )
+					if ( inner is TextBox )
+						inner.TextChanged += new System.EventHandler( this.m_hexEdit_TextChanged );
 			// On construction no combo item is selected, so this only settles m_valid to false; it
 			// never reaches the settings write.
 			CheckValid();
@@ -316,6 +322,11 @@ namespace Peldevio.Ixtavo.Editor
 					m_onEventHandler( this, new EventArgs() );
 				}
 			}
+		}
+
+		private void m_hexEdit_TextChanged(object sender, System.EventArgs e)
+		{
+			CheckValid();
 		}
 
 		private void m_driverDataHexEdit_ValidChanged(object sender, System.EventArgs e)
