@@ -336,11 +336,12 @@ namespace Peldevio.Ixtavo.GUI
 			// Existing dynamic check boxes are removed before the new type adds its own; otherwise
 			// GetCheckBox could match a box from the previous type.
 			ResetForm();
+			m_abortAction = false;
 			AddControlsForSourceType();
 			
+			// The flag stays set so the caller also keeps its buttons disabled.
 			if ( m_abortAction == true )
 			{
-				m_abortAction = false;
 				return;
 			}
 			
@@ -720,8 +721,8 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			SetMiscSourceType();
 
-			// The sub-type chooses the layout. An unknown sub-type adds no controls here, and
-			// ProcessMiscControls then throws for it.
+			// The sub-type chooses the layout. An unknown sub-type adds no controls here and
+			// sets the abort flag, as an unknown type does.
 			switch ( m_miscSourceType )
 			{
 				case "DAT":
@@ -737,6 +738,12 @@ namespace Peldevio.Ixtavo.GUI
 					break;
 
 				default:
+					MessageBox.Show( this, "Device sub-type \"" + m_miscSourceType + "\" is unknown", 
+									"Unknown Device Type", 
+									MessageBoxButtons.OK,
+									MessageBoxIcon.Warning );
+					ResetForm();
+					m_abortAction = true;
 					break;
 			}
 		}
@@ -890,7 +897,7 @@ namespace Peldevio.Ixtavo.GUI
 					return ProcessMiniDiscControls();
 
 				default:
-					throw( new Exception( "Unknown miscellaneous source type" ) );
+					return false;
 			}
 		}
 
@@ -952,11 +959,9 @@ namespace Peldevio.Ixtavo.GUI
 			m_localDriverRam = "genCDLocal";
 			m_mainDriverRam = "genCDRemote";
 
-			// Removing the box keeps it out of the modes list built by AddModesToSourceDetails,
-			// which runs after this method. The box is still on the form, so a second run of this
-			// method finds no "Pause to Un-pause" in m_dynamicControls and GetCheckBox returns
-			// null.
-			m_dynamicControls.Remove( GetCheckBox("Pause to Un-pause") );
+			// AddModesToSourceDetails, which runs after this method, leaves this box out of the
+			// modes list. The box stays in m_dynamicControls, so a later run of this method still
+			// finds it.
 			return true;
 		}
 
@@ -1332,6 +1337,12 @@ namespace Peldevio.Ixtavo.GUI
 			
 			foreach( CheckBox box in m_dynamicControls )
 			{
+				// The pause option is kept in the driver data, not in the modes list.
+				if( String.Compare( box.Text, "Pause to Un-pause", true ) == 0 )
+				{
+					continue;
+				}
+
 				// An empty label is a placeholder slot. It is renamed to "Unused" and unchecked so
 				// LoadExistingSourceDetails can skip it by that text.
 				if( box.Text.Length == 0 )
@@ -1919,9 +1930,31 @@ namespace Peldevio.Ixtavo.GUI
 				m_3ppDef = (TThirdPartyProductDefinition)( ((TPeldevioBaseWizardForm)peldevioWizard).ReturnObjects)[0];
 				SetDataDirty( true );
 
+				// In add mode before the source exists, refresh the display, and the controls
+				// when the type changed.
+				//
+				if( m_sourceDetails == null && m_editMode == false )
+				{
+					DisplaySourceDetails();
+
+					if( TypeChanged() == true )
+					{
+						ProcessNewDetails();
+
+						if ( m_abortAction == true )
+						{
+							m_abortAction = false;
+						}
+						else
+						{
+							m_editButton.Enabled = true;
+							m_addButton.Enabled = true;
+						}
+					}
+				}
 				// Check if Source Details is initialised and if so, alter
 				//
-				if( m_sourceDetails != null )
+				else if( m_sourceDetails != null )
 				{
 						if( CriticalDefinitionChange() == true )
 						{
