@@ -1353,9 +1353,9 @@ namespace Peldevio.Ixtavo.GUI
 			foreach (TProductDetails p in keys)
 			{
 				TSourceDetails source = TSourceFactory.Instance.GetSourceDetails(p);
-				// Substring(0, 3) throws when either the model or the name is shorter than three
-				// characters.
-				if (source.SourceModel.Substring(0, 3) == testName.ToUpper().Substring(0, 3))
+				// Up to the first three characters are compared; a model or name shorter than
+				// three characters is compared whole.
+				if (string.CompareOrdinal(source.SourceModel, 0, testName.ToUpper(), 0, 3) == 0)
 				{
 					if (source.SourceModel == name.ToUpper())
 					{
