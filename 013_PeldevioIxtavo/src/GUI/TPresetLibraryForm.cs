@@ -237,7 +237,7 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			// A null Label means the text was left unchanged or the edit was cancelled, so nothing
 			// is written to the document.
-			if ( (e.Label != null) && (e.CancelEdit == false) && (e.Node == m_nodeUndergoingLabelEdit))
+			if ( (e.Label != null) && (e.CancelEdit == false) && (e.Node == m_nodeUndergoingLabelEdit) && (e.Node is TPresetLibraryTreeNode))
 			{
 				if (TEditPresetForm.NameIsValid(e.Label) == true)
 				{
