@@ -246,7 +246,7 @@ namespace Peldevio.Ixtavo.GUI
             {
                 if (TRoomRulesController.Instance.RcuValidForZone(m_Room).Fail)
                 {
-                    this.Close();
+                    this.Load += new EventHandler(CloseOnLoad);
                 }
                 else
                 {
@@ -267,6 +267,12 @@ namespace Peldevio.Ixtavo.GUI
         private void OnSettingsValidChanged(object sender, TPropertiesControl.SettingsEventArgs e)
         {
             this.m_OKButton.Enabled = this.m_Details.AdvancedPropertiesControl.SettingsValid;
+        }
+
+        private void CloseOnLoad(object sender, System.EventArgs e)
+        {
+            DialogResult = DialogResult.Cancel;
+            Close();
         }
 
 		/// <summary>
