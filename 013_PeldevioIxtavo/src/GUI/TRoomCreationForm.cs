@@ -879,7 +879,7 @@ namespace Peldevio.Ixtavo.GUI
 										{
 											if (group.Rooms[roomNum].ToString() == oldRoomName)
 											{
-												group.Rooms.Add(m_room.RoomName);
+												group.Rooms[roomNum] = m_room.RoomName;
 											}
 										}
 
@@ -891,9 +891,9 @@ namespace Peldevio.Ixtavo.GUI
 								}
 								else if (controllerSame)
 								{
-									// Editing the main room while keeping its product rebuilds the
-									// main-room source list and appends it to every other room,
-									// from index 1 on.
+									// A main room that got a new controller (controllerSame stays true
+									// on that path) rebuilds the main-room source list and appends it
+									// to every other room, from index 1 on.
 									m_mainRoomSources.Clear();
 									ConstructMainRoomSourceList();
 									for (int ix = 1; ix < m_installationDefinition.RoomList.Count; ix++)
@@ -1192,6 +1192,8 @@ namespace Peldevio.Ixtavo.GUI
                 }
                 if (sourceDevice.SourceDetails.SourceName != "None")
                 {                    
+                    port = null;
+                    dedAmp = null;
                     // go through the port list comparing source names
                     foreach (TControllerPort portP in room.RoomController.ControllerDetails.ControllerPorts)
                     {
