@@ -243,7 +243,7 @@ namespace Peldevio.Ixtavo.GUI
 			int rcuYPos = yPos + m_controllerPics[0].Height + 5;
 			// The first source row is moved down by sourceHeight + 10 before it is placed, so
 			// sources never overlap the handset row.
-			int sourceYPos = rcuYPos;
+			int sourceYPos = rcuYPos + rcuHeight - sourceHeight;
 
 			int xPos = 0;
 			int width = m_controllerPics[0].Width;
@@ -252,13 +252,13 @@ namespace Peldevio.Ixtavo.GUI
 				if(i == 0)	
 				{
 					// The first image is centred for a row whose images all have the first image's
-					// width, with 5 pixel gaps; each later image moves right by its own width plus
-					// 5.
+					// width, with 5 pixel gaps; each later image moves right by the previous image's
+					// width plus 5.
 					xPos =  ((m_panel.Width - (m_controllerPics.Length * width) - ((m_controllerPics.Length - 1) * 5)) / 2) + (i * (width + 5));
 				}
 				else
 				{
-					xPos = xPos + m_controllerPics[i].Width + 5;
+					xPos = xPos + m_controllerPics[i - 1].Width + 5;
 				}
 				if(xPos < 0)
 				{
@@ -279,7 +279,7 @@ namespace Peldevio.Ixtavo.GUI
 					}
 					else
 					{
-						xPos = xPos + m_rcuPics[i].Width + 5;
+						xPos = xPos + m_rcuPics[i - 1].Width + 5;
 					}
 					if(xPos < 0)
 					{
@@ -304,7 +304,7 @@ namespace Peldevio.Ixtavo.GUI
 					}
 					else
 					{
-						xPos = xPos + m_sourcePics[i].Width + 5;
+						xPos = xPos + m_sourcePics[i - 1].Width + 5;
 					}
 					if(xPos < 0)
 					{
