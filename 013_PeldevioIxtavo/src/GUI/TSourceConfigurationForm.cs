@@ -570,11 +570,11 @@ namespace Peldevio.Ixtavo.GUI
                             }
                         }
                         // Amplifier ports listed in PortsUsed of a port owned by another source
-                        // are removed from the list. This is done after each port, so it only
-                        // catches ports that have already been added.
+                        // are removed from the list. This is done after each port, and the used
+                        // list is kept, so later ports are removed once they have been added.
                         foreach (int i in port.PortsUsed)
                         {
-                            foreach (TControllerPort iPort in inputPortList)
+                            foreach (TControllerPort iPort in controller.ControllerDetails.ControllerPorts)
                             {
                                 if (iPort.PortNumber == i && port.Source != null && port.Source != m_sourceDevice)
                                 {
@@ -1089,11 +1089,12 @@ namespace Peldevio.Ixtavo.GUI
                         m_mainRoomSource.SourceDetails.SourceName = m_sourceDetails.SourceName;
                         // The port is stored as the display text of the selected item, which may
                         // be "Unplugged".
-                        m_mainRoomSource.SourceDetails.MainRoomSourcePortNumber = m_inputNumberCombo.SelectedItem.ToString();
+                        if (m_inputNumberCombo.SelectedItem != null)
+                            m_mainRoomSource.SourceDetails.MainRoomSourcePortNumber = m_inputNumberCombo.SelectedItem.ToString();
                         m_mainRoomSource.SourceDetails.ModeCheckList = m_sourceDetails.ModeCheckList;
                         m_mainRoomSource.SourceDetails.IsMostUsedDefault = m_sourceDetails.IsMostUsedDefault;
                         m_mainRoomSource.SourceDetails.IsLastUsedDefault = m_sourceDetails.IsLastUsedDefault;
-                        if (this.m_dedicatedAmplifierInputNumberComboBox.Visible)
+                        if (this.m_dedicatedAmplifierInputNumberComboBox.Visible && m_dedicatedAmplifierInputNumberComboBox.SelectedItem != null)
                             m_mainRoomSource.SourceDetails.MainRoomSourceDedAmpInput = m_dedicatedAmplifierInputNumberComboBox.SelectedItem.ToString();
                     }
                     else
@@ -1223,15 +1224,18 @@ namespace Peldevio.Ixtavo.GUI
                 StringBuilder sb = new StringBuilder();
                 // Turns the unseparated output characters into a comma list, for example "134"
                 // becomes "1,3,4". It runs once at close, after the last edit to the outputs and
-                // before they are passed to AddSource. Running it twice would split the commas as
-                // well.
+                // before they are passed to AddSource. Existing commas are skipped, so running it
+                // twice gives the same result.
                 foreach (char c in m_selectedFlasherOutputs)
                 {
+                    if (c == ',')
+                        continue;
                     sb.Append(c);
                     sb.Append(',');
 
                 }
-                sb.Remove(sb.Length - 1, 1);
+                if (sb.Length > 0)
+                    sb.Remove(sb.Length - 1, 1);
                 m_selectedFlasherOutputs = sb.ToString();
             }
         }
