@@ -427,6 +427,7 @@ namespace Peldevio.Ixtavo.GUI
 				// The new preset is added only when the dialog returns OK.
 				m_presetTable.Presets.Add(preset);
 				RefreshCurrentPresets();
+				EnableOKButton();
 			}
 		}
 
@@ -438,6 +439,7 @@ namespace Peldevio.Ixtavo.GUI
 			{
 				m_presetTable.Presets.RemoveAt(index);
 				RefreshCurrentPresets();
+				EnableOKButton();
 			}
 		}
 
