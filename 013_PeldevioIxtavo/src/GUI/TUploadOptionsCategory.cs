@@ -46,6 +46,11 @@ namespace Peldevio.Ixtavo.GUI
                     if (value is String && ((String)value).StartsWith("COM"))
                     { m_SerialPortComboBox.Items.Add((String)value); }
                 }
+                // A key with no usable ports gets the same fixed COM1 to COM4 list.
+                if (m_SerialPortComboBox.Items.Count == 0)
+                {
+                    m_SerialPortComboBox.Items.AddRange(new object[] { "COM1", "COM2", "COM3", "COM4" });
+                }
             }
             catch (Exception)
             {
@@ -205,7 +210,7 @@ namespace Peldevio.Ixtavo.GUI
             if ((String)(m_SerialPortComboBox.SelectedItem) != "COM" + uploadOpts.ComPort)
             {
                 // Falls back to the first listed port and writes its number back into the options,
-                // so the stored value matches what is shown. With an empty list this index throws.
+                // so the stored value matches what is shown. The list always holds at least one port.
                 m_SerialPortComboBox.SelectedIndex = 0;
                 String testport = (String)m_SerialPortComboBox.SelectedItem;
                 // The logic is currSel.Substring(3)
