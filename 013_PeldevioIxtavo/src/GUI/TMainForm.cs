@@ -875,7 +875,8 @@ namespace Peldevio.Ixtavo.GUI
 			TZoomForm form = new TZoomForm(drawArea.Zoom, drawArea.SizeToWidth);
 			if (form.ShowDialog(this) == DialogResult.OK)
 			{
-				drawArea.Zoom = form.MagFactor;
+				if (!form.SizeToWidth)
+					drawArea.Zoom = form.MagFactor;
 				drawArea.SizeToWidth = form.SizeToWidth;
 			}
 		}

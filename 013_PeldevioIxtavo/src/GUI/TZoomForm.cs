@@ -47,7 +47,10 @@ namespace Peldevio.Ixtavo.GUI
 			
 			// Only the check mark is set here; MagFactor keeps its previous value until OK is
 			// pressed.
-			SetZoomValue( scale );
+			if( sizeToWidth )
+				radWidth.Checked = true;
+			else
+				SetZoomValue( scale );
 
 			m_SizeToWidth = sizeToWidth;
 		}
