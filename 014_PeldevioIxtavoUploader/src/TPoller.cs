@@ -246,6 +246,7 @@ namespace Peldevio.Ixtavo.Uploader
 				else
 				{
 					AbandonPolling();
+					return;
 				}
 			}
 			else
