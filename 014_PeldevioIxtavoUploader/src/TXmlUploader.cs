@@ -214,9 +214,11 @@ namespace Peldevio.Ixtavo.Uploader
 						if(nextline.EndsWith(NewLine))
 							nextline = nextline.Remove(nextline.Length-2,2);
 
-						// Drops any indentation before the first '<'; a line with no '<' makes
-						// IndexOf return -1 and Remove throw.
-						nextline = nextline.Remove(0,nextline.IndexOf('<'));
+						// Drops any indentation before the first '<'; a line with no '<' is
+						// left as it is.
+						int firstTag = nextline.IndexOf('<');
+						if(firstTag > 0)
+							nextline = nextline.Remove(0,firstTag);
 						finished = true;
 					}
 				}
