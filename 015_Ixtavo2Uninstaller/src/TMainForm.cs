@@ -30,14 +30,34 @@ namespace Ixtavo2Uninstaller
 			for(int loop = 0; loop < toBeDeleted.Count; loop++)
 			{
 				// Computed before each delete, so four files show 0, 25, 50 and 75; 100 is set
-				// only after the folder is removed.
+				// once the folder's removal was tried.
 				m_ProgressBar.Value = (int)(100.0 * (double)loop / (double)toBeDeleted.Count);
 				m_StatusLabel.Text = "Deleting " + Path.GetFileName((string)toBeDeleted[loop]) + "...";
-				File.Delete((string)toBeDeleted[loop]);
+				try
+				{
+					File.Delete((string)toBeDeleted[loop]);
+				}
+				catch (IOException)
+				{
+				}
+				catch (UnauthorizedAccessException)
+				{
+				}
 			}
 
 			// recursive directory deletion
-			Directory.Delete(IXTAVO2DATA_PATHNAME, true);
+			try
+			{
+				Directory.Delete(IXTAVO2DATA_PATHNAME, true);
+			}
+			catch (IOException)
+			{
+				MessageBox.Show(this, "Some Ixtavo 2 data could not be removed.", "Ixtavo 2 Uninstaller");
+			}
+			catch (UnauthorizedAccessException)
+			{
+				MessageBox.Show(this, "Some Ixtavo 2 data could not be removed.", "Ixtavo 2 Uninstaller");
+			}
 
 			m_ProgressBar.Value = 100;
 			this.DialogResult = DialogResult.OK;
