@@ -47,11 +47,6 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			if (null == pages) 
 				throw new ArgumentNullException("pages");
 
-			// AddItemHandler fires once here for the first page and again for each page through
-			// Add, so the first page is reported twice.
-			if (null!=AddItemHandler && pages.Length > 0)
-				AddItemHandler(this, new TCollectionWithEventsEventArgs(pages[0], List.Count));
-
 			foreach (IPeldevioWizardPage page in pages)
 				Add(page);
 		}

@@ -53,9 +53,6 @@ namespace Peldevio.Ixtavo.IxtavoCollections
 				throw new ArgumentNullException("controllers");
 			}
 
-			if (AddItemHandler != null && controllers.Length > 0)
-				AddItemHandler(this,new TCollectionWithEventsEventArgs(controllers[0], Count)); 
-            
 			for(int i = 0; (i < controllers.Length); i = (i + 1))
 			{
 				Add(controllers[i]);

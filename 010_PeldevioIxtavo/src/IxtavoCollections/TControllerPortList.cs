@@ -49,11 +49,6 @@ namespace Peldevio.Ixtavo.IxtavoCollections
 				throw new ArgumentNullException("controllerports");
 			}
 
-			// An empty array raises nothing; otherwise the first port is announced twice, once
-			// here and once from Add.
-			if (AddItemHandler != null && controllerports.Length > 0)
-				AddItemHandler(this,new TCollectionWithEventsEventArgs(controllerports[0], Count)); 
-            
 			for(int i = 0; (i < controllerports.Length); i = (i + 1))
 			{
 				Add(controllerports[i]);

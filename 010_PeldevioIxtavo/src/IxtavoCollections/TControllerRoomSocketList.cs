@@ -49,11 +49,6 @@ namespace Peldevio.Ixtavo.IxtavoCollections
 				throw new ArgumentNullException("controllerports");
 			}
 
-			// The first socket is reported twice, here and again from Add; nothing is raised for
-			// an empty array.
-			if (AddItemHandler != null && controllerports.Length > 0)
-				AddItemHandler(this,new TCollectionWithEventsEventArgs(controllerports[0], Count)); 
-            
 			for(int i = 0; (i < controllerports.Length); i = (i + 1))
 			{
 				Add(controllerports[i]);

@@ -48,11 +48,6 @@ namespace Peldevio.Ixtavo.IxtavoCollections
 				throw new ArgumentNullException("rcus");
 			}
 
-			// The first unit is announced twice, here and from Add; an empty array raises no
-			// event.
-			if (AddItemHandler != null && rcus.Length > 0)
-				AddItemHandler(this,new TCollectionWithEventsEventArgs(rcus[0], Count)); 
-            
 			for(int i = 0; (i < rcus.Length); i = (i + 1))
 			{
 				Add(rcus[i]);

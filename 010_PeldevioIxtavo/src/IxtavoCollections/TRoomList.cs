@@ -59,11 +59,6 @@ namespace Peldevio.Ixtavo.IxtavoCollections
 				throw new ArgumentNullException("rooms");
 			}
 
-			// An empty array raises nothing; otherwise the first room is announced here and again
-			// from Add.
-			if (AddItemHandler != null && rooms.Length > 0)
-				AddItemHandler(this,new TCollectionWithEventsEventArgs(rooms[0], Count)); 
-            
 			for(int i = 0; (i < rooms.Length); i = (i + 1))
 			{
 				Add(rooms[i]);

@@ -48,11 +48,6 @@ namespace Peldevio.Ixtavo.IxtavoCollections
 				throw new ArgumentNullException("sources");
 			}
 
-			// The first source is announced twice, here and from Add; an empty array raises no
-			// event.
-			if (AddItemHandler != null && sources.Length > 0)
-				AddItemHandler(this,new TCollectionWithEventsEventArgs(sources[0], Count)); 
-            
 			for(int i = 0; (i < sources.Length); i = (i + 1))
 			{
 				Add(sources[i]);
