@@ -1038,12 +1038,13 @@ namespace Peldevio.Ixtavo.Extensions
 		private void m_holdTimeTextBox_TextChanged(object sender, EventArgs e)
 		{
 			TNumberingScheme scheme = GetNumberingScheme((string)m_numberSchemeCombo.SelectedItem);
-			if(m_holdTimeTextBox.Text.Length>0)
+			int holdTime;
+			if(Int32.TryParse(m_holdTimeTextBox.Text, out holdTime))
 			{
 				// The value is written straight into the available scheme object, so it stays when
-				// the user switches schemes and is what CheckHoldTimes reads. An empty box leaves
-				// the last value in place.
-				scheme.HoldTime=Convert.ToInt32(m_holdTimeTextBox.Text);
+				// the user switches schemes and is what CheckHoldTimes reads. An empty box, or a
+				// lone sign, leaves the last value in place.
+				scheme.HoldTime=holdTime;
 			}
 			ProcessControls();
 		}
@@ -1051,11 +1052,12 @@ namespace Peldevio.Ixtavo.Extensions
 		private void m_delayTimeTextBox_TextChanged(object sender, EventArgs e)
 		{
 			TNumberingScheme scheme = GetNumberingScheme((string)m_numberSchemeCombo.SelectedItem);
-			if(m_delayTimeTextBox.Text.Length>0)
+			int delayTime;
+			if(Int32.TryParse(m_delayTimeTextBox.Text, out delayTime))
 			{
 				// The value is stored on the scheme object itself, and CheckDelayTimes reads it
-				// there. Clearing the box keeps the previous value.
-				scheme.DelayTime=Convert.ToInt32(m_delayTimeTextBox.Text);
+				// there. Clearing the box, or a lone sign, keeps the previous value.
+				scheme.DelayTime=delayTime;
 			}
 			ProcessControls();
 		}
