@@ -61,6 +61,19 @@ namespace Ixtavo.Tests
 			Assert.Equal(new Point(0, 110), lower.Location);
 		}
 
+		[Fact]
+		public void HexEditLengthBoxClearedWhileTypingKeepsTheLength()
+		{
+			THexEdit hex = new THexEdit();
+			hex.CanChangeLength = true;
+			hex.Length = 2;
+			NumericUpDown length = (NumericUpDown)TestUi.Field(hex, "m_lengthNumericUpDown");
+			length.Text = "";
+			Assert.Equal(2, hex.Length);
+			length.Text = "3";
+			Assert.Equal(3, hex.Length);
+		}
+
 		private static Control NewBox()
 		{
 			Button box = new Button();

@@ -42,6 +42,7 @@ namespace Ixtavo.Tests
 				EditDriver(form, delegate(Form properties)
 				{
 					((NumericUpDown)TestUi.Field(properties.Controls[2], "m_sourceBoxesNumericUpDown")).Value = 1;
+					((NumericUpDown)TestUi.Field(properties.Controls[2], "m_roomBoxesNumericUpDown")).Value = 1;
 					((Button)properties.AcceptButton).PerformClick();
 				});
 				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
@@ -49,6 +50,8 @@ namespace Ixtavo.Tests
 
 			Assert.Equal(1, room.RoomController.ControllerDetails.SourceBoxes);
 			Assert.Equal(4, room.RoomController.ControllerDetails.NumberOfControllerPorts);
+			Assert.Equal(1, room.RoomController.ControllerDetails.RoomBoxes);
+			Assert.Equal(4, room.RoomController.ControllerDetails.RoomSocketsList.Count);
 		}
 
 		[Fact]
@@ -83,7 +86,10 @@ namespace Ixtavo.Tests
 
 			TestUi.WhenShown(typeof(TRcuConfigurationForm), delegate(Form form)
 			{
-				((TIPAddressTextBox)TestUi.Field(RcuProperties(form), "m_IPAddressTextBox")).IPAddress = IPAddress.Parse("192.168.0.20");
+				TIPAddressTextBox address = (TIPAddressTextBox)TestUi.Field(RcuProperties(form), "m_IPAddressTextBox");
+				address.IPAddress = IPAddress.Parse("192.168.0.1");
+				// a part typed with a leading zero is read as decimal
+				((TextBox)TestUi.Field(address, "m_IPAddressPart4")).Text = "020";
 				((Button)TestUi.Field(form, "m_OKButton")).PerformClick();
 			}, delegate { DoubleClick(ProductImage(rcu)); });
 			Assert.Equal("192.168.0.20", Property(rcu, "IPAddress"));

@@ -173,6 +173,8 @@ namespace Ixtavo.Tests
 			TestUi.WhenShown(typeof(TUploadControllerDataForm), delegate(Form form)
 			{
 				FillUploadData(TestUi.Field(form, "m_uploadDataControl"));
+				// a valid entry typed over another valid one
+				((THexEdit)TestUi.Field(TestUi.Field(form, "m_uploadDataControl"), "m_driverDataHexEdit")).Hex = "13";
 				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
 			}, delegate { TestUi.Click(panel, "m_mainUploadSettingsButton_Click"); });
 			TestUi.Click(control, "m_applyButton_Click");
@@ -182,7 +184,27 @@ namespace Ixtavo.Tests
 			Assert.Equal("KREMLIN Tuner", stored.Source.SourceDetails.SourceModel);
 			Assert.True(stored.Source.SourceDetails.IsEmbedded);
 			Assert.Equal("driver_addr", Controller(name).UploadMainDriverAddr);
-			Assert.Equal(new byte[] { 0x12 }, Controller(name).UploadMainDriverData);
+			Assert.Equal(new byte[] { 0x13 }, Controller(name).UploadMainDriverData);
+			editor.Close();
+		}
+
+		[Fact]
+		public void ControllerSourceBoxCountIsStoredWithItsPortsAndMaximum()
+		{
+			string name = Unique("Ed boxes");
+			TControllerDetails details = Controller("INTERSEKT 8").Clone();
+			details.ProductName = name;
+			details.MaxSourceBoxes = 4;
+			TProducts.Instance.Add(new TProductDetails(name, TProductDetails.ItemTypes.Driver, "Images/RCU.bmp"), details);
+			TEditorMainForm editor = OpenEditor();
+			((TreeView)TestUi.Field(editor, "m_productsTreeView")).SelectedNode = Node(editor, "Driver", name);
+			TEditorControl control = (TEditorControl)TestUi.Field(editor, "m_editorControl");
+			((NumericUpDown)TestUi.Field(TestUi.Field(control, "m_additionalInfoControl"), "m_portsNumericUpDown")).Value = 1;
+			TestUi.Click(control, "m_applyButton_Click");
+
+			Assert.Equal(1, Controller(name).SourceBoxes);
+			Assert.Equal(4, Controller(name).ControllerPorts.Count);
+			Assert.Equal(4, Controller(name).MaxSourceBoxes);
 			editor.Close();
 		}
 

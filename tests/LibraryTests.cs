@@ -89,6 +89,11 @@ namespace Ixtavo.Tests
 			Assert.False(drawArea.SizeToWidth);
 			Zoom("radWidth");
 			Assert.True(drawArea.SizeToWidth);
+
+			// OK keeps size to width, also where the width gives a scale that has its own choice
+			drawArea.Zoom = 1.0;
+			Zoom(null);
+			Assert.True(drawArea.SizeToWidth);
 		}
 
 		[Fact]
@@ -178,6 +183,23 @@ namespace Ixtavo.Tests
 			TGroup group = mainRoom.RoomController.ControllerDetails.Groups[0];
 			Assert.Equal("GROUP1", group.Name);
 			Assert.Equal(new object[] {"GrpLoc"}, group.Rooms.ToArray());
+
+			// the room renamed in its dialog stays in the group under its new name only
+			DesignTests.EditRoom(localRoom, delegate(Form form)
+			{
+				((TextBox)TestUi.Field(form, "m_nameTextBox")).Text = "GrpNew";
+				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
+			});
+			Assert.Equal(new object[] {"GrpNew"}, group.Rooms.ToArray());
+
+			// a new driver for the main room keeps its groups
+			DesignTests.EditRoom(mainRoom, delegate(Form form)
+			{
+				TestRooms.ChooseDriver(form, "INTERSEKT8 Kairn Phono");
+				((Button)TestUi.Field(form, "m_okButton")).PerformClick();
+			});
+			Assert.Equal("INTERSEKT8 Kairn Phono", mainRoom.RoomController.ProductDetails.ProductName);
+			Assert.Same(group, mainRoom.RoomController.ControllerDetails.Groups[0]);
 		}
 
 		[Fact]
@@ -225,7 +247,8 @@ namespace Ixtavo.Tests
 		{
 			TestUi.WhenShown(typeof(TZoomForm), delegate(Form form)
 			{
-				((RadioButton)TestUi.Field(form, choice)).Checked = true;
+				if (choice != null)
+					((RadioButton)TestUi.Field(form, choice)).Checked = true;
 				Button ok = (Button)TestUi.Field(form, "btnOK");
 				Assert.True(form.ClientRectangle.Contains(ok.Bounds));
 				ok.PerformClick();

@@ -188,6 +188,25 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
+		public void MapFileAddressAtTheEndOfItsLineKeepsItsLastDigit()
+		{
+			File.WriteAllText(TestData.Folder + "MAPFILE_NOBLANK.txt", "VERSION 0123\r\ndriver_addr 0x8000\r\n");
+			TCompiler compiler = TCompiler.Instance;
+			string shipped = compiler.MapFilename;
+			try
+			{
+				compiler.MapFilename = "MAPFILE_NOBLANK.txt";
+				compiler.ReadMapFile();
+				Assert.Equal(0x8000, compiler.GetAddress("driver_addr"));
+			}
+			finally
+			{
+				compiler.MapFilename = shipped;
+				compiler.ReadMapFile();
+			}
+		}
+
+		[Fact]
 		public void DataTableCompilesToS2Records()
 		{
 			TDataTable table = new TDataTable("testtable");

@@ -193,6 +193,8 @@ namespace Ixtavo.Tests
 		public void ACodeLearnedFromTheTranslatorStandsInTheKeysSequenceAndIsSentAgain()
 		{
 			TRc5Command key = null;
+			// an exception in a nested dialog's handler would leave the dialogs open
+			Exception refused = null;
 			Answering("Yes", delegate
 			{
 				InWizard(delegate(Form wizard)
@@ -216,6 +218,21 @@ namespace Ixtavo.Tests
 							WaitFor(delegate { return Emitted() == "0x5A17"; });
 							((Button)TestUi.Field(learn, "m_CloseButton")).PerformClick();
 						}, delegate { TestUi.Click(sequence, "m_LearnButton_Click"); });
+						// a delay that is not a number is refused with a message
+						TestUi.WhenShown(typeof(TAddSequenceItemForm), delegate(Form add)
+						{
+							((TabControl)TestUi.Field(add, "m_tabControl")).SelectedTab = (TabPage)TestUi.Field(add, "m_delayTab");
+							((TextBox)TestUi.Field(add, "m_delayTimeTextBox")).Text = "fifty";
+							try
+							{
+								TestUi.Click(add, "m_okButton_Click");
+							}
+							catch (Exception e)
+							{
+								refused = e;
+							}
+							add.Close();
+						}, delegate { TestUi.Click(sequence, "m_AddButton_Click"); });
 						sequence.Close();
 					}, delegate { TestUi.Click(page, "m_editButton_Click"); });
 					key = (TRc5Command)TestUi.Field(page, "m_selectedKey");
@@ -227,6 +244,7 @@ namespace Ixtavo.Tests
 			Assert.Equal("L_One", code.Name);
 			Assert.Equal("0x5A17", code.Data);
 			Assert.Equal("0x5A17", Emitted());
+			Assert.Null(refused);
 		}
 
 		[Fact]
@@ -274,6 +292,30 @@ namespace Ixtavo.Tests
 			});
 
 			Assert.Null(definition);
+		}
+
+		[Fact]
+		public void AnEditedCdSourceIsSavedTwiceWithItsPauseOption()
+		{
+			TThirdPartyProductDefinition definition = new TThirdPartyProductDefinition();
+			definition.SourceType = "Compact Disc";
+			definition.SourceModel = "Twice CD";
+			TSourceDetails source = new TSourceDetails();
+			source.SourceType = "CD";
+			source.SourceModel = "Twice CD";
+			source.UploadMainDriverData = new byte[] {32, 1, 99, 99, 0, 0, 16, 0};
+			source.ThirdPartyProductDefinition = definition;
+			TestUi.WhenShown(typeof(TCreateThirdPartySource), delegate(Form create)
+			{
+				Answering("OK", delegate { TestUi.Click(create, "m_addButton_Click"); });
+				Answering("OK", delegate { TestUi.Click(create, "m_addButton_Click"); });
+				create.Close();
+			}, delegate { TMainForm.Instance.EditThirdPartySource(source); });
+
+			Assert.Equal(16, source.UploadMainDriverData[6]);
+			Assert.NotEmpty(source.ModesList);
+			foreach (string mode in source.ModesList)
+				Assert.NotEqual("Pause to Un-pause", mode);
 		}
 
 		[Fact]
