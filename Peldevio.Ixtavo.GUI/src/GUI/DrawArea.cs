@@ -819,11 +819,9 @@ namespace Peldevio.Ixtavo.GUI
 			{
 				roomImg.Location	=  GetRoomPosition(localRoomCounter, scrollOffset);
 				roomImg.Zoom = this.Zoom;
-				// This value is not read later in this method.
-				bool isDedicatedAmplifier = (drawRoom.RoomController.ControllerDetails.DedicatedAmplifier != null);
 
 				numSources = this.CountSources(drawRoom);
-				//fix for sbw4873, renderer not rendering a dedicated amplifier controller for 2+ sources.
+				// Beyond the first two sources, each further pair adds a row of 80 to the room's height.
 				if (numSources > 1)
 				{
 					numSources -= 2;
