@@ -730,8 +730,7 @@ namespace Peldevio.Ixtavo.Extensions
 		/// <returns>list of learned codes</returns>
 		private ArrayList GetLearnedCodes()
 		{
-			ArrayList lc = (ArrayList)TPeldevioInfoRegistry.Instance.GetReference("learnedcodes");
-			return lc;
+			return (ArrayList)TPeldevioInfoRegistry.Instance.GetReference("learnedcodes");
 		}
 
 		protected override void Dispose( bool disposing )

@@ -533,7 +533,7 @@ namespace Peldevio.Ixtavo.Extensions
             // Resets the translator named on the selected tab.
             try
             {
-                TIrTranslator translator = new TIrTranslator((string)m_irTranslatorTab.SelectedTab.Text, m_commPort, "1" );
+                TIrTranslator translator = new TIrTranslator(m_irTranslatorTab.SelectedTab.Text, m_commPort, "1" );
                 translator.ResetDevice();
             }
             catch( TPortInUseException )

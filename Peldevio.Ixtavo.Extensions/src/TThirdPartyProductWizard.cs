@@ -602,9 +602,7 @@ namespace Peldevio.Ixtavo.Extensions
 			object[] initInfo = GetInitialisationInfo("commport");
 			// The "commport" registry item is expected to be a boxed int; anything else fails the
 			// cast.
-			int IrCommPort = (int)initInfo[0];
-
-			return IrCommPort;
+			return (int)initInfo[0];
 		}
 
 		private void WriteDefinition()
@@ -878,8 +876,7 @@ namespace Peldevio.Ixtavo.Extensions
 					if (infoItemAttr.ItemName.CompareTo(itemName) == 0)
 					{
 						//  get the value
-						object item = propertyInfo.GetValue(this, null);
-						return item;
+						return propertyInfo.GetValue(this, null);
 					}
 				}
 			}

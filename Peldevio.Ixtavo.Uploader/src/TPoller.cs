@@ -38,7 +38,7 @@ namespace Peldevio.Ixtavo.Uploader
 		private PollState m_previousPollState;
 		private string m_polledDeviceId;
 
-		private string m_terminator = Convert.ToString( Convert.ToChar(13) ) + Convert.ToString( Convert.ToChar(10) );
+		private string m_terminator = "\r\n";
 		private int m_TIMEOUT = 350;	//ms
 		private int m_retryCount;
 		private System.Timers.Timer m_fatalFailTimeout;

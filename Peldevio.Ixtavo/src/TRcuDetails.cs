@@ -128,7 +128,7 @@ namespace Peldevio.Ixtavo
 			// The uploader instance is shared with the original, not cloned; reading it may create
 			// it, and any creation failure is swallowed so the clone still returns.
 			try{clone.RcuUploader = this.RcuUploader;}
-			catch(Exception ex) {string mess = ex.Message;}
+			catch(Exception) {}
 
 			return clone;
 

@@ -381,8 +381,7 @@ namespace Peldevio.Ixtavo
 		static public TRuleResult GetWarnRuleResult(MethodInfo mi, string paramName, string paramValue, TRuleResult embeddedRule)
 		{
 			// Throws if the method does not carry exactly one PeldevioRule attribute.
-			TRuleResult RuleResult = GetWarnRuleResult(GetRuleAttribute(mi).RuleName, paramName, paramValue, embeddedRule);
-			return RuleResult;
+			return GetWarnRuleResult(GetRuleAttribute(mi).RuleName, paramName, paramValue, embeddedRule);
 		}
 
 		/// <summary>

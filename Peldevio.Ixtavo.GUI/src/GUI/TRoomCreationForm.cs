@@ -1406,9 +1406,8 @@ namespace Peldevio.Ixtavo.GUI
 					TRoomDefFileParser.PresetDef x = (TRoomDefFileParser.PresetDef)TRoomDefFileParser.Instance.Presets[i];
 					TPreset preset = new TPreset(x.Name);
 					preset.AerialBand = TPreset.PresetBand.BandFM;
-					// The cast applies to Frequency before the multiply; a Frequency of 98 stores
-					// 9800.
-					preset.AerialFrequency = (int)x.Frequency * 100;
+					// A Frequency of 98 stores 9800.
+					preset.AerialFrequency = x.Frequency * 100;
 					preset.SelectedType = TPreset.PresetType.Aerial;
 					preset.ValidType = TPreset.PresetType.Aerial;
 					m_room.Presets.Presets.Add(preset);

@@ -452,7 +452,7 @@ namespace Peldevio.Ixtavo.GUI
 		private string FormatText(string line, int start)
 		{
 			string formattedLine = null;
-			Hashtable transSrcType = new Hashtable(46, (float)0.5); 
+			Hashtable transSrcType = new Hashtable(46, 0.5f); 
 		
 			transSrcType.Add("KairnLineLevel", 0);
 			transSrcType.Add("Intersekt8", 1);
@@ -630,7 +630,7 @@ namespace Peldevio.Ixtavo.GUI
 		public void GetNextRoom()
 		{
 			string currentLine = m_StreamReader.ReadLine();
-			Hashtable transWord = new Hashtable(34, (float)0.5);
+			Hashtable transWord = new Hashtable(34, 0.5f);
 			transWord.Add("ROOM", 0);	 //RoomName	
 			transWord.Add("MAIN", 1);	 //MainRoom
 			transWord.Add("INTE", 2);	 //ExtractSocket
@@ -927,7 +927,7 @@ namespace Peldevio.Ixtavo.GUI
 
 		private void CreateMainRoomSourceView()
 		{
-			Hashtable transWord = new Hashtable(22, (float)0.5);
+			Hashtable transWord = new Hashtable(22, 0.5f);
 			transWord.Add("INPU", 0);	 //Input	
 			transWord.Add("DEVI", 1);	 //DeviceModel
 			transWord.Add("DEFA", 2);	 //DefaultMode

@@ -442,7 +442,7 @@ namespace Peldevio.ApplicationBlocks.SerialIO
 
             // BeginInvoke runs the handler on a thread pool thread, so the driver callback returns
             // without waiting for subscribers.
-            IAsyncResult Result = ByteReadyEventHandler.BeginInvoke(null, this);
+            ByteReadyEventHandler.BeginInvoke(null, this);
         }
 
         /// <summary>
