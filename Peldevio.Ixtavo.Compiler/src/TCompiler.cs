@@ -120,23 +120,23 @@ namespace Peldevio.Ixtavo.Compiler
 			string realPath = TDataStore.Instance.FullPath;
 			try
 			{
-				using(FileStream mapFile = new FileStream(realPath + RCUSoftwareFilename, FileMode.Open, FileAccess.Read))
+				using(FileStream softwareFile = new FileStream(realPath + RCUSoftwareFilename, FileMode.Open, FileAccess.Read))
 				{
-					StreamReader file=new StreamReader(mapFile);
+					StreamReader file=new StreamReader(softwareFile);
 
 					string buf = file.ReadLine();
 
-					string ren = "";
+					string firstWord = "";
 					int index = 0;
 					// An empty first line throws here, and a missing file or line throws before
 					// it; the catch below reports either case as unreadable.
 					char ch=buf[index++];
 					while(index<buf.Length && ch!=' ')
 					{
-						ren+=ch;
+						firstWord+=ch;
 						ch=buf[index++];
 					}
-					if(ren!="VERSION")			
+					if(firstWord!="VERSION")			
 					{
 						throw new Exception("Invalid RCU Software file - "+RCUSoftwareFilename);
 					}				
@@ -176,9 +176,9 @@ namespace Peldevio.Ixtavo.Compiler
 			string realPath = TDataStore.Instance.FullPath;
 			try
 			{
-				using(FileStream mapFile = new FileStream(realPath + RCUSoftwareFilename, FileMode.Open, FileAccess.Read)) 
+				using(FileStream softwareFile = new FileStream(realPath + RCUSoftwareFilename, FileMode.Open, FileAccess.Read)) 
 				{
-					StreamReader file=new StreamReader(mapFile);
+					StreamReader file=new StreamReader(softwareFile);
 
 					versionString = file.ReadLine();
 					versionString = versionString.Substring(versionString.Length - 4);
@@ -205,21 +205,21 @@ namespace Peldevio.Ixtavo.Compiler
 			string realPath = TDataStore.Instance.FullPath;
 			try
 			{
-				using(FileStream mapFile = new FileStream(realPath + RCURCCodesFilename, FileMode.Open, FileAccess.Read))
+				using(FileStream codesFile = new FileStream(realPath + RCURCCodesFilename, FileMode.Open, FileAccess.Read))
 				{
-					StreamReader file=new StreamReader(mapFile);
+					StreamReader file=new StreamReader(codesFile);
 
 					string buf = file.ReadLine();
 
-					string ren = "";
+					string firstWord = "";
 					int index = 0;
 					char ch=buf[index++];
 					while(index<buf.Length && ch!=' ')
 					{
-						ren+=ch;
+						firstWord+=ch;
 						ch=buf[index++];
 					}
-					if(ren!=";VERSION")			
+					if(firstWord!=";VERSION")			
 					{
 						throw new Exception("Invalid RC Codes file - "+RCURCCodesFilename);
 					}				
@@ -265,16 +265,16 @@ namespace Peldevio.Ixtavo.Compiler
 					string buf = file.ReadLine();
 					while(buf != null)
 					{
-						string ren = "";
+						string firstWord = "";
 						int index = 0;
 						char ch=buf[index++];
 						while(index<buf.Length && ch!=' ')
 						{
-							ren+=ch;
+							firstWord+=ch;
 							ch=buf[index++];
 						}
 										
-						if(ren=="VERSION")
+						if(firstWord=="VERSION")
 						{
 							string num = "";
 							while(index<buf.Length && ch==' ')
@@ -311,7 +311,7 @@ namespace Peldevio.Ixtavo.Compiler
 							int x = Convert.ToInt32(num,16);
 							// A duplicate table name makes Add throw, which is reported as an
 							// unreadable map file.
-							m_MapTable.Add(ren,x);
+							m_MapTable.Add(firstWord,x);
 						}
 						buf = file.ReadLine();
 					}

@@ -77,9 +77,9 @@ namespace Peldevio.Ixtavo
 				// the catalogue from loading.
 				try
 				{
-					using (System.IO.FileStream sourceStream = new FileStream(Controller, FileMode.Open, FileAccess.Read))
+					using (System.IO.FileStream controllerStream = new FileStream(Controller, FileMode.Open, FileAccess.Read))
 					{
-						TControllerDetails ctrDetails = this.DeserializeControllerDetails(sourceStream);
+						TControllerDetails ctrDetails = this.DeserializeControllerDetails(controllerStream);
 						// Controllers are keyed by product name, so a second file with the same
 						// product name makes Add throw and is skipped by the empty catch below.
 						m_Controllers.Add(ctrDetails.ProductName, ctrDetails);

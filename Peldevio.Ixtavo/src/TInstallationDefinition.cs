@@ -299,10 +299,10 @@ namespace Peldevio.Ixtavo {
         		foreach(TRoom room in m_RoomList) {		
         			// The two passes cover the sources connected to the room controller and the
         			// room's unplugged sources.
-        			for(int dummy = 1; dummy <= 2; dummy++) {		
+        			for(int pass = 1; pass <= 2; pass++) {		
         				System.Collections.IList sourceList;		
         				
-        				if(dummy == 1) {
+        				if(pass == 1) {
         					sourceList = room.RoomController.SourceList;
         				} else {
         					sourceList = room.UnpluggedSourceList;
@@ -320,9 +320,9 @@ namespace Peldevio.Ixtavo {
         								// Sources sharing a translator id have their flasher ids
         								// appended in room and list order. For example, "A" then
         								// "B" gives "AB".
-        								string flsrs = (string) info[tpSrc.IrTranslatorId];
-        								flsrs += tpSrc.FlasherIds;
-        								info[tpSrc.IrTranslatorId] = flsrs;
+        								string flasherIds = (string) info[tpSrc.IrTranslatorId];
+        								flasherIds += tpSrc.FlasherIds;
+        								info[tpSrc.IrTranslatorId] = flasherIds;
         							}
         						}
         					}

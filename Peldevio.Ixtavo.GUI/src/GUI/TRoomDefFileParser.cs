@@ -349,11 +349,11 @@ namespace Peldevio.Ixtavo.GUI
 		private void ReadCustomerDetails()
 		{
 			string currentLine = m_StreamReader.ReadLine();
-			string line2Word = GetNextLine(currentLine, 2);
+			string line2Word = GetLinePrefix(currentLine, 2);
 
 			// The loop stops only on an exact COMPILE or END_CUS line, with no trimming or
 			// end-of-file check, so if neither marker is present ReadLine eventually returns null
-			// and GetNextLine then returns null as well.
+			// and GetLinePrefix then returns null as well.
 			while (currentLine != "COMPILE" && currentLine != "END_CUS")
 			{
 				switch (line2Word)
@@ -362,44 +362,44 @@ namespace Peldevio.Ixtavo.GUI
 						m_InstName = GetText(currentLine, 4);
 						m_CustName = m_InstName;
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 2);
+						line2Word = GetLinePrefix(currentLine, 2);
 						break;
 					case "ST":
 						m_CustStreet = GetText(currentLine, 4);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 2);
+						line2Word = GetLinePrefix(currentLine, 2);
 						break;
 					case "CI":
 						m_CustCity = GetText(currentLine, 4);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 2);
+						line2Word = GetLinePrefix(currentLine, 2);
 						break;
 					case "RE":
 						m_CustRegion = GetText(currentLine, 4);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 2);
+						line2Word = GetLinePrefix(currentLine, 2);
 						break;
 					case "CO":
 						m_CustCode = GetText(currentLine, 4);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 2);
+						line2Word = GetLinePrefix(currentLine, 2);
 						break;
 					case "PH":
 						m_CustPhone = GetText(currentLine, 4);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 2);
+						line2Word = GetLinePrefix(currentLine, 2);
 						break;
 					case "ID":
 						m_InstDescription = GetText(currentLine, 4);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 2);
+						line2Word = GetLinePrefix(currentLine, 2);
 						break;
 					default:
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 2);
+						line2Word = GetLinePrefix(currentLine, 2);
 						// Unrecognised lines are replaced by their first seven characters, so a
 						// padded COMPILE or END_CUS line still ends the loop.
-						currentLine = GetNextLine(currentLine, 7);
+						currentLine = GetLinePrefix(currentLine, 7);
 						break;
 				}
 			}
@@ -612,7 +612,7 @@ namespace Peldevio.Ixtavo.GUI
 		 *	
 		 *	Returns: new line or null if not exact
 		 */
-		private string GetNextLine(string fullLine, int length)
+		private string GetLinePrefix(string fullLine, int length)
 		{
 			string tempLine = null;
 
@@ -648,7 +648,7 @@ namespace Peldevio.Ixtavo.GUI
 			transWord.Add("REMO", 14);	 //CreateMainRoomSourceView
 			transWord.Add("END_", 15);	 //End
        
-			string line2Word = GetNextLine(currentLine, 4);
+			string line2Word = GetLinePrefix(currentLine, 4);
 
 			m_KeyValuePairs.Clear();
 			// These fields are reset for each room, while the name, main room flag, volume limit
@@ -669,7 +669,7 @@ namespace Peldevio.Ixtavo.GUI
 					case 0:
 						m_RoomName = GetText(currentLine, 0);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 1:
 						if (GetBool(currentLine) == "TRUE")
@@ -677,22 +677,22 @@ namespace Peldevio.Ixtavo.GUI
 						else
 							m_MainRoom = false;
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 2:
 						ExtractSocketData(currentLine);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 3:
 						m_DedicatedAmp = FormatText(currentLine, 10);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 4:
 						m_rs232 = true;
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 5:
 						string limit = GetText(currentLine, 4);
@@ -704,19 +704,19 @@ namespace Peldevio.Ixtavo.GUI
 						}
 						catch {}
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 6:
 						// The group names sit on the line after the GROU keyword, so that line is
 						// read here and passed on as the argument.
 						CreateGroups(m_StreamReader.ReadLine());
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 7:
 						CreateRcu();
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 8:
 						m_pairSaverType.Key = "SaverType";
@@ -726,51 +726,51 @@ namespace Peldevio.Ixtavo.GUI
 						// present at a time.
 						m_KeyValuePairs.Add(m_pairSaverType);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 9:
 						m_pairSaverTime.Key = "SaverTime";
 						m_pairSaverTime.Value = GetText(currentLine, 5);
 						m_KeyValuePairs.Add(m_pairSaverTime);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 10:
 						m_pairPowerOffDisplay.Key = "PowerOffDisplay";
 						m_pairPowerOffDisplay.Value = GetText(currentLine, 10);
 						m_KeyValuePairs.Add(m_pairPowerOffDisplay);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 11:
 						m_pairGlobalOffEnable.Key = "GlobalOffEnable";
 						m_pairGlobalOffEnable.Value = (GetBool(currentLine) == "TRUE").ToString();
 						m_KeyValuePairs.Add(m_pairGlobalOffEnable);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 12:
 						m_Controller = FormatText(currentLine, 12);
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 13:
 						CreateSource(GetText(currentLine, 6));
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 14:
 						CreateMainRoomSourceView();
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					case 15:
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 					default:
 						currentLine = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(currentLine, 4);
+						line2Word = GetLinePrefix(currentLine, 4);
 						break;
 				}
 			}
@@ -793,7 +793,7 @@ namespace Peldevio.Ixtavo.GUI
 			// The prefix lengths used for matching below (3, 9, 7, 10) vary, so a case matches
 			// only when the previous read happened to take a prefix of the same length as that
 			// keyword.
-			string line2Word = GetNextLine(line, 3);
+			string line2Word = GetLinePrefix(line, 3);
 
 			while (line2Word != "END_RCUS")
 			{
@@ -805,17 +805,17 @@ namespace Peldevio.Ixtavo.GUI
 						kvp.Value = GetText(line, 10);
 						m_KeyValuePairs.Add(kvp);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 9);
+						line2Word = GetLinePrefix(line, 9);
 						break;
 					case "RCU_FLAGS":
 						CheckOptions(line, RcuKeyCount);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 7);
+						line2Word = GetLinePrefix(line, 7);
 						RcuKeyCount++;
 						break;
 					default:
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 10);
+						line2Word = GetLinePrefix(line, 10);
 						break;
 				}
 			}
@@ -872,7 +872,7 @@ namespace Peldevio.Ixtavo.GUI
 			source.Modes = new ArrayList();
 
 			string line = m_StreamReader.ReadLine();
-			string line2Word = GetNextLine(line, 4);
+			string line2Word = GetLinePrefix(line, 4);
 
 			while (line.Trim() != "END_INPUT")
 			{
@@ -881,43 +881,43 @@ namespace Peldevio.Ixtavo.GUI
 					case "INDE":
 						source.Input = GetInt(line);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case "DEVI":
 						source.ModelName = ValidateSourceType(GetText(line, 7));
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case "DEFA":
 						source.DefaultMode = GetText(line, 13);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case "MODE":
 						CheckModes(source, line);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case "TYPE":
 						source.DeviceType = GetText(line, 5);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case "PRES":
 						// The PRES line carries the number of preset lines that follow, and
 						// CreatePresets reads exactly that many, so the count must match the file.
 						CreatePresets(GetInt(line));
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case "COUNTRY":
 						source.Country = GetText(line, 8);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					default:
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 7);
+						line2Word = GetLinePrefix(line, 7);
 						break;
 				}
 			}
@@ -943,7 +943,7 @@ namespace Peldevio.Ixtavo.GUI
 			source.Modes = new ArrayList();
 
 			string line = m_StreamReader.ReadLine();
-			string line2Word = GetNextLine(line, 4);
+			string line2Word = GetLinePrefix(line, 4);
 
 			while (line.Trim() != "END_REMOTE")
 			{
@@ -952,41 +952,41 @@ namespace Peldevio.Ixtavo.GUI
 					case 0:
 						source.UserName = GetText(line, 6);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 1:
 						source.ModelName = ValidateSourceType(GetText(line, 7));
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 2:
 						source.DefaultMode = GetText(line, 13);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 3:
 						CheckModes(source, line);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 4:
 						source.DeviceType = GetText(line, 13);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 5:
 						CreatePresets(GetInt(line));
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 6:
 						source.Country = GetText(line, 8);
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 7:
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 8:
 						// SourceDef is a struct, so the value added here is a copy; a fresh Modes
@@ -998,15 +998,15 @@ namespace Peldevio.Ixtavo.GUI
 						line = m_StreamReader.ReadLine();
 						// Two reads skip one line after each END_ marker within the remote block.
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					case 9:
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 4);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 					default:
 						line = m_StreamReader.ReadLine();
-						line2Word = GetNextLine(line, 7);
+						line2Word = GetLinePrefix(line, 7);
 						break;
 				}
 			}
