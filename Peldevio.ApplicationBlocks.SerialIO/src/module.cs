@@ -8,29 +8,21 @@ using System.Security;
 internal unsafe class Module {
 
 	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int sio_close(int p0);
+	public static extern int sio_close(int port);
 	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int sio_flush(int p0, int p1);
+	public static extern int sio_flush(int port, int func);
 	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int sio_baud(int p0, int p1);
+	public static extern int sio_baud(int port, int speed);
 	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int sio_iqueue(int p0);
+	public static extern int sio_iqueue(int port);
 	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern void delete(void* p0);
+	public static extern int sio_read(int port, sbyte* buffer, int length);
 	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int sio_read(int p0, sbyte* p1, int p2);
+	public static extern int sio_write(int port, sbyte* buffer, int length);
 	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern void* @new(uint p0);
+	public static extern int sio_ioctl(int port, int baud, int mode);
 	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern void Sleep(uint p0);
-	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int sio_write(int p0, sbyte* p1, int p2);
-	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int sio_ioctl(int p0, int p1, int p2);
-	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int sio_open(int p0);
-	[DllImport("sio7232.dll"), SuppressUnmanagedCodeSecurity]
-	public static extern int b(void* p0, uint p1, void* p2);
+	public static extern int sio_open(int port);
 
     /// <summary>
     /// Forwards a driver notification for a port to the managed listener table. It runs on whatever

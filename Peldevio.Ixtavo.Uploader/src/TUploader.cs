@@ -59,7 +59,7 @@ namespace Peldevio.Ixtavo.Uploader
 			{
 				ClosePort();
 				m_Port = new TSerialPortStream(port, TBaudRate.BAUD9600, dataBits, stopBits, parity);
-				m_Port.ByteAvailable += new TSerialPortStream.__Delegate_ByteAvailable(OnByteAvailable);
+				m_Port.ByteAvailable += new TSerialPortStream.ByteAvailableHandler(OnByteAvailable);
 				m_Port.SetBaud(baud);
 			}
 		}
@@ -111,7 +111,7 @@ namespace Peldevio.Ixtavo.Uploader
 				if (m_Port == null)
 					return;
 
-				m_Port.ByteAvailable -= new TSerialPortStream.__Delegate_ByteAvailable(OnByteAvailable);
+				m_Port.ByteAvailable -= new TSerialPortStream.ByteAvailableHandler(OnByteAvailable);
 				m_Port.Close();
 				m_Port = null;
 			}

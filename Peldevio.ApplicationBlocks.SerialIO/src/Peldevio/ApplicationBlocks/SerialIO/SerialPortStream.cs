@@ -169,7 +169,7 @@ namespace Peldevio.ApplicationBlocks.SerialIO
 	// $</summary>
 	public partial class TSerialPortStream : System.IO.Stream
 	{
-        public delegate void __Delegate_ByteAvailable();
+        public delegate void ByteAvailableHandler();
 		/// <summary>
 		/// Maps port number keys to TByteReadyDelegate values. It is static so that the static
 		/// NextByte can reach listeners for every port.
@@ -182,7 +182,7 @@ namespace Peldevio.ApplicationBlocks.SerialIO
         // $	The event, when raised, indicates that there is data waiting 
         // $	in the buffer.
         // $</summary>
-        public event __Delegate_ByteAvailable ByteAvailable;
+        public event ByteAvailableHandler ByteAvailable;
 		#endregion
 	
 		#region [INTERNAL]
@@ -299,7 +299,7 @@ namespace Peldevio.ApplicationBlocks.SerialIO
             Int32 nResult;
 
             // Maximum number to clean both: send and receive buffers
-            nResult = Module.sio_flush(m_portNumber, 4 - 2);
+            nResult = Module.sio_flush(m_portNumber, 2);
 
             switch(nResult)
             {
@@ -340,13 +340,13 @@ namespace Peldevio.ApplicationBlocks.SerialIO
         public void ChangeSettings(TBaudRate baud, TDataBits dataBits, TStopBits stopBits, TParity parity)
         {
             Int32 nResult;
-            Int32 nLocPar;
+            Int32 mode;
 
             // Combine parity, data bits and stop bits into one mode value
-            nLocPar = (Int32)dataBits | (Int32)stopBits | (Int32)parity;
+            mode = (Int32)dataBits | (Int32)stopBits | (Int32)parity;
 
             // Handover the baudrate parity, data bits and stop bits to the hidden port driver
-            nResult = Module.sio_ioctl(m_portNumber, (Int32)baud, nLocPar);
+            nResult = Module.sio_ioctl(m_portNumber, (Int32)baud, mode);
 
             switch(nResult)
             {
