@@ -742,11 +742,11 @@ namespace Peldevio.Ixtavo
 
 					if(seqItem is TIrSequenceKeyItem)
 					{
-						TIrSequenceKeyItem kevVal = (TIrSequenceKeyItem)seqItem;
+						TIrSequenceKeyItem keyItem = (TIrSequenceKeyItem)seqItem;
 						seqItemElem = doc.CreateElement("key");																			
-						seqItemElem.SetAttribute("id", kevVal.Value);
-						seqItemElem.SetAttribute("emitTime", Convert.ToString(kevVal.DownTime, 10));
-						seqItemElem.SetAttribute("repeat", GetYesOrNo(kevVal.Repeat));
+						seqItemElem.SetAttribute("id", keyItem.Value);
+						seqItemElem.SetAttribute("emitTime", Convert.ToString(keyItem.DownTime, 10));
+						seqItemElem.SetAttribute("repeat", GetYesOrNo(keyItem.Repeat));
 					}
 					else if(seqItem is TIrSequenceDelayItem)
 					{

@@ -638,10 +638,10 @@ namespace Peldevio.Ixtavo.GUI
 				// Copy the delegate to a local so a handler removed between the null check and the
 				// call cannot leave a null delegate.
 				OnInstallationPropertiesChangedEvent InstPropsCallback = instPropertiesChangedEvent;
-				TInstallationPropertiesEventArgs e_c = new TInstallationPropertiesEventArgs();
-				if ((InstPropsCallback != null) && (e_c != null))
+				TInstallationPropertiesEventArgs args = new TInstallationPropertiesEventArgs();
+				if ((InstPropsCallback != null) && (args != null))
 				{
-					InstPropsCallback(this,e_c);
+					InstPropsCallback(this,args);
 				}
 			}
 		}
