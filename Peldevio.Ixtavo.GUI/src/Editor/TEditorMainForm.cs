@@ -103,12 +103,7 @@ namespace Peldevio.Ixtavo.Editor
                 oldSelectionTag = (TagInfo)m_productsTreeView.SelectedNode.Tag;
             }
 
-			// The tree may only be rebuilt on its own thread when the event arrives from another
-			// one.
-			if(m_productsTreeView.InvokeRequired)
-				m_productsTreeView.Invoke(new MethodInvoker(PopulateProductsList));
-			else
-				PopulateProductsList();
+			PopulateProductsList();
 
 			m_productsTreeView.ExpandAll();
 
