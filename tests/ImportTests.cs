@@ -11,11 +11,11 @@ namespace Ixtavo.Tests
 	{
 		private static readonly string[] ROOM_DEFINITION = new string[] {
 			"CUSTOMER",
-			"PH \"\"",
 			"NAME \"Smith House\"",
+			"PH \"\"",
 			"STREET \"1 High St\"",
 			"ID \"Demo installation\"",
-			"END_CUS",
+			"END_CUS ",
 			"ROOM_NAME \"Lounge\"",
 			"  MAIN_ROOM TRUE",
 			"  DEDICATED_AMP \"KairnPhono\"",
@@ -32,15 +32,16 @@ namespace Ixtavo.Tests
 			"  END_RCU",
 			"  RCU",
 			"    RCU_SERIAL \"12346\"",
-			"    RCU_FLAGS \"IR\", \"WATCHDOG\"",
+			"    RCU_FLAGS \"TRAP\"",
 			"  END_RCU",
 			"  END_RCUS",
 			"  INPUT \"CD\"",
 			"    INDEX 1",
+			"    COUNTRY \"UK\"",
 			"    DEVICE \"Sondek CD12\"",
 			"    TYPE \"CD\"",
 			"    DEFAULT_MODE \"Normal\"",
-			"    MODES \"Normal\", \"Repeat\"",
+			"    MODES \"Repeat\"",
 			"    PRESETS 1",
 			"    P1 938 ,\"Radio4\",FM",
 			"  END_INPUT",
@@ -85,10 +86,13 @@ namespace Ixtavo.Tests
 			Assert.Equal("Lounge", lounge.RoomName);
 			Assert.Equal("INTERSEKT8 Kairn Phono", lounge.RoomController.ProductDetails.ProductName);
 			Assert.Equal("Sondek CD12", ((TSourceDevice)lounge.RoomController.SourceList[0]).ProductDetails.ProductName);
+			Assert.Equal(new object[] {false, true}, ((TSourceDevice)lounge.RoomController.SourceList[0]).SourceDetails.ModeCheckList.ToArray());
 			Assert.Equal(93800, lounge.Presets.Presets[0].AerialFrequency);
 			Assert.Equal(2, lounge.RcuList.Count);
 			Assert.Equal("12346", lounge.RcuList[1].RcuDetails.AdvancedPropertiesList[0].Value);
 			Assert.Equal("45 sec", lounge.RcuList[1].RcuDetails.AdvancedPropertiesList[5].Value);
+			// the file's sixth setting, the second unit's lone TRAP flag, goes to the first unit
+			Assert.Equal("True", lounge.RcuList[0].RcuDetails.AdvancedPropertiesList[3].Value);
 			// the RCU dialog's properties show GLOBAL_OFF TRUE ticked
 			Control properties = TRcuFactory.Instance.CreateRcuProperties(lounge.RcuList[1].RcuDetails, installation);
 			Assert.True(((CheckBox)TestUi.Field(properties, "m_GlobalOffEnable")).Checked);
@@ -99,6 +103,21 @@ namespace Ixtavo.Tests
 			Assert.Equal("Kitchen", kitchen.RoomName);
 			Assert.False(kitchen.IsMainRoom);
 			Assert.Equal("LINE RECEIVER", kitchen.RoomController.ProductDetails.ProductName);
+		}
+
+		[Fact]
+		public void Intersekt8TakesItsDedicatedAmplifierAndTheNextFileCountsItsOwnBoxes()
+		{
+			TInstallationDefinition installation = TMainForm.Instance.ImportRoomDefinition(WriteFile(new string[] {
+				"CUSTOMER", "NAME \"Jones\"", "END_CUS",
+				"ROOM_NAME \"Hall\"", "  MAIN_ROOM TRUE", "  DEDICATED_AMP \"AV System Controller\"", "  CONTROLLER \"Intersekt8\"", "END_ROOM",
+				"", "ROOM_NAME \"Study\"", "  MAIN_ROOM FALSE", "  INTERFACE_POSITION \"BOX 2\", \"ROOM 1\"", "  CONTROLLER \"Local Receiver\"", "END_ROOM"}));
+			TRoom hall = installation.GetMainRoom();
+			Assert.Equal("INTERSEKT 8", hall.RoomController.ProductDetails.ProductName);
+			Assert.NotNull(hall.RoomController.ControllerDetails.DedicatedAmplifier);
+
+			TMainForm.Instance.ImportRoomDefinition(WriteFile(ROOM_DEFINITION));
+			Assert.Equal(1, TRoomDefFileParser.Instance.RoomBoxes);
 		}
 
 		[Fact]

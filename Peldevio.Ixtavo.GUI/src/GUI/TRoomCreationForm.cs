@@ -1309,10 +1309,11 @@ namespace Peldevio.Ixtavo.GUI
 					m_driverProductSelected = product;
 					m_driverComboBox.SelectedIndex = i;
 					
-					// A length over 11 covers both the 11-character and the 12-character Substring
-					// below. With a dedicated amplifier, the driver ends with 1 source box for
-					// INTERSEKT 8 and 2 for INTERSEKT 16.
-					if (m_room.IsMainRoom && product.ProductName.Length > 11 && product.ProductName.Substring(0, 9) == "INTERSEKT")
+					// A length of 11 covers the 11-character Substring below, and the only such
+					// name, INTERSEKT 8, never reaches the 12-character one. With a dedicated
+					// amplifier, the driver ends with 1 source box for INTERSEKT 8 and 2 for
+					// INTERSEKT 16.
+					if (m_room.IsMainRoom && product.ProductName.Length >= 11 && product.ProductName.Substring(0, 9) == "INTERSEKT")
 					{
 						if (product.ProductName.Substring(0, 11) == "INTERSEKT 8")
 						{

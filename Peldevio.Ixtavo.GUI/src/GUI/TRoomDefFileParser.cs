@@ -121,6 +121,9 @@ namespace Peldevio.Ixtavo.GUI
 				m_DedicatedAmp = null;
 				m_EndOfFile = value;
 				m_MainRoom = false;
+				m_roomNbr = 0;
+				m_roomBoxNbr = 0;
+				m_NbrBoxes = 0;
 				m_rs232 = false;
 				// -1 means the file had no volume limit.
 				m_volLimit = -1;		// defaults to -1 to indicate not present in file
@@ -351,10 +354,8 @@ namespace Peldevio.Ixtavo.GUI
 			string currentLine = m_StreamReader.ReadLine();
 			string line2Word = GetLinePrefix(currentLine, 2);
 
-			// The loop stops only on an exact COMPILE or END_CUS line, with no trimming or
-			// end-of-file check, so if neither marker is present ReadLine eventually returns null
-			// and GetLinePrefix then returns null as well.
-			while (currentLine != "COMPILE" && currentLine != "END_CUS")
+			// The loop stops on a line starting with COMPILE or END_CUS, or at the end of the file.
+			while (currentLine != null && GetLinePrefix(currentLine, 7) != "COMPILE" && GetLinePrefix(currentLine, 7) != "END_CUS")
 			{
 				switch (line2Word)
 				{
@@ -397,9 +398,6 @@ namespace Peldevio.Ixtavo.GUI
 					default:
 						currentLine = m_StreamReader.ReadLine();
 						line2Word = GetLinePrefix(currentLine, 2);
-						// Unrecognised lines are replaced by their first seven characters, so a
-						// padded COMPILE or END_CUS line still ends the loop.
-						currentLine = GetLinePrefix(currentLine, 7);
 						break;
 				}
 			}
@@ -790,9 +788,8 @@ namespace Peldevio.Ixtavo.GUI
 			// FlagsN with the same N belong to one remote.
 			int RcuKeyCount = 1;
 			string line = m_StreamReader.ReadLine();
-			// The prefix lengths used for matching below (3, 9, 7, 10) vary, so a case matches
-			// only when the previous read happened to take a prefix of the same length as that
-			// keyword.
+			// Each read takes the length of the keyword that comes next in the block's fixed order:
+			// RCU, RCU_SERIAL, RCU_FLAGS, END_RCU, then the next RCU or END_RCUS.
 			string line2Word = GetLinePrefix(line, 3);
 
 			while (line2Word != "END_RCUS")
@@ -825,7 +822,9 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			ArrayList options = new ArrayList();
 
+			// The keyword goes, so a single value is read as the last of a list.
 			line = line.Trim();
+			line = line.Substring(line.IndexOf(" "));
 
 			int pos = line.IndexOf(",");
 			TKeyValuePair kvp = new TKeyValuePair();
@@ -910,14 +909,14 @@ namespace Peldevio.Ixtavo.GUI
 						line = m_StreamReader.ReadLine();
 						line2Word = GetLinePrefix(line, 4);
 						break;
-					case "COUNTRY":
+					case "COUN":
 						source.Country = GetText(line, 8);
 						line = m_StreamReader.ReadLine();
 						line2Word = GetLinePrefix(line, 4);
 						break;
 					default:
 						line = m_StreamReader.ReadLine();
-						line2Word = GetLinePrefix(line, 7);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 				}
 			}
@@ -934,7 +933,7 @@ namespace Peldevio.Ixtavo.GUI
 			transWord.Add("MODE", 3);	 //Modes
 			transWord.Add("TYPE", 4);	 //DeviceType
 			transWord.Add("PRES", 5);	 //CreatePresets
-			transWord.Add("COUNTRY", 6); //Country
+			transWord.Add("COUN", 6);	 //Country
 			transWord.Add("INDE", 7);	 //IndexLength
 			transWord.Add("END_", 8);	 //End
 			transWord.Add("AV_R", 9);
@@ -1006,7 +1005,7 @@ namespace Peldevio.Ixtavo.GUI
 						break;
 					default:
 						line = m_StreamReader.ReadLine();
-						line2Word = GetLinePrefix(line, 7);
+						line2Word = GetLinePrefix(line, 4);
 						break;
 				}
 			}
@@ -1044,7 +1043,9 @@ namespace Peldevio.Ixtavo.GUI
 
 		private void CheckModes(SourceDef source, string line)
 		{
+			// The keyword goes, so a single value is read as the last of a list.
 			line = line.Trim();
+			line = line.Substring(line.IndexOf(" "));
 
 			int pos = line.IndexOf(",");
 			string tempString;
