@@ -222,6 +222,14 @@ namespace Ixtavo.Tests
 			string saved = File.ReadAllText(path);
 			foreach (string text in entered)
 				Assert.Contains(">" + text + "<", saved);
+
+			// a customer edit cancelled is not kept
+			TestUi.WhenShown(typeof(TInstallationDetailsForm), delegate(Form form)
+			{
+				((TextBox)TestUi.Field(form, "m_CustomerNameTextBox")).Text = "Bob Jones";
+				((Button)TestUi.Field(form, "m_CancelButton")).PerformClick();
+			}, delegate { TestUi.Click(main, "mnuProperties_Click"); });
+			Assert.Equal("Ann Jones", installation.m_CustomerDetails.m_Name);
 		}
 	}
 }

@@ -563,10 +563,9 @@ namespace Peldevio.Ixtavo.GUI
 
 		private void m_CustomerNameTextBox_TextChanged(object sender, System.EventArgs e)
 		{
-			// Edits go straight into the object passed to CustomerDetails, so the caller's
-			// instance changes even if the dialog is cancelled. CustomerDetails must be set before
-			// any customer box changes, because these handlers have no try and dereference
-			// m_CustomerDetails.
+			// Edits go straight into the object passed to CustomerDetails, so a caller that may
+			// cancel passes a copy. CustomerDetails must be set before any customer box changes,
+			// because these handlers have no try and dereference m_CustomerDetails.
 			if(m_CustomerDetails.m_Name != m_CustomerNameTextBox.Text)
 			{
 				m_DataChanged = true;

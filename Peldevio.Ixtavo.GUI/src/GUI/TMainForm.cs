@@ -838,12 +838,21 @@ namespace Peldevio.Ixtavo.GUI
 			TInstallationDetailsForm form = new TInstallationDetailsForm();
 			form.InstallationName = installation.InstallationName;
 			form.Description = installation.m_Description;
-			form.CustomerDetails = installation.m_CustomerDetails;
+			// the dialog edits its customer details in place, so it is given a copy that only OK keeps
+			TCustomerDetails customer = new TCustomerDetails();
+			customer.m_Name = installation.m_CustomerDetails.m_Name;
+			customer.m_Street = installation.m_CustomerDetails.m_Street;
+			customer.m_City = installation.m_CustomerDetails.m_City;
+			customer.m_Region = installation.m_CustomerDetails.m_Region;
+			customer.m_PostCode = installation.m_CustomerDetails.m_PostCode;
+			customer.m_Telephone = installation.m_CustomerDetails.m_Telephone;
+			form.CustomerDetails = customer;
 			form.InstallerDetails = installation.m_InstallerDetails;
 			if (form.ShowDialog(this) == DialogResult.OK)
 			{
 				installation.InstallationName = form.InstallationName;
 				installation.m_Description = form.Description;
+				installation.m_CustomerDetails = form.CustomerDetails;
 				installation.State |= TDocumentState.Modified;
 				m_ActiveDrawAreaForm.m_Document = installation;
 				m_GroupList.Installation = installation;
