@@ -71,6 +71,58 @@ namespace Ixtavo.Tests
 		}
 
 		[Fact]
+		public void SourceEditRefusedForATranslatorOfAnotherRoomLeavesTheSourceAsItWas()
+		{
+			TRoom mainRoom = TestRooms.NewMainRoom("IrMain");
+			TRoom localRoom = TestRooms.AddRoom("IrLoc", "LINE RECEIVER", null);
+			TThirdPartyProductDefinition definition = new TThirdPartyProductDefinition();
+			definition.SourceType = "DVD";
+			definition.SourceModel = "Refused DVD";
+			definition.CommandSet = new TCommandSet("12");
+			TSourceDetails details = new TSourceDetails(definition.SourceType, definition.SourceModel, definition.SourceModel, false, true, true,
+				new byte[8], 11, new byte[2], new byte[4], "", "", "", new byte[8], 11, new byte[2], new byte[4], "", "", "", false, 0, definition);
+			TProductDetails dvd = new TProductDetails(definition.SourceModel, TProductDetails.ItemTypes.Source, "");
+			TProducts.Instance.Add(dvd, details);
+			Assert.True(localRoom.AddSource(null, TSourceFactory.Instance.LoadSourceDetails(dvd), dvd, 2, 0, "0001", "1").Pass);
+			TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
+			{
+				((TextBox)TestUi.Field(form, "m_sourceNameTextBox")).Text = "DVD";
+				TestRooms.ChoosePort(form, 3);
+				ChooseTranslator(form, "0002");
+				((Button)TestUi.Field(form, "m_OkBtn")).PerformClick();
+			}, delegate { TMainForm.Instance.ActiveDrawArea.TRoom_DragDrop(TestRooms.RoomImage(mainRoom), TestRooms.Drop(dvd)); });
+			TThirdPartySourceDevice source = (TThirdPartySourceDevice)mainRoom.RoomController.SourceList[0];
+
+			TestUi.WhenShown(typeof(TSourceConfigurationForm), delegate(Form form)
+			{
+				ChooseTranslator(form, "0001");
+				TestUi.WhenShown(typeof(TRuleResultForm), delegate(Form refused)
+				{
+					((Button)TestUi.Field(refused, "m_okBtn")).PerformClick();
+				}, delegate { ((Button)TestUi.Field(form, "m_OkBtn")).PerformClick(); });
+				((Button)TestUi.Field(form, "m_cancelBtn")).PerformClick();
+			}, delegate { DoubleClick(ProductImage(source)); });
+
+			Assert.Equal(3, mainRoom.RoomController.GetPortNumber(source));
+			Assert.Equal("0002", source.IrTranslatorId);
+		}
+
+		/// <summary>Adds the IR translator by hand and ticks its first output.</summary>
+		private static void ChooseTranslator(Form sourceForm, string id)
+		{
+			TestUi.WhenShown(typeof(TSelectDeviceAndFlasher), delegate(Form select)
+			{
+				((TextBox)TestUi.Field(select, "m_deviceIdTextbox")).Text = id;
+				((Button)select.AcceptButton).PerformClick();
+			}, delegate { TestUi.Click(sourceForm, "m_addDeviceButton_Click"); });
+			TabControl translators = (TabControl)TestUi.Field(sourceForm, "m_deviceOutputTab");
+			translators.SelectedIndex = translators.TabCount - 1;
+			CheckBox output = (CheckBox)translators.SelectedTab.Controls[0].Controls[0];
+			output.Checked = true;
+			TestUi.Call(sourceForm, "OutputClicked", output, EventArgs.Empty);
+		}
+
+		[Fact]
 		public void RcuDroppedOnALocalRoomIsCreatedAndEditedWithItsAdvancedProperties()
 		{
 			TestRooms.NewMainRoom("RcuMain");

@@ -950,6 +950,10 @@ namespace Peldevio.Ixtavo.GUI
 		private void OnFormClosing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
             TSourceDetails originalSourceDetails=null; 
+            // Set only once the edited device is out of the room, so a refused edit can put it back.
+            int[] originalPorts = null;
+            string originalIrTranslatorId = null;
+            string originalFlasherIds = null;
 			
             // Only OK does any work. Cancel simply lets the form close.
             if (this.DialogResult == DialogResult.OK) 
@@ -962,7 +966,14 @@ namespace Peldevio.Ixtavo.GUI
                     try
                     {
                         originalSourceDetails = m_sourceDevice.SourceDetails;
+                        int[] ports = new int[] {Math.Max(m_room.GetPortNumber(m_sourceDevice), 0), Math.Max(m_room.GetDedicatedAmplifierPortNumber(m_sourceDevice), 0)};
+                        if (m_sourceDevice is TThirdPartySourceDevice)
+                        {
+                            originalIrTranslatorId = ((TThirdPartySourceDevice)m_sourceDevice).IrTranslatorId;
+                            originalFlasherIds = ((TThirdPartySourceDevice)m_sourceDevice).FlasherIds;
+                        }
                         m_room.DeleteSource(m_sourceDevice);                        
+                        originalPorts = ports;
                     }
                     catch (Exception) 
                     {
@@ -1127,6 +1138,8 @@ namespace Peldevio.Ixtavo.GUI
                         if (ruleResult.Fail)
                         {
                             TRuleResultForm.Display(this, "Cannot Modify Source in Room", ruleResult);
+                            if (originalPorts != null)
+                                m_room.AddSource(m_sourceDevice, originalSourceDetails, m_productDetails, originalPorts[0], originalPorts[1], originalIrTranslatorId, originalFlasherIds);
                             e.Cancel = true;
                             return;
                         }
