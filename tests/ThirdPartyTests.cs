@@ -233,6 +233,18 @@ namespace Ixtavo.Tests
 							}
 							add.Close();
 						}, delegate { TestUi.Click(sequence, "m_AddButton_Click"); });
+						// the learned code added twice keeps each entry's own down time
+						foreach (string downTime in new string[] {"100", "200"})
+						{
+							TestUi.Call(sequence, "SequenceItem_Click", panel.Controls[1], EventArgs.Empty);
+							TestUi.WhenShown(typeof(TAddSequenceItemForm), delegate(Form add)
+							{
+								ComboBox keys = (ComboBox)TestUi.Field(add, "m_keysComboBox");
+								keys.SelectedIndex = keys.Items.Count - 1;
+								((TextBox)TestUi.Field(add, "m_downTimeTextBox")).Text = downTime;
+								TestUi.Click(add, "m_okButton_Click");
+							}, delegate { TestUi.Click(sequence, "m_AddButton_Click"); });
+						}
 						sequence.Close();
 					}, delegate { TestUi.Click(page, "m_editButton_Click"); });
 					key = (TRc5Command)TestUi.Field(page, "m_selectedKey");
@@ -245,6 +257,12 @@ namespace Ixtavo.Tests
 			Assert.Equal("0x5A17", code.Data);
 			Assert.Equal("0x5A17", Emitted());
 			Assert.Null(refused);
+			ArrayList downTimes = new ArrayList();
+			foreach (object item in key.IrSequence)
+				if (item is TIrSequenceCodeItem)
+					downTimes.Add(((TIrSequenceCodeItem)item).DownTime);
+			Assert.True(downTimes.Contains(100L));
+			Assert.True(downTimes.Contains(200L));
 		}
 
 		[Fact]

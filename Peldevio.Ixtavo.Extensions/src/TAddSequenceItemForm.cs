@@ -444,10 +444,9 @@ namespace Peldevio.Ixtavo.Extensions
 		{
 			if (this.m_tabControl.SelectedTab.Equals(this.m_keyTab) == true)
 			{
-				// This is the instance held in m_keys, changed in place rather than copied. For a
-				// learned code it is the object from learnedCodes, so OK also changes that entry's
-				// down time and flags.
-				TIrSequenceItem seqItem = ((TKeyDisplayItem)this.m_keys[this.m_keysComboBox.SelectedIndex]).m_Item;
+				// A copy of the instance held in m_keys, so a learned code's entry in learnedCodes
+				// and earlier sequence entries keep their own down time and flags.
+				TIrSequenceItem seqItem = (TIrSequenceItem)((TKeyDisplayItem)this.m_keys[this.m_keysComboBox.SelectedIndex]).m_Item.Clone();
 				long downTime;
 				if (!this.TryReadTime(this.m_downTimeTextBox, out downTime))
 				{
