@@ -760,9 +760,8 @@ namespace Peldevio.Ixtavo.Extensions
 				m_fatalError = true;
 
 				// Close is deferred through a short timer rather than called here, and the form is
-				// made fully transparent so it is not seen before it goes. The timer is static and
-				// the handler is added on every failed poll, so each later failure adds another
-				// subscription to the same timer.
+				// made fully transparent so it is not seen before it goes. The timer is static, so
+				// the tick takes the handler off again.
 				m_timer.Tick += new EventHandler(TimerTick);
 				m_timer.Interval = 10;
 				this.Opacity = 0;
@@ -796,6 +795,7 @@ namespace Peldevio.Ixtavo.Extensions
 		private void TimerTick(object sender, System.EventArgs e)
 		{
 			m_timer.Stop();
+			m_timer.Tick -= new EventHandler(TimerTick);
 
 			// hide me and close
 			if (m_fatalError)
