@@ -74,6 +74,25 @@ namespace Ixtavo.Tests
 			Assert.Equal(3, hex.Length);
 		}
 
+		[Fact]
+		public void HexEditLengthGoesAsFarAsARaisedMaximum()
+		{
+			THexEdit hex = new THexEdit();
+			hex.MaxLength = 300;
+			hex.Length = 300;
+			Assert.Equal(300, hex.Length);
+		}
+
+		[Fact]
+		public void ImageListBoxItemsAreEnumeratedAsTheirImages()
+		{
+			TImageListBox box = new TImageListBox();
+			Bitmap image = new Bitmap(4, 4);
+			box.Items.Add(image);
+			foreach (object item in box.Items)
+				Assert.Same(image, item);
+		}
+
 		private static Control NewBox()
 		{
 			Button box = new Button();

@@ -49,12 +49,11 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			public bool MoveNext()
 			{
 				m_Index ++;
-				// The enumerator casts each item to TBaseImageList in Current.
 				return ( m_Index < m_BaseImageList.Count );
 			}
 	
-			public TBaseImageList Current
-			{ get { return (TBaseImageList) m_BaseImageList.Item(m_Index); }}
+			public object Current
+			{ get { return m_BaseImageList.Item(m_Index); }}
 
 			object IEnumerator.Current
 			{ get{  return this.Current;  } }

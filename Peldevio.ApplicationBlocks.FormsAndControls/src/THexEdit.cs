@@ -71,7 +71,7 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 		}
 		/// <summary>
 		/// Raising the minimum above the current length pulls the length up to it; the spinner's
-		/// own Minimum is not changed here.
+		/// own Minimum follows.
 		/// </summary>
 		private int m_minLength = 1;
 		public int MinLength
@@ -80,6 +80,7 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			set
 			{
 				m_minLength = value;
+				m_lengthNumericUpDown.Minimum = m_minLength;
 				if (m_minLength > m_length)
 				{
 					m_length = m_minLength;
@@ -97,6 +98,7 @@ namespace Peldevio.ApplicationBlocks.FormsAndControls
 			set
 			{
 				m_maxLength = value;
+				m_lengthNumericUpDown.Maximum = m_maxLength;
 				if (m_maxLength < m_length)
 				{
 					m_length = m_maxLength;
