@@ -292,7 +292,7 @@ namespace Peldevio.ApplicationBlocks.SerialIO
         }
 
         // $<summary>
-        // $	Waits and blocks until all bytes are written to port's output buffer
+        // $	Empties both the send and the receive buffer, dropping their bytes
         // $</summary>
         public override void Flush()
         {
