@@ -23,7 +23,7 @@ namespace Ixtavo.Tests
 			"  VOLUME_LIMIT \"80\"",
 			"  GLOBAL_OFF TRUE",
 			"  GROUPS",
-			"  \"Down\",\"Up\",",
+			"  \"Down Stairs\",\"Up\",",
 			"  TIME \"45s\"",
 			"  RCUS",
 			"  RCU",
@@ -53,7 +53,7 @@ namespace Ixtavo.Tests
 			"  CONTROLLER \"Local Receiver\"",
 			"  RS232",
 			"  GROUPS",
-			"  \"Down\",",
+			"  \"Down Stairs\",",
 			"  REMOTE",
 			"    INPUT \"TV\"",
 			"    DEVICE \"Loewe\"",
@@ -97,7 +97,7 @@ namespace Ixtavo.Tests
 			Control properties = TRcuFactory.Instance.CreateRcuProperties(lounge.RcuList[1].RcuDetails, installation);
 			Assert.True(((CheckBox)TestUi.Field(properties, "m_GlobalOffEnable")).Checked);
 			TGroup down = lounge.RoomController.ControllerDetails.Groups[0];
-			Assert.Equal("Down", down.Name);
+			Assert.Equal("Down Stairs", down.Name);
 			Assert.Equal(new object[] {"Lounge", "Kitchen"}, down.Rooms.ToArray());
 			TRoom kitchen = installation.RoomList[1];
 			Assert.Equal("Kitchen", kitchen.RoomName);
@@ -118,6 +118,15 @@ namespace Ixtavo.Tests
 
 			TMainForm.Instance.ImportRoomDefinition(WriteFile(ROOM_DEFINITION));
 			Assert.Equal(1, TRoomDefFileParser.Instance.RoomBoxes);
+
+			// a Kisto amplifier read before an Intersekt 8 is merged into the controller's name
+			TRoomDefFileParser parser = TRoomDefFileParser.Instance;
+			parser.Complete = false;
+			parser.SetPath(WriteFile(new string[] {"CUSTOMER", "END_CUS", "ROOM_NAME \"Den\"", "  MAIN_ROOM TRUE", "  DEDICATED_AMP \"Intersekt 8 Kisto\"", "  CONTROLLER \"Intersekt8\"", "END_ROOM"}));
+			parser.GetNextRoom();
+			parser.CloseFile();
+			Assert.Equal("INTERSEKT8 Kisto", parser.Controller);
+			Assert.Null(parser.DedicatedAmp);
 		}
 
 		[Fact]

@@ -501,7 +501,7 @@ namespace Peldevio.Ixtavo.GUI
 							m_DedicatedAmp = null;
 							formattedLine = "INTERSEKT8 Kairn Phono";
 							break;
-						case "Intersekt 8 Kisto":
+						case "INTERSEKT8 Kisto":
 							m_DedicatedAmp = null;
 							formattedLine = "INTERSEKT8 Kisto";
 							break;
@@ -524,7 +524,7 @@ namespace Peldevio.Ixtavo.GUI
 							m_DedicatedAmp = null;
 							formattedLine = "INTERSEKT16 Kairn Phono";
 							break;
-						case "Intersekt 16 Kisto":
+						case "INTERSEKT16 Kisto":
 							m_DedicatedAmp = null;
 							formattedLine = "INTERSEKT16 Kisto";
 							break;
@@ -1103,8 +1103,7 @@ namespace Peldevio.Ixtavo.GUI
 		{
 			bool bFound = false;
 			// The last character of the line is dropped before splitting, and each comma-separated
-			// piece then goes through GetText, which also strips its first quote and last
-			// character, so every group name has to be quoted.
+			// piece is trimmed of its spaces and quotes, so a group name may hold a space.
 			line = line.Substring(0, line.Length - 1);
 			foreach (string index in line.Split(','))
 			{
@@ -1113,7 +1112,7 @@ namespace Peldevio.Ixtavo.GUI
 				{
 					// Group is a struct, but Rooms is an ArrayList reference, so adding to the
 					// copy's list changes the list held in m_Groups as well.
-					if (group.Name == GetText(index, 0))
+					if (group.Name == index.Trim().Trim('"'))
 					{
 						group.Rooms.Add(m_RoomName);
 						bFound = true;
@@ -1127,7 +1126,7 @@ namespace Peldevio.Ixtavo.GUI
 				{
 					Group newGroup = new Group();
 					newGroup.Rooms = new ArrayList();
-					newGroup.Name = GetText(index, 0);
+					newGroup.Name = index.Trim().Trim('"');
 					newGroup.Rooms.Add(m_RoomName);					
 					m_Groups.Add(newGroup);
 				}
